@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+
+public class CurrencyTable
+{
+	private static Dictionary<float, string> asciiToSymbolStringTable;
+
+	static CurrencyTable()
+	{
+		asciiToSymbolStringTable = new Dictionary<float, string>();
+		asciiToSymbolStringTable.Add(8364f, "EUR");
+		asciiToSymbolStringTable.Add(163f, "GBP");
+		asciiToSymbolStringTable.Add(165f, "JPY");
+	}
+
+	public static string GetSymbolStringforCurrency(string s)
+	{
+		if (s.Length == 1)
+		{
+			foreach (char character in s)
+			{
+				if (asciiToSymbolStringTable.ContainsKey((float)character))
+				{
+					return asciiToSymbolStringTable[(float)character];
+				}
+			}
+		}
+		return s;
+	}
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Collections;
+
+public class LanBroadcastService : UnityEngine.MonoBehaviour
+{
+    private string strMessage = string.Empty;
+    public string port = "6767";
+    public string strToSend = "nomessagehere";
+    private float intervalMessageSending = 0.2f;
+    private string thisMachineIP = "0.0.0.0";
+    public string Message
+    {
+        get { return strMessage; }
+    }
+
+
+    //State of this object with regard to UDP broadcasting...
+
+    enum enuState
+    {
+        NotActive,
+        Searching,
+        Announcing,
+    };
+    enuState currentState;  //Current state...
+
+    public delegate void delStartServer();
+    UdpClient objUDPClient; //The UDP client that actually sends or receives data...
+	
+	public delegate void delJoinServer(String strIP,String strMessage);
+	delJoinServer delWhenServerFound;
+	
+    private void Awake()
+    {
+    thisMachineIP = UnityEngine.Network.player.ipAddress;
+    }
+    //Called when this object should announce itself,
+    //Sends broadcasts every .2 seconds
+    private IEnumerator SendMessagesCoroutine()
+    {
+        while (true)
+        {
+            if (currentState == enuState.Announcing)
+            {
+                try
+                {
+                    Byte[] objByteMessageToSend;
+                     objByteMessageToSend = Encoding.Unicode.GetBytes(strToSend);
+                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Broadcast, Convert.ToInt32(port)));
+                }
+                catch (System.Exception exc)
+                {
+					DebugMuffin.LogWarning("Send exception : " + exc.Message);
+                }
+            }
+            yield return new UnityEngine.WaitForSeconds(intervalMessageSending);
+        }
+    }
+    //Called when this oject should search for any other instances
+    private void BeginAsyncReceive()
+    {
+        objUDPClient.BeginReceive(new AsyncCallback(EndAsyncReceive), null);
+    }
+
+    //Called when a broadcast is received while searching
+    private void EndAsyncReceive(IAsyncResult objResult)
+    {
+        IPEndPoint RemoteEndPoint = null;
+        RemoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
+
+        Byte[] objByteMessageReceived;
+        if (objUDPClient != null)
+        {
+            objByteMessageReceived = objUDPClient.EndReceive(objResult, ref RemoteEndPoint);
+            if (objByteMessageReceived.Length > 0)
+            {
+                String strMessage;
+                if (!RemoteEndPoint.Address.ToString().Equals(thisMachineIP))
+                {
+                strMessage = Encoding.Unicode.GetString(objByteMessageReceived);
+                DebugMuffin.Log("found server with message = " + strMessage);
+                delWhenServerFound(RemoteEndPoint.Address.ToString(), strMessage);
+                }
+            }
+        }
+
+        if (currentState == enuState.Searching)
+        {
+            BeginAsyncReceive();
+        }
+    }
+    void StartAnnouncing()
+    {
+        currentState = enuState.Announcing;
+        StartCoroutine("SendMessagesCoroutine");
+        strMessage = "Announcing we are a server, on port: " + port;            
+    }
+    void StopAnnouncing()
+    {
+        StopCoroutine("SendMessagesCoroutine");
+        currentState = enuState.NotActive;
+        strMessage = "Announcements stopped.";
+    }
+    void StartSearching()
+    {
+        BeginAsyncReceive();
+        currentState = enuState.Searching;
+        strMessage = "Searching for other players, on port: " + port;
+    }
+    void StopSearching()
+    {
+        currentState = enuState.NotActive;
+        strMessage = "Search stopped.";
+    }
+    public void StartSearchBroadCasting(delJoinServer connectToServer)
+    {
+        delWhenServerFound = connectToServer;
+        StartBroadcastingSession();
+        StartSearching();
+    }
+    public void StartAnnounceBroadCasting()
+    {
+        StartBroadcastingSession();
+        StartAnnouncing();
+    }
+    void StartBroadcastingSession()
+    {
+        if (currentState != enuState.NotActive)
+        {
+            StopBroadCasting();
+        }
+        try
+        {
+            objUDPClient = new UdpClient(Convert.ToInt32(port));
+            objUDPClient.EnableBroadcast = true;
+        }
+        catch (System.Exception exc)
+        {
+            objUDPClient = new UdpClient(Convert.ToInt32(port) + 1);
+            objUDPClient.EnableBroadcast = true;
+            DebugMuffin.LogWarning("creating UDPClient exception : " + exc.Message);
+        }
+    }
+    public void StopBroadCasting()
+    {
+        try
+        {
+            if (objUDPClient != null)
+            {
+                objUDPClient.Close();
+                objUDPClient = null;
+            }
+        }
+        catch (System.Exception exc)
+        {
+			DebugMuffin.LogWarning("Closing UDPClient exception : " + exc.Message);
+        }
+
+        if (currentState == enuState.Searching)
+        {
+            StopSearching();
+        }
+        else if (currentState == enuState.Announcing)
+        {
+            StopAnnouncing();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ScreenTimeoutConfig : MonoBehaviour
+{
+	public static void SetTimeout(int millisec )
+    {
+    }
+    public static void RestoreTimeout()
+    {
+	}
+}

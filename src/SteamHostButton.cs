@@ -1,0 +1,9 @@
+using UnityEngine;
+using ManagedSteam.SteamTypes;
+
+public class SteamHostButton : HostButton {
+
+	
+	public SteamID lobbyID;
+
+}
