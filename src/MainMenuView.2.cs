@@ -1,10 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CopticConverter;
-using MiniJSON;
 using UnityEngine;
-using MessageBox = AMG.MetroStore.MessageBox;
 
 #if UNITY_IPHONE
 using MFiControllerSupport;
@@ -12,8 +9,7 @@ using MFiControllerSupport;
 
 using JsonFx.Json;
 
-using OuyaSDK;
-using Language = TextLanguage.Language;
+using static OuyaSDK;
 using ManagedSteam.SteamTypes;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener

@@ -7,7 +7,7 @@ using ManagedSteam;
 using ManagedSteam.SteamTypes;
 
 using UnityEngine;
-using OuyaSDK;
+using static OuyaSDK;
 using LitJson;
 
 public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener, OuyaSDK.IPurchaseListener

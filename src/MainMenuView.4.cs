@@ -571,7 +571,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		buttonBackCredits.transform.parent.gameObject.SetActive(aValue);
 		if (aValue && !GConst.ChinaMobile)
 		{
-			textSocoCredits.gameObject.SetActive(false);
+			textRennetixCredits.gameObject.SetActive(false);
 		}
 		if (aValue)
 		{

@@ -16,16 +16,14 @@ using System.Collections.Generic;
 
 using System.Text;
 using ManagedSteam.SteamTypes;
-using OuyaSDK;
+using static OuyaSDK;
 using ProductData = OuyaSDK.ProductData;
 using Purchasable = OuyaSDK.Purchasable;
-using OuyaSDK.MiniJSON;
 using System.Security.Cryptography.X509Certificates;
 
 using Random = UnityEngine.Random;
 using LitJson;
 
-using NORDEVEX.Network;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener
 {
@@ -906,7 +904,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 
 		levelsReceivedFromPeer = true;
-		TestGCWithRPC.Instance.SendMessageToAllPeersWithString("UpdateRemoteLevelStatusAckGC", string.Empty);
+		TestGCWithRPC.Instance.SendMessageToAllPeersWithString("UpdateRemoteLevelStatusAckGC", string.Empty, true);
 	}
 
 	/// <summary>

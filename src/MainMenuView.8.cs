@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using OuyaSDK;
+using static OuyaSDK;
 using System.Collections.Generic;
 
 public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurchaseListener

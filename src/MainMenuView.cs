@@ -447,7 +447,6 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	public int maxNetworkPlayers = 1;
 	
-	public float checkmarkHideDelay = 3f;
 	
 	int newGraphics = 0;
 	

@@ -1,7 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
 using System.IO;
-using Steamworks;
 
 public class NetworkPlayerSyncGC : MonoBehaviour {
 

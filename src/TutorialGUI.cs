@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using PSButtonsGUI = TutorialKeyboardGUI;
 
 public class TutorialGUI : MonoBehaviour
 {
