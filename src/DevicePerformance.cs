@@ -1,0 +1,6 @@
+public enum DevicePerformance
+{
+	Low,
+	Mid,
+	High
+}

@@ -1,0 +1,6 @@
+public enum OuyaRequestType
+{
+	IAPInitialization,
+	MORE_CHARACTERS,
+	MORE_LEVELS
+}
