@@ -25,6 +25,7 @@ public class HostRunner
 	public HostRunner(string[] args, TextWriter output)
 	{
 		this.output = output;
+		if (Steamworks.SteamInterface != null) Steamworks.SteamInterface.Shutdown();
 		GameStatics.Reset();
 		Engine.Reset();
 		Engine.Out = output;

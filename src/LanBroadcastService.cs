@@ -8,6 +8,7 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
 {
     private string strMessage = string.Empty;
     public string port = "6767";
+    public string broadcastAddress = "127.255.255.255";
     public string strToSend = "nomessagehere";
     private float intervalMessageSending = 0.2f;
     private string thisMachineIP = "0.0.0.0";
@@ -49,7 +50,8 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
                 {
                     Byte[] objByteMessageToSend;
                      objByteMessageToSend = Encoding.Unicode.GetBytes(strToSend);
-                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Broadcast, Convert.ToInt32(port)));
+                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Parse(broadcastAddress), Convert.ToInt32(port)));
+                    objUDPClient.Send(objByteMessageToSend, objByteMessageToSend.Length, new IPEndPoint(IPAddress.Parse(broadcastAddress), Convert.ToInt32(port) + 1));
                 }
                 catch (System.Exception exc)
                 {

@@ -62,7 +62,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	{
 		// Cancel any programmatic request that was already in flight.
 		isProgrammaticRequest = false;
-		SteamController.Instance.StopSearchingLobbies();
+		if (SteamController.Instance) SteamController.Instance.StopSearchingLobbies();
 	}
 	private void ShowBuyMoreLevelsMessage(bool value)
 	{

@@ -32,7 +32,12 @@ public class ObjectPool<T> where T : Component
 
 			if (aOwner != null)
 			{
-				item.gameObject.SendMessage("SetOwner", aOwner, SendMessageOptions.DontRequireReceiver);
+				// SendMessage skips inactive objects, and pool items wait inactive: call each SetOwner directly.
+				foreach (MonoBehaviour receiver in item.GetComponents<MonoBehaviour>())
+				{
+					System.Reflection.MethodInfo setOwner = receiver.GetType().GetMethod("SetOwner", new System.Type[] { typeof(PlayerController) });
+					if (setOwner != null) setOwner.Invoke(receiver, new object[] { aOwner });
+				}
 			}
 			items.Add(item);
 		}

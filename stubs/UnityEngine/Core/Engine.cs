@@ -25,6 +25,8 @@ namespace UnityEngine
 		static partial void GuiBeginFrame();
 		static partial void GuiEndFrame();
 		static partial void ResetSubsystems();
+		static partial void NetworkStep();
+		static partial void NetworkScene(string name, bool additive);
 
 		public static IEnumerable<GameObject> AllObjects { get { return objects.FindAll(g => !g.destroyed); } }
 
@@ -73,6 +75,7 @@ namespace UnityEngine
 			Time.BeginFrame();
 			Input.BeginFrame();
 			RunStarts();
+			NetworkStep();
 			if (Time.timeScale > 0f)
 			{
 				fixedAccum += Time.deltaTime;
@@ -315,6 +318,7 @@ namespace UnityEngine
 				Time.levelLoad = Time.t;
 			}
 			Out.WriteLine("[scene] " + name);
+			NetworkScene(name, additive);
 			deferDepth++;
 			try { if (SceneBuilder != null) SceneBuilder(name); }
 			catch (Exception e) { Debug.LogException(e); }

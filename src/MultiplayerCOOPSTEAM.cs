@@ -1,0 +1,8 @@
+using UnityEngine;
+
+// Steam coop.
+public class MultiplayerCOOPSTEAM : MultiplayerSTEAM {
+	protected override bool Coop {
+		get { return true; }
+	}
+}
