@@ -30,6 +30,7 @@ public class HostRunner
 		Engine.Reset();
 		Engine.Out = output;
 		Engine.SceneBuilder = Scenes.Build;
+		Scenes.MovieSeconds = 5f;
 		Engine.BuildScenes = new List<string>(Scenes.Names);
 		for (int i = 0; i < args.Length; i++)
 		{
@@ -39,6 +40,7 @@ public class HostRunner
 				case "--prefs": Engine.PrefsFile = value; i++; break;
 				case "--gconst": SetGConst(value); i++; break;
 				case "--verbose": Engine.Verbose = true; break;
+				case "--realtime": realtime = new System.Diagnostics.Stopwatch(); break;
 				case "--movie": Scenes.MovieSeconds = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
 				case "--persona": ManagedSteam.Steam.PersonaName = value; i++; break;
 				case "--steamid": ManagedSteam.Steam.UserId = ulong.Parse(value); i++; break;
@@ -106,9 +108,17 @@ public class HostRunner
 		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
 	}
 
+	System.Diagnostics.Stopwatch realtime;
+
+	/// <summary>Runs n frames; with --realtime each frame takes at least its 1/60 s of wall-clock time.</summary>
 	public void Frames(int n)
 	{
-		for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Step();
+		for (int i = 0; i < n && !Engine.QuitRequested; i++)
+		{
+			if (realtime != null) realtime.Restart();
+			Engine.Step();
+			if (realtime != null && realtime.ElapsedMilliseconds < 16) System.Threading.Thread.Sleep(16 - (int)realtime.ElapsedMilliseconds);
+		}
 	}
 
 	/// <summary>A touch at the centre of the named on-screen button, through the game's own input path.</summary>

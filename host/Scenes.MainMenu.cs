@@ -66,7 +66,9 @@ public static partial class Scenes
 		Button extras = MakeButton(typeof(Button), "buttonExtras", mainButtons, Slot(25), "MORE");
 		menuView.slidingMenuExtras = Slider("SlidingMenuExtras", mainButtons, extras, menuView.buttonYouTube, menuView.buttonFacebook, menuView.buttonTwitter);
 		menuView.slidingMenuGameCenter = Slider("SlidingMenuGameCenter", mainButtons, menuView.buttonGameCenter, menuView.buttonAchievements, menuView.buttonLeaderboards);
-		menuView.slidingMenuMultiplayer = Slider("SlidingMenuMultiplayer", mainButtons, menuView.buttonMultiplayer, menuView.buttonMultiplayerLocal, menuView.buttonMultiplayerOnline);
+		Button modes = MakeButton(typeof(Button), "buttonMultiplayerModes", mainButtons, Slot(6), "MORE");
+		modes.gameObject.SetActive(false);
+		menuView.slidingMenuMultiplayer = Slider("SlidingMenuMultiplayer", mainButtons, modes, menuView.buttonMultiplayerLocal, menuView.buttonMultiplayerOnline);
 		menuView.buttonSinglePlayer.setSelectedOnEnable = true;
 		menuView.logoMuffinKnight = Obj("Logo", main).transform;
 
@@ -87,7 +89,7 @@ public static partial class Scenes
 			menuView.languageButtons[i].language = lang;
 		}
 
-		Menu("CreditsMenu", "25 buttonBackCredits:BACK 7 #CREDITS_TEXT 12 textRennetixCredits");
+		Menu("CreditsMenu", "25 buttonBackCredits:BACK 7 #CREDITS_TEXT 12 textRennetixCredits:CREDITS_THANKS");
 		menuView.characterSlotsPool = Pool("characterSlotsPool", Menu("CharacterSlotsMenu", "25 buttonBackCharacterSlots:BACK 2 #CHARACTER_SLOTS"), 3, 6);
 		menuView.playerModesPool = Pool("playerModesPool", Menu("PlayerModesMenu", "25 buttonBackPlayerModes:BACK"), 5, 5);
 		Transform levelSelect = Menu("LevelSelectMenu", "25 buttonBackLevelSelect:BACK buttonGCFindMatch:FIND_MATCH buttonPlayLevelSelect:PLAY buttonForceUnlockLevel:UNLOCK buttonBuyMorePoints:BUY_MORE_POINTS "
@@ -105,7 +107,7 @@ public static partial class Scenes
 		Menu("LocalMultiplayerMenu", "25 buttonBackLocalMultiplayer:BACK 11 buttonJoin:JOIN 13 buttonCreateWifiServer:CREATE 17 butonAboutMultiplyer:ABOUT_MULTIPLAYER");
 		Menu("SteamMultiplayerMenu", "25 buttonBackSteamMultiplayer:BACK 11 buttonJoinSteam:JOIN 13 buttonCreateSteamServer:CREATE");
 		Menu("MultiplayerHelpMenu", "25 buttonBackMultiplayerHelp:BACK 7 #MULTIPLAYER_HELP_TEXT");
-		Transform lobby = Menu("WifiLobbyMenu", "25 buttonBackLobby:BACK 27 buttonManualConnect:MANUAL_CONNECT buttonManualConnectEstablishConnection:CONNECT 12 textMeshSearchingForServers 16 textEnterServerIP");
+		Transform lobby = Menu("WifiLobbyMenu", "25 buttonBackLobby:BACK 27 buttonManualConnect:MANUAL_CONNECT buttonManualConnectEstablishConnection:CONNECT 12 textMeshSearchingForServers 16 textEnterServerIP:ENTER_SERVER_IP");
 		menuView.hostButtonsPool = Pool("hostButtonsPool", lobby, 4, 0, typeof(HostButton));
 		TextField ip = Obj("textFieldIp", lobby, typeof(BoxCollider), typeof(TextField)).GetComponent<TextField>();
 		ip.transform.localPosition = Slot(17);
@@ -202,8 +204,9 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// A menu root under Menus (inactive) from a list of "slot" numbers and "field[:LABEL]" items of MainMenuView,
-	/// each put in the next grid slot: buttons (labelled), texts, groups; "#KEY" is a static translated text.
+	/// A menu root under Menus (inactive) from a list of "slot" numbers and "field[:KEY]" items of MainMenuView,
+	/// each put in the next grid slot: buttons (labelled KEY), texts (a static KEY names the text), groups;
+	/// "#KEY" is a static text of no field.
 	/// </summary>
 	static Transform Menu(string name, string items, Transform parent = null)
 	{
@@ -218,7 +221,7 @@ public static partial class Scenes
 			if (p[0][0] == '#') { Text(p[0].Substring(1), root, at, p[0].Substring(1)); continue; }
 			FieldInfo f = typeof(MainMenuView).GetField(p[0]);
 			object made;
-			if (f.FieldType == typeof(TextMesh)) made = Text(p[0], root, at, label ?? "");
+			if (f.FieldType == typeof(TextMesh)) made = Text(label ?? p[0], root, at, label ?? "");
 			else if (f.FieldType == typeof(GameObject)) { made = Obj(p[0], root); ((GameObject)made).transform.localPosition = at; }
 			else made = MakeButton(f.FieldType, p[0], root, at, label, p[0].Contains("Toggle") ? "Checkmark_" + label : p[0].StartsWith("buttonOtherPlayerLevel") ? "Preview" : null);
 			f.SetValue(menuView, made);

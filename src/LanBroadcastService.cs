@@ -70,6 +70,8 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
     //Called when a broadcast is received while searching
     private void EndAsyncReceive(IAsyncResult objResult)
     {
+        try
+        {
         IPEndPoint RemoteEndPoint = null;
         RemoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
@@ -93,6 +95,8 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
         {
             BeginAsyncReceive();
         }
+        }
+        catch (System.Exception) { } // the socket was closed by StopBroadCasting
     }
     void StartAnnouncing()
     {

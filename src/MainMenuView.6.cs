@@ -338,6 +338,31 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	void PurchaseProduct(string productId)
 	{
+		ShowBuyPointsMenu(false);
+		ShowWaitingForTransaction(true);
+		buttonPurchaseFinish.gameObject.SetActive(false);
+		purchaseStatusMessage.SetText(Language.Instance.GetText( "WAIT_FOR_TRANSACTION_TO_FINISH" ));
+		StartCoroutine("PurchaseWaitingTimer", 30f);
+		if(GConst.OuyaBuild)
+		{
+			OuyaSDK.requestPurchase(new OuyaSDK.Purchasable(productId));
+		}
+		else if(GConst.UseAmazonIAP)
+		{
+			AmazonIAPManager.purchaseFailedEvent -= OnPurchaseFailed;
+			AmazonIAPManager.purchaseFailedEvent += OnPurchaseFailed;
+			AmazonIAP.initiatePurchaseRequest(productId);
+		}
+		else if(GConst.ChinaMobile)
+		{
+			CmBillingAndroid.Instance.RunBillingView(true, false, productId);
+		}
+		else
+		{
+			StoreKitManager.purchaseFailedEvent -= OnPurchaseFailed;
+			StoreKitManager.purchaseFailedEvent += OnPurchaseFailed;
+			StoreKitBinding.purchaseProduct(productId, 1);
+		}
 	}
 	
 	void OnButtonForceUnlockPressed(object sender, EventArgs ea)
@@ -399,6 +424,24 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	void OnButtonBuyPointsPressed(object sender, EventArgs ea)
 	{
+		ShowLevelSelectMenu(false);
+		if(GConst.OuyaBuild)
+		{
+			ShowWaitingForTransaction(true);
+			buttonPurchaseFinish.gameObject.SetActive(false);
+			purchaseStatusMessage.SetText(Language.Instance.GetText( "CONNECTING_TO_SERVER" ));
+			ouyaRequestType = OuyaRequestType.IAPInitialization;
+			List<OuyaSDK.Purchasable> products = new List<OuyaSDK.Purchasable>();
+			foreach(string points in new string[] { "5", "15", "25", "50", "100" })
+			{
+				products.Add(new OuyaSDK.Purchasable("com.zenvavo.muffinknight." + points + "points.m"));
+			}
+			OuyaSDK.requestProductList(products);
+		}
+		else
+		{
+			ShowBuyPointsMenu(true);
+		}
 	}
 	
 	public void OnPurchaseFailed(string error)
@@ -646,6 +689,20 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	void OnButtonRestorePurchasesClicked(object sender, EventArgs eventArgs)
 	{
+		if(GConst.UseAmazonIAP)
+		{
+			AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent -= OnUpdatePurchseSuccessful;
+			AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent += OnUpdatePurchseSuccessful;
+			AmazonIAP.initiatePurchaseUpdatesRequest();
+		}
+		else
+		{
+			StoreKitManager.restoreTransactionsFinishedEvent -= OnRestoreTransactionFinishedSuccessfull;
+			StoreKitManager.restoreTransactionsFinishedEvent += OnRestoreTransactionFinishedSuccessfull;
+			StoreKitManager.restoreTransactionsFailedEvent -= OnRestoreTransactionFailed;
+			StoreKitManager.restoreTransactionsFailedEvent += OnRestoreTransactionFailed;
+			StoreKitBinding.restoreCompletedTransactions();
+		}
 	}
 	
 	void OnButtonSoundTogglePressed(object sender, EventArgs ea)

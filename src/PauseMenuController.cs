@@ -1292,6 +1292,29 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void PurchaseProduct(string productId)
 	{
+		this.ShowBuyPointsMenu(false, null, null);
+		this.ShowConnectionProgressMenu(true);
+		base.StartCoroutine("BuyPointsTimer");
+		if (GConst.OuyaBuild)
+		{
+			OuyaSDK.requestPurchase(new OuyaSDK.Purchasable(productId));
+		}
+		else if (GConst.UseAmazonIAP)
+		{
+			AmazonIAPManager.purchaseFailedEvent -= this.OnPurchaseFailed;
+			AmazonIAPManager.purchaseFailedEvent += this.OnPurchaseFailed;
+			AmazonIAP.initiatePurchaseRequest(productId);
+		}
+		else if (GConst.ChinaMobile)
+		{
+			CmBillingAndroid.Instance.RunBillingView(true, false, productId);
+		}
+		else
+		{
+			StoreKitManager.purchaseFailedEvent -= this.OnPurchaseFailed;
+			StoreKitManager.purchaseFailedEvent += this.OnPurchaseFailed;
+			StoreKitBinding.purchaseProduct(productId, 1);
+		}
 	}
 
 	public int PerksUnlocked()

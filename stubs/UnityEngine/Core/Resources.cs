@@ -41,6 +41,8 @@ namespace UnityEngine
 					if (File.Exists(file)) o = new TextAsset { m_name = name, data = File.ReadAllBytes(file) };
 					if (o != null) break;
 				}
+			if (o == null && type == typeof(Object) && File.Exists(Path.Combine(Engine.ResourcesDir ?? "", path + ".mat")))
+				o = Placeholder(typeof(Material), name); // an untyped load of missing art: its blank placeholder file names the type
 			if (o == null && type != typeof(Object) && type != typeof(TextAsset)) o = Placeholder(type, name);
 			if (o != null) cache[key] = o;
 			return o;

@@ -234,13 +234,16 @@ namespace UnityEngine
 
 		internal static void Pump()
 		{
-			foreach (var m in local.ToArray()) Engine.NetMessage(m.Key, m.Value);
+			var own = local.ToArray();
 			local.Clear();
+			foreach (var m in own) Engine.NetMessage(m.Key, m.Value);
 			NetworkView.dirty = true;
 			var waiting = pending.ToArray();
 			pending.Clear();
+			object s = session;
 			foreach (var p in waiting)
-				if (!Hold(p.Key)) continue;
+				if (s != session) break;
+				else if (!Hold(p.Key)) continue;
 				else if (Engine.LoadPending || Time.realtimeSinceStartup - p.Value < 10.0) pending.Add(p);
 				else Debug.LogWarning("RPC dropped: no NetworkView with id " + BitConverter.ToInt32(p.Key, 10));
 			Tuple<object, NetLink, int, byte[]> e;
