@@ -517,7 +517,7 @@ public static partial class Scenes
 		inst.pandaSlamSmokePool = GpPool("PandaSlamSmokes", 2, g => { g.AddComponent<ParticleEmitter>(); g.AddComponent<ParticleRenderer>(); });
 		foreach (string pool in new[] { "pumpkinExplosionsPool", "eggExplosionsPool", "enemyImpactsSmallPool", "enemyImpactsLargePool",
 			"starsSparksLargePool", "electricitySparksLargePool", "unicornPoopExplosionsPool" })
-			typeof(Instantiator).GetField(pool).SetValue(inst, GpPool(pool, 3, g => g.AddComponent<ParticleSystemActivator>().particleEmitters = new[] { g.AddComponent<ParticleEmitter>() }));
+			typeof(Instantiator).GetField(pool).SetValue(inst, GpPool(pool, 3, GpParticles));
 		inst.CrackingIce4SmallEnemiesPool = GpPool("CrackingIceSmall", 3, g => g.AddComponent<Animation>().clip = new AnimationClip { name = "CubeCracking" });
 		inst.CrackingIce4LargeEnemiesPool = GpPool("CrackingIceLarge", 3, g => g.AddComponent<Animation>().clip = new AnimationClip { name = "CubeCracking" });
 		inst.CrackingIceWallPool = GpPool("CrackingIceWalls", 3, g => g.AddComponent<Animation>().clip = new AnimationClip { name = "CubeCracking" });
@@ -545,6 +545,13 @@ public static partial class Scenes
 			item.SetActive(false);
 		}
 		return pool;
+	}
+
+	static void GpParticles(GameObject go)
+	{
+		ParticleSystemActivator particles = go.AddComponent<ParticleSystemActivator>();
+		particles.particleEmitters = new[] { go.AddComponent<ParticleEmitter>() };
+		particles.emmiterIsOneShot = new[] { true };
 	}
 
 	static void GpMuffin(GameObject go)
@@ -631,7 +638,9 @@ public static partial class Scenes
 			panda.dustColors = new Color[] { Color.white, Color.gray, Color.yellow };
 			break;
 		case PlayerType.CharacterType.Bull:
-		case PlayerType.CharacterType.Unknown:
+			GameObject sparks = GpObj("Sparks", go.transform, Vector3.zero);
+			GpParticles(sparks);
+			((Bull)character).particleSparks = sparks.GetComponent<ParticleSystemActivator>();
 			break;
 		case PlayerType.CharacterType.Yeti:
 			SnowMan snowMan = (SnowMan)character;
@@ -643,11 +652,12 @@ public static partial class Scenes
 				g.AddComponent<AudioSource>();
 				g.AddComponent<MeshRenderer>();
 				IceWall wall = g.AddComponent<IceWall>();
-				wall.gravity = -30f;
+				wall.gravity = 30f;
+				wall.yOffset = -0.5f;
 				wall.maxFallSpeed = 30f;
 				wall.crackMaerials = GpMaterials("IceWallCrack", 3);
 			}, go.transform);
-			character.projectilePool = GpProjectiles(go.transform, "Snowballs", WeaponTable.SPEED_EGG, 20f, 0f);
+			character.projectilePool = GpProjectiles(go.transform, "Snowballs", WeaponTable.SPEED_EGG, 8f, 0f);
 			break;
 		case PlayerType.CharacterType.Monkey:
 			character.projectilePool = GpPool("Bananas", 2, g =>
@@ -717,16 +727,22 @@ public static partial class Scenes
 	// A prefab is no scene object, so the filler skips it: its still-empty fields get objects of its own.
 	static void GpPrefabFill(GameObject root)
 	{
-		foreach (MonoBehaviour c in root.GetComponentsInChildren<MonoBehaviour>(true))
+		var queue = new Queue<MonoBehaviour>(root.GetComponentsInChildren<MonoBehaviour>(true));
+		while (queue.Count > 0)
 		{
+			MonoBehaviour c = queue.Dequeue();
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
 				object value = f.GetValue(c);
 				if (f.IsInitOnly || (value is UnityEngine.Object && (UnityEngine.Object)value != null)) continue;
 				if (f.FieldType == typeof(GameObject)) f.SetValue(c, GpObj(f.Name, c.transform, Vector3.zero));
+				else if (f.FieldType == typeof(Transform)) f.SetValue(c, GpObj(f.Name, c.transform, Vector3.zero).transform);
 				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-					f.SetValue(c, f.FieldType == typeof(Transform) ? GpObj(f.Name, c.transform, Vector3.zero).transform
-						: GpObj(f.Name, c.transform, Vector3.zero).AddComponent(f.FieldType));
+				{
+					Component made = GpObj(f.Name, c.transform, Vector3.zero).AddComponent(f.FieldType);
+					f.SetValue(c, made);
+					if (made is MonoBehaviour) queue.Enqueue((MonoBehaviour)made);
+				}
 			}
 			GpEmptyCollections(c);
 		}

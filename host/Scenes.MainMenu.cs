@@ -19,6 +19,7 @@ public static partial class Scenes
 	{
 		Add<SteamController>("SteamController");
 		Obj("TestGCWithRPC", null, typeof(NetworkView), typeof(TestGCWithRPC));
+		Add<MainMenuAndroidCB>("MainMenuAndroidCB");
 		menuFont = new Font("MenuFont");
 		fontMaterial = new Material { name = "MenuFont Material" };
 		Language language = Add<Language>("Language");
@@ -105,7 +106,7 @@ public static partial class Scenes
 		Menu("OnlineModeMenu", "25 buttonBackOnlineModeMenu:BACK 11 buttonOnlineVersus:VERSUS 13 buttonOnlineCoop:COOP");
 		Menu("SteamModeMenu", "25 buttonBackSteamModeMenu:BACK 11 buttonSteamVersus:VERSUS 13 buttonSteamCoop:COOP");
 		Menu("LocalMultiplayerMenu", "25 buttonBackLocalMultiplayer:BACK 11 buttonJoin:JOIN 13 buttonCreateWifiServer:CREATE 17 butonAboutMultiplyer:ABOUT_MULTIPLAYER");
-		Menu("SteamMultiplayerMenu", "25 buttonBackSteamMultiplayer:BACK 11 buttonJoinSteam:JOIN 13 buttonCreateSteamServer:CREATE");
+		Menu("SteamMultiplayerMenu", "25 buttonBackSteamMultiplayer:BACK 11 buttonJoinSteam:JOIN");
 		Menu("MultiplayerHelpMenu", "25 buttonBackMultiplayerHelp:BACK 7 #MULTIPLAYER_HELP_TEXT");
 		Transform lobby = Menu("WifiLobbyMenu", "25 buttonBackLobby:BACK 27 buttonManualConnect:MANUAL_CONNECT buttonManualConnectEstablishConnection:CONNECT 12 textMeshSearchingForServers 16 textEnterServerIP:ENTER_SERVER_IP");
 		menuView.hostButtonsPool = Pool("hostButtonsPool", lobby, 4, 0, typeof(HostButton));
@@ -114,7 +115,7 @@ public static partial class Scenes
 		((BoxCollider)ip.collider).size = new Vector3(6f, 2f, 1f);
 		ip.menuCamera = cam;
 		menuView.textFieldIp = ip;
-		menuView.hostButtonPoolSteam = Pool("hostButtonPoolSteam", Menu("SteamLobbyMenu", "25 buttonBackSTEAMLobby:BACK 12 textMeshSearchingForServersSTEAM"), 4, 0, typeof(SteamHostButton));
+		menuView.hostButtonPoolSteam = Pool("hostButtonPoolSteam", Menu("SteamLobbyMenu", "25 buttonBackSTEAMLobby:BACK 12 textMeshSearchingForServersSTEAM 27 buttonCreateSteamServer:CREATE"), 4, 0, typeof(SteamHostButton));
 		menuView.levelSelectScrollListWL = LevelList("levelSelectScrollListWL", Menu("LevelSelectWLMenu", "25 buttonBackLevelSelectWL:BACK 27 buttonPlayLevelSelectWL:PLAY 7 textMeshLevelInfoWL"));
 		menuView.levelSelectScrollListGC = LevelList("levelSelectScrollListGC", Menu("LevelSelectGCMenu",
 			"25 buttonBackLevelSelectGC:BACK 27 buttonPlayLevelSelectGC:PLAY 29 buttonOtherPlayerLevel:OTHER_PLAYER_LEVEL 0 textMeshPlayerInfoGC 4 textMeshServerInfoGC 7 textMeshLevelInfoGC"));
@@ -144,7 +145,7 @@ public static partial class Scenes
 		buy.buttonGetFullVersion = MakeButton(typeof(Button), "buttonGetFullVersion", buyLevels.transform, Slot(11), "GET_FULL_GAME");
 		buy.buttonUnlockAllLevels = MakeButton(typeof(Button), "buttonUnlockAllLevels", buyLevels.transform, Slot(13), null);
 		buy.buyLevelsText = Text("buyLevelsText", buy.buttonUnlockAllLevels.transform, Vector3.zero, "");
-		SerializeLists(buyLevels);
+		foreach (Transform t in buyLevels.GetComponentsInChildren<Transform>(true)) SerializeLists(t.gameObject);
 		menuView.popupBuyAllLevelsPrefab = menuView.popupBuyAllLevelsOuyaPrefab = menuView.popupBuyAllLevelsAmazonPrefab = menuView.popupBuyFullGameWindowsPrefab = buy;
 		menuView.logoMuffinKnightChinesePrefab = Engine.CreatePrefab("LogoChinese");
 		menuView.koreanRatingSignPrefab = Engine.CreatePrefab("KoreanRatingSign");

@@ -557,6 +557,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 	private void SendPlayerNameToOpponent()
 	{
+		TestGCWithRPC.Instance.SendMessageToAllPeersWithString("ReceiveOpponentNameGC", ConditionalCompile.DeviceName, true);
 	}
 
 	public void ReceiveOpponentNameGC(string data)

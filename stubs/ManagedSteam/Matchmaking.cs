@@ -24,6 +24,7 @@ namespace ManagedSteam
 		public void CreateLobby(LobbyType type, int maxMembers)
 		{
 			CB.LobbyCreated created = new CB.LobbyCreated { SteamIDLobby = new SteamID(SteamHub.CreateLobby(steam.Id.AsUInt64, type, maxMembers)) };
+			UnityEngine.Engine.Out.WriteLine("[Steam] lobby " + created.SteamIDLobby + " created (" + type + ")");
 			steam.Post(() => { if (LobbyCreatedResult != null) LobbyCreatedResult(created, false); });
 		}
 

@@ -136,8 +136,8 @@ namespace UnityEngine
 			if (link == null || !isServer) return;
 			if (sendDisconnectionNotification) link.Send(new[] { MsgBye });
 			link.Close();
-			links.Remove(link);
 			Engine.NetMessage("OnPlayerDisconnected", link.player);
+			links.Remove(link);
 		}
 
 		public static NetworkViewID AllocateViewID()
@@ -271,11 +271,13 @@ namespace UnityEngine
 						break;
 					case EvData: Receive(link, e.Item4); break;
 					case EvClosed:
-						if (!links.Remove(link)) break;
+						if (!links.Contains(link)) break;
 						link.Close();
-						if (isServer) Engine.NetMessage("OnPlayerDisconnected", link.player);
+						// as in Unity, the leaving player is still in Network.connections during OnPlayerDisconnected
+						if (isServer) { Engine.NetMessage("OnPlayerDisconnected", link.player); links.Remove(link); }
 						else
 						{
+							links.Remove(link);
 							bool connected = _peerType == NetworkPeerType.Client;
 							Close(false);
 							if (connected) Engine.NetMessage("OnDisconnectedFromServer", link.bye ? NetworkDisconnection.Disconnected : NetworkDisconnection.LostConnection);

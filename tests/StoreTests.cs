@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The store flows (issue 7) from the host, within the 3 s before the licence refusal quits. Every stand-in
+// answers unpaid; only PaidBillingOfAllLevelsClearsTheDemoLock sets one to paid, and resets it.
+public class StoreTests : IDisposable
+{
+	const string ToOutback = "buttonSinglePlayer, press RightArrow, press RightArrow, press RightArrow, press RightArrow";
+	readonly StringWriter output = new StringWriter();
+	HostRunner host;
+
+	public void Dispose() { Scenes.MovieSeconds = 5f; CmBillingAndroid.Paid = false; }
+
+	void Launch(string args, string prefs = "")
+	{
+		string file = HostRun.TempPrefs();
+		File.WriteAllLines(file, ("FIRST_TIME_RUNNING_GAME=0 L.U.P.Slot_0=3 " + prefs).Split(' ').Where(p => p.Length > 0).Select(p => "i\t" + p.Replace("=", "\t")));
+		host = new HostRunner(("--movie 0.1 --prefs " + file + " " + args).Trim().Split(' '), output);
+		host.Run(new StringReader("frames 20\n"));
+	}
+
+	// Steps: host commands, or a button name (a click and the frames of its press animation).
+	string Do(string steps)
+	{
+		int from = output.ToString().Length;
+		foreach (string step in steps.Split(',').Select(s => s.Trim()))
+		{
+			string line = step.Contains(' ') || step == "screen" ? step : "click " + step + "\nframes 12";
+			foreach (string[] w in line.Split('\n').Select(l => l.Split(' ', 2)))
+				if (!Engine.QuitRequested) host.Command(w[0], w.Length > 1 ? w[1] : "");
+		}
+		return output.ToString().Substring(from);
+	}
+
+	[Fact]
+	public void DemoLocksLaterLevelsBehindTheBuyPopUpWhoseButtonsLinkWaitAndClose()
+	{
+		Launch("--gconst DemoBuild=true", "LevelUnlockedLevel_OutbackSlot_0_Mode_0=1");
+		Assert.Contains("button buttonGetFullVersion", Do(ToOutback + ", buttonPlayLevelSelect, screen"));
+		Assert.DoesNotContain("buttonGetFullVersion", Do("buttonDismissPopup, screen"));
+		Assert.Contains("[OpenURL] http://itunes.apple.com/", Do("buttonPlayLevelSelect, buttonGetFullVersion"));
+		string waiting = Do("buttonPlayLevelSelect, buttonUnlockAllLevels, wait 0.3, screen");
+		Assert.Contains("button buttonPurchaseFinish", waiting);
+		Assert.DoesNotContain("[scene] GamePlay", waiting);
+		Assert.Equal(-1, PlayerPrefs.GetInt("DEMO_MODE_LVLS", -1));
+	}
+
+	[Fact]
+	public void OuyaBuyPointsMenuShowsTheStorePricesAndBuyingEndsInFailure()
+	{
+		Launch("--gconst OuyaBuild=true");
+		Assert.Contains("text 15: Buy 15points\\n$1.99", Do("buttonSinglePlayer, buttonBuyMorePoints, screen"));
+		Assert.Contains("text purchaseStatusMessage: Purchase failed! Err: payment not made 1", Do("buttonBuyPoints15, screen"));
+		Assert.Equal(3, PlayerPrefs.GetInt("L.U.P.Slot_0"));
+	}
+
+	[Theory]
+	[InlineData("")]
+	[InlineData("--gconst UseAmazonIAP=true")]
+	[InlineData("--gconst ChinaMobile=true")]
+	public void BuyingPointsEndsInTheFailureMessageAndThePointsStay(string build)
+	{
+		Launch(build);
+		Assert.Contains("text purchaseStatusMessage: Purchase failed\n", Do("buttonSinglePlayer, buttonBuyMorePoints, buttonBuyPoints5, screen").Replace("\r", ""));
+		Assert.Equal(3, PlayerPrefs.GetInt("L.U.P.Slot_0"));
+	}
+
+	[Fact]
+	public void DemoStopsThePlayerLevelAtTwenty()
+	{
+		Launch("--gconst DemoBuild=true", "PLAYER_LEVELSlot_0_Mode_0=20 LevelUnlockedLevel_MeadowSlot_0_Mode_0=1");
+		Assert.Contains("text PlayerLevel: Max Player level", Do("buttonSinglePlayer, buttonPlayLevelSelect, wait 2, press RightArrow, press UpArrow, press Z, wait 20, screen"));
+	}
+
+	[Fact]
+	public void DemoRestorePurchasesEndsInTheRestoreFailedMessage()
+	{
+		Launch("--gconst DemoBuild=true");
+		Assert.Contains("text textTitle: Restoring purchases failed", Do("buttonOptions, buttonRestorePurchases, screen"));
+	}
+
+	[Fact]
+	public void AchievementsAndLeaderboardsButtonsShowTheGameCenterBoards()
+	{
+		Launch("--gconst SteamBuild=false");
+		string shown = Do("buttonGameCenter, wait 1.2, buttonAchievements, buttonLeaderboards");
+		Assert.Contains("[GameCenter] achievements: none", shown);
+		Assert.Contains("[GameCenter] leaderboards: none", shown);
+	}
+
+	[Fact]
+	public void PaidBillingOfAllLevelsClearsTheDemoLock()
+	{
+		Launch("--gconst ChinaMobile=true --gconst DemoBuild=true", "LevelUnlockedLevel_OutbackSlot_0_Mode_0=1");
+		CmBillingAndroid.Paid = true;
+		Do(ToOutback + ", buttonPlayLevelSelect, frames 2");
+		CmBillingAndroid.Paid = false;
+		Assert.Equal(0, PlayerPrefs.GetInt("DEMO_MODE_LVLS", -1));
+		Do("buttonSinglePlayer, buttonPlayLevelSelect, wait 0.5");
+		Assert.Equal("GamePlay", Application.loadedLevelName);
+		Assert.Equal(6, PlayerPrefs.GetInt("LevelToLoad"));
+	}
+}
