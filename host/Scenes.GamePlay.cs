@@ -59,7 +59,7 @@ public static partial class Scenes
 		gc.cameraShowingOnlyPlayer = onlyPlayer;
 		gc.inputController = GpHudAndInput(main.transform, gc);
 		gc.popUpSystem = GpPopUps(popUpCamera.transform);
-		gc.pauseMenuController = GpPauseMenu(pauseCamera, scrollListCamera, grayscale);
+		gc.pauseMenuController = GpPauseMenu(pauseCamera, scrollListCamera, grayscale, gc.inputController);
 		gc.musicManager = Add<MusicManager>("MusicManager");
 		gc.musicManager.gamePlayAudioSource = gc.musicManager.gameObject.AddComponent<AudioSource>();
 		gc.musicManager.gamePlayAudioClip = new AudioClip { name = "GamePlayMusic" };
@@ -173,20 +173,20 @@ public static partial class Scenes
 
 	static InputController GpHudAndInput(Transform cam, GamePlayController gc)
 	{
-		GameObject hud = GpObj("HUD", cam, new Vector3(0f, 0f, 2f));
+		GameObject hud = GpObj("HUD", cam, new Vector3(0f, 0f, 10f));
 		hud.layer = GpHud;
 		InputController input = hud.AddComponent<InputController>();
 		Transform controls = GpObj("Controls", hud.transform, Vector3.zero).transform;
 		Transform buttons = GpObj("Buttons", controls, Vector3.zero).transform;
-		Vector3 size = new Vector3(0.15f, 0.15f, 0.1f);
-		input.buttonLeft = GpBox("ButtonLeft", buttons, new Vector3(-0.9f, -0.5f, 0f), size).transform;
-		input.buttonRight = GpBox("ButtonRight", buttons, new Vector3(-0.6f, -0.5f, 0f), size).transform;
-		input.buttonAttack = GpBox("ButtonAttack", buttons, new Vector3(0.9f, -0.5f, 0f), size).transform;
-		input.buttonJump = GpBox("ButtonJump", buttons, new Vector3(0.6f, -0.5f, 0f), size).transform;
-		input.buttonPause = GpBox("ButtonPause", buttons, new Vector3(0.95f, 0.5f, 0f), size).transform;
-		input.buttonPerk = GpBox("ButtonPerk", buttons, new Vector3(0.6f, -0.25f, 0f), size).transform;
-		input.topLeftUI = GpObj("TopLeftUI", controls, new Vector3(-0.9f, 0.5f, 0f)).transform;
-		input.rageMeter = GpObj("RageMeter", controls, new Vector3(0f, 0.5f, 0f)).transform;
+		input.buttonLeft = GpHudButton("ButtonLeft", buttons, 0);
+		input.buttonRight = GpHudButton("ButtonRight", buttons, 1);
+		input.buttonAttack = GpHudButton("ButtonAttack", buttons, 2);
+		input.buttonJump = GpHudButton("ButtonJump", buttons, 3);
+		input.buttonPerk = GpHudButton("ButtonPerk", buttons, 4);
+		input.buttonPause = GpHudButton("ButtonPause", buttons, 5);
+		input.topLeftUI = GpObj("TopLeftUI", controls, new Vector3(-9f, 5f, 0f)).transform;
+		input.rageMeter = GpObj("RageMeter", controls, new Vector3(0f, 5f, 0f)).transform;
+		Vector3 size = new Vector3(0.5f, 0.5f, 0.1f);
 		input.mainGUILayouts = new MainGUILayout[] { GpLayout<MainGUILayout>("PhoneLayout", hud.transform),
 			GpLayout<MainGUILayout>("TabletLayout", hud.transform), GpLayout<CustomGUILayout>("CustomLayout", hud.transform) };
 
@@ -194,11 +194,11 @@ public static partial class Scenes
 		gc.inGameMuffinIcon = GpBox("InGameMuffinIcon", input.topLeftUI, Vector3.zero, size);
 		gc.highscoreMuffinIcon = GpBox("HighscoreMuffinIcon", input.topLeftUI, Vector3.zero, size);
 		gc.inGameMuffinIconBlue = GpBox("InGameMuffinIconBlue", input.topLeftUI, Vector3.zero, size);
-		Transform lives = GpObj("Lives", input.topLeftUI, new Vector3(0f, -0.1f, 0f)).transform;
+		Transform lives = GpObj("Lives", input.topLeftUI, new Vector3(0f, -1f, 0f)).transform;
 		gc.playerLivesUI = new GameObject[3];
-		for (int i = 0; i < 3; i++) gc.playerLivesUI[i] = GpBox("ExtraLife" + i, lives, new Vector3(0.1f * i, 0f, 0f), size);
+		for (int i = 0; i < 3; i++) gc.playerLivesUI[i] = GpBox("ExtraLife" + i, lives, new Vector3(0.6f * i, 0f, 0f), size);
 		gc.RageProgressBar = GpBar("RageBar", input.rageMeter);
-		gc.BossHealthBar = GpBar("BossHealthBar", GpObj("BossHealth", hud.transform, new Vector3(0f, 0.4f, 0f)).transform);
+		gc.BossHealthBar = GpBar("BossHealthBar", GpObj("BossHealth", hud.transform, new Vector3(0f, 4f, 0f)).transform);
 		gc.inGameMessageTextCentered = GpText("InGameMessageTextCentered", hud.transform, "");
 		gc.textMultiplayerNotifications = GpText("TextMultiplayerNotifications", hud.transform, "");
 		gc.multiplayerLoadingTextMesh = GpText("MultiplayerLoadingText", hud.transform, "");
@@ -207,21 +207,29 @@ public static partial class Scenes
 		return input;
 	}
 
-	// A HUD layout: where the buttons go (the positions of its template children).
+	// The HUD's buttons: left, right, attack, jump, perk, pause (1.5 units wide, the camera sees 20 x 11.5 there).
+	static readonly Vector3[] gpHudPlaces = { new Vector3(-9f, -4.5f, 0f), new Vector3(-7f, -4.5f, 0f), new Vector3(9f, -4.5f, 0f),
+		new Vector3(7f, -4.5f, 0f), new Vector3(7f, -2.5f, 0f), new Vector3(9.5f, 5f, 0f) };
+
+	static Transform GpHudButton(string name, Transform parent, int place)
+	{
+		return GpBox(name, parent, gpHudPlaces[place], new Vector3(1.5f, 1.5f, 0.1f)).transform;
+	}
+
+	// A HUD layout: where the buttons go (the places of its template children).
 	static T GpLayout<T>(string name, Transform hud) where T : MainGUILayout
 	{
 		T layout = GpObj(name, hud, Vector3.zero).AddComponent<T>();
 		Transform temp = GpObj("Template", layout.transform, Vector3.zero).transform;
 		layout.tempGUIParent = temp.gameObject;
-		Vector3 size = new Vector3(0.15f, 0.15f, 0.1f);
-		layout.arrowLeft = GpBox("ArrowLeft", temp, new Vector3(-0.9f, -0.5f, 0f), size).transform;
-		layout.arrowRight = GpBox("ArrowRight", temp, new Vector3(-0.6f, -0.5f, 0f), size).transform;
-		layout.attackButton = GpBox("AttackButton", temp, new Vector3(0.9f, -0.5f, 0f), size).transform;
-		layout.jumpButton = GpBox("JumpButton", temp, new Vector3(0.6f, -0.5f, 0f), size).transform;
-		layout.perkButton = GpBox("PerkButton", temp, new Vector3(0.6f, -0.25f, 0f), size).transform;
-		layout.pauseButton = GpBox("PauseButton", temp, new Vector3(0.95f, 0.5f, 0f), size).transform;
-		layout.topLeftUI = GpObj("TopLeftUI", temp, new Vector3(-0.9f, 0.5f, 0f)).transform;
-		layout.rageMeter = GpObj("RageMeter", temp, new Vector3(0f, 0.5f, 0f)).transform;
+		layout.arrowLeft = GpHudButton("ArrowLeft", temp, 0);
+		layout.arrowRight = GpHudButton("ArrowRight", temp, 1);
+		layout.attackButton = GpHudButton("AttackButton", temp, 2);
+		layout.jumpButton = GpHudButton("JumpButton", temp, 3);
+		layout.perkButton = GpHudButton("PerkButton", temp, 4);
+		layout.pauseButton = GpHudButton("PauseButton", temp, 5);
+		layout.topLeftUI = GpObj("TopLeftUI", temp, new Vector3(-9f, 5f, 0f)).transform;
+		layout.rageMeter = GpObj("RageMeter", temp, new Vector3(0f, 5f, 0f)).transform;
 		return layout;
 	}
 
@@ -306,7 +314,7 @@ public static partial class Scenes
 
 	// ---- pause, after-death and upgrade menus ----
 
-	static PauseMenuController GpPauseMenu(Camera pauseCamera, Camera scrollListCamera, GrayscaleEffect grayscale)
+	static PauseMenuController GpPauseMenu(Camera pauseCamera, Camera scrollListCamera, GrayscaleEffect grayscale, InputController input)
 	{
 		GameObject root = GpObj("PauseMenu", null, Vector3.zero);
 		root.transform.position = pauseCamera.transform.position + new Vector3(0f, 0f, 10f);
@@ -350,7 +358,7 @@ public static partial class Scenes
 		pm.buttonResetButtonPositions = GpButton("ButtonResetPositions", positions, "RESET");
 		pm.buttonBackButtonPositions = GpButton("ButtonPositionsBack", positions, "BACK");
 		positions.gameObject.SetActive(false);
-		pm.draggButtonsParent = GpLayoutEditor(t);
+		pm.draggButtonsParent = GpLayoutEditor(t, input);
 
 		foreach (string group in new[] { "Moga", "MogaPro", "BluetoothHelp" })
 		{
@@ -401,6 +409,8 @@ public static partial class Scenes
 		pm.textMeshRequiredLarge = GpText("RequiredLarge", pm.nextUnlockText[0].transform.parent, "");
 		pm.perkScrollList1 = GpObj("PerkList1", dead, new Vector3(-4f, -3f, 0f)).AddComponent<UIScrollList>();
 		pm.perkScrollList2 = GpObj("PerkList2", dead, new Vector3(4f, -3f, 0f)).AddComponent<UIScrollList>();
+		pm.perkScrollList1.gameObject.AddComponent<ScrollListNavElement>();
+		pm.perkScrollList2.gameObject.AddComponent<ScrollListNavElement>();
 		GameObject item = Engine.CreatePrefab("PerkItem");
 		item.layer = GpMenu;
 		item.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
@@ -485,17 +495,20 @@ public static partial class Scenes
 		}
 	}
 
-	// The non-Steam HUD layout editor: draggable copies of the buttons.
-	static Transform GpLayoutEditor(Transform t)
+	// The non-Steam HUD layout editor: draggable copies of the HUD buttons, seen by the pause camera as the HUD
+	// looks in play (same names and local places, so the saved places are the HUD's).
+	static Transform GpLayoutEditor(Transform t, InputController input)
 	{
-		GameObject go = GpObj("LayoutEditor", t, Vector3.zero);
+		GameObject go = GpObj("LayoutEditor", t, new Vector3(0f, 0f, 0f));
+		go.transform.localScale = Vector3.one * (GConst.CAMERA_STEAM_SIZE / 5.77f);
 		GUILayoutCreator creator = go.AddComponent<GUILayoutCreator>();
-		creator.arrowLeft = GpButton("DragArrowLeft", go.transform, "<").gameObject.AddComponent<DraggButton>();
-		creator.arrowRight = GpButton("DragArrowRight", go.transform, ">").gameObject.AddComponent<DraggButton>();
-		creator.attack = GpButton("DragAttack", go.transform, "Z").gameObject.AddComponent<DraggButton>();
-		creator.jump = GpButton("DragJump", go.transform, "^").gameObject.AddComponent<DraggButton>();
-		creator.slowDownperk = GpButton("DragPerk", go.transform, "P").gameObject.AddComponent<DraggButton>();
-		creator.illegalZone = GpButton("DragIllegalZone", go.transform, "").gameObject.AddComponent<DraggButton>();
+		creator.guilayouts = input.mainGUILayouts;
+		creator.arrowLeft = GpHudButton("ArrowLeft", go.transform, 0).gameObject.AddComponent<DraggButton>();
+		creator.arrowRight = GpHudButton("ArrowRight", go.transform, 1).gameObject.AddComponent<DraggButton>();
+		creator.attack = GpHudButton("AttackButton", go.transform, 2).gameObject.AddComponent<DraggButton>();
+		creator.jump = GpHudButton("JumpButton", go.transform, 3).gameObject.AddComponent<DraggButton>();
+		creator.slowDownperk = GpHudButton("PerkButton", go.transform, 4).gameObject.AddComponent<DraggButton>();
+		creator.illegalZone = GpHudButton("IllegalZone", go.transform, 5).gameObject.AddComponent<DraggButton>();
 		creator.centerPoint = GpObj("Center", go.transform, Vector3.zero).transform;
 		creator.buttonPlusSize = GpButton("ButtonPlusSize", go.transform, "+");
 		creator.buttonMinusSize = GpButton("ButtonMinusSize", go.transform, "-");
@@ -556,11 +569,16 @@ public static partial class Scenes
 
 	static void GpMuffin(GameObject go)
 	{
+		GpMuffin(go, typeof(MuffinScript));
+	}
+
+	static void GpMuffin(GameObject go, Type kind)
+	{
 		go.AddComponent<AudioSource>();
 		go.AddComponent<SphereCollider>().isTrigger = true;
 		ObjectDrop drop = go.AddComponent<ObjectDrop>();
 		drop.collisionMask = 1 << GpGround;
-		MuffinScript muffin = go.AddComponent<MuffinScript>();
+		MuffinScript muffin = (MuffinScript)go.AddComponent(kind);
 		muffin.lightRays = GpObj("LightRays", go.transform, Vector3.zero).transform;
 		muffin.muffinCupRenderer = GpBox("Cup", go.transform, Vector3.zero, Vector3.zero).renderer;
 		muffin.muffinCookieRenderer = GpBox("Cookie", go.transform, Vector3.zero, Vector3.zero).renderer;
@@ -597,7 +615,7 @@ public static partial class Scenes
 		player.AddComponent<AudioSource>();
 		PlayerController pc = player.AddComponent<PlayerController>();
 		pc.jumpSpeed = 15f;
-		pc.ammoSpawnPosition = GpObj("AmmoSpawn", player.transform, new Vector3(0.7f, 1f, 0f)).transform;
+		pc.ammoSpawnPosition = GpObj("AmmoSpawn", player.transform, new Vector3(0.35f, 1f, 0f)).transform;
 		pc.speedTrail = GpObj("SpeedTrail", player.transform, Vector3.zero).AddComponent<TrailRenderer>();
 		pc.santaSack = GpObj("SantaSack", player.transform, Vector3.zero);
 		pc.transformSound = new AudioClip { name = "Transform" };
@@ -808,10 +826,103 @@ public static partial class Scenes
 		}
 		for (int i = 0; i < points.Length; i++) chain[i].nextMuffinSpawnPoints = Array.ConvertAll(next[i], n => chain[n]);
 
+		GpLevelParts(level, setup, chain);
+
+		string[] missing = Array.FindAll(new[] { "lavaBoss", "levelModuleController", "doubleRainbow", "santaIsComingAnime", "doorAnimation",
+			"playerTeleportPoint", "lavaRocksPool" }, f => (UnityEngine.Object)setup.GetType().GetField(f).GetValue(setup) == null);
 		Fill();
 		GpEditorDefaults();
-		root.AddComponent<GpLeaveEmpty>().Set(setup, "lavaBoss", "levelModuleController", "doubleRainbow", "santaIsComingAnime",
-			"doorAnimation", "playerTeleportPoint", "lavaRocksPool");
+		root.AddComponent<GpLeaveEmpty>().Set(setup, missing);
+	}
+
+	// What some levels have besides the arena.
+	static void GpLevelParts(GConst.Level level, LevelSetUp setup, MuffinSpawnPoint[] chain)
+	{
+		Transform t = setup.transform;
+		switch (level)
+		{
+		case GConst.Level.HALLOWEEN:
+			// enemies come in at the bottom corner on the player's side; Dracula sends bats every fifth muffin
+			setup.enemySpawnPositionsPool.GetChild(0).position = new Vector3(-15.5f, 0.2f, 0f);
+			setup.enemySpawnPositionsPool.GetChild(1).position = new Vector3(15.5f, 0.2f, 0f);
+			Dracula dracula = Add<Dracula>("Dracula", t);
+			dracula.transform.position = new Vector3(0f, 14f, 0f);
+			dracula.draculaBody = GpBox("DraculaBody", dracula.transform, Vector3.zero, Vector3.zero);
+			dracula.thunderstrike = Add<Thunderstrike>("Thunderstrike", t);
+			dracula.thunderstrike.gameObject.AddComponent<Animation>().AddClip(new AnimationClip { name = "Lightning" }, "Lightning");
+			break;
+		case GConst.Level.CHRISTMAS:
+			// gifts instead of muffins: picked up, carried to the chimney (tagged "Finish") and delivered; Santa brings the next
+			Instantiator inst = UnityEngine.Object.FindObjectOfType<Instantiator>();
+			inst.normalMuffinsPool = GpPool("Gifts", 3, g => { GpMuffin(g, typeof(SantaGiftScript)); g.AddComponent<Rigidbody>().isKinematic = true; }, t);
+			GameObject chimney = GpObj("Chimney", t, new Vector3(-15.5f, 1f, 0f));
+			chimney.tag = "Finish";
+			chimney.AddComponent<BoxCollider>().isTrigger = true;
+			chimney.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+			setup.chimneyON = GpObj("ChimneyOn", chimney.transform, Vector3.zero);
+			setup.chimneyOFF = GpObj("ChimneyOff", chimney.transform, Vector3.zero);
+			setup.santaIsComingAnime = GpObj("SantaIsComing", t, new Vector3(0f, 15f, 0f)).AddComponent<Animation>();
+			for (int i = 1; i <= chain.Length; i++) setup.santaIsComingAnime.AddClip(new AnimationClip { name = "spawn" + i }, "spawn" + i);
+			setup.santaIsComingAnime.gameObject.SetActive(false);
+			setup.doorAnimation = GpObj("Door", t, new Vector3(-16f, 1f, 0f)).AddComponent<Animation>();
+			setup.doorAnimation.gameObject.AddComponent<AudioSource>();
+			setup.doorAnimation.AddClip(new AnimationClip { name = "Take 001" }, "Take 001");
+			setup.playerTeleportPoint = GpObj("TeleportPoint", t, new Vector3(0f, 11.1f, 0f)).transform;
+			setup.soundSantaIsComing = new AudioClip { name = "SantaIsComing" };
+			setup.soundDoorSlam = new AudioClip { name = "DoorSlam" };
+			break;
+		case GConst.Level.DEMON_GATES:
+			// the boss: every muffin makes it throw a lava rock, which comes in on the right and rolls into the pit onto it
+			setup.enemySpawnPositionsPool.GetChild(1).position = new Vector3(15f, 0.2f, 0f);
+			setup.lavaBoss = Add<LavaBoss>("LavaBoss", t);
+			setup.lavaBoss.transform.position = new Vector3(0f, -4f, 0f);
+			setup.lavaBoss.ballHitsToKill = 3;
+			GpObj("BossAnimation", setup.lavaBoss.transform, Vector3.zero).AddComponent<Animation>();
+			setup.lavaRocksPool = GpPool("LavaRocks", 3, g =>
+			{
+				GpMakeEnemy(g, typeof(EnemyLavaBall), 1f, 1f);
+				FragmentsBouncer fragments = GpObj("Fragments", g.transform, Vector3.zero).AddComponent<FragmentsBouncer>();
+				for (int i = 0; i < 3; i++) GpBox("Fragment" + i, fragments.transform, Vector3.zero, Vector3.zero);
+				fragments.transform.parent = t;
+				fragments.gameObject.SetActive(false);
+				g.GetComponent<EnemyLavaBall>().fragmentsBouncer = fragments;
+			}, t);
+			break;
+		case GConst.Level.BEANSTALK:
+			// the climb: platform modules stacked upwards as the player climbs
+			setup.levelModuleController = Add<LevelModuleController>("LevelModules", t);
+			setup.levelModuleController.moduleHeight = 2.6f;
+			setup.levelModuleController.firstModulePosition = GpObj("FirstModule", t, Vector3.zero).transform;
+			setup.levelModuleController.modulesPool = GpObj("Modules", t, Vector3.zero).transform;
+			for (int m = 0; m < 2; m++)
+			{
+				GameObject module = GpObj("Module" + m, setup.levelModuleController.modulesPool, Vector3.zero);
+				module.layer = GpGround;
+				foreach (float x in m == 0 ? new[] { -6f, 6f } : new[] { 0f })
+					GpBox("Step", module.transform, new Vector3(x, 2.6f, 0f), new Vector3(4f, 0.4f, 4f));
+				module.SetActive(false);
+			}
+			break;
+		case GConst.Level.Level_Castle:
+		case GConst.Level.Level_GhostTown:
+			// a pair of portals: stepping into one comes out of the other
+			Portal left = GpPortal("PortalLeft", t, new Vector3(-15.5f, 1f, 0f));
+			Portal right = GpPortal("PortalRight", t, new Vector3(15.5f, 1f, 0f));
+			left.destinationPortal = right;
+			right.destinationPortal = left;
+			break;
+		}
+	}
+
+	static Portal GpPortal(string name, Transform parent, Vector3 position)
+	{
+		GameObject go = GpObj(name, parent, position);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(1f, 2f, 2f);
+		Portal portal = go.AddComponent<Portal>();
+		portal.portalAnimation = GpObj("PortalAnimation", go.transform, Vector3.zero).AddComponent<Animation>();
+		return portal;
 	}
 
 	static void GpMakeEnemy(GameObject go, Type kind, float width, float height)

@@ -124,10 +124,13 @@ public static partial class Scenes
 		menuView.buttonOtherPlayerLevelSTEAM = MakeButton(typeof(Button), "buttonOtherPlayerLevelSTEAM", menuView.levelPreviewSTEAMParent.transform, Vector3.zero, "OTHER_PLAYER_LEVEL", "Preview");
 
 		// texts shown over any menu, the purchase status and the unauthorised-user message
-		Transform messages = Menu("Messages", "22 textMeshNetworkRelatedMessages 17 textMeshMultiplayerStatus 12 inGameMessageTextCentered 24 textServerIP 3 notificationTextPlayHaven 1 textCurrentLanguage");
-		for (int i = 0; i < messages.childCount; i++) messages.GetChild(i).gameObject.SetActive(false);
-		messages.gameObject.SetActive(true);
-		Menu("PurchaseStatus", "22 purchaseStatusMessage 27 buttonPurchaseFinish:OK");
+		// (the Steam lobby search shows purchaseStatusMessage alone, so its root is shown too)
+		foreach (Transform messages in new[] { Menu("Messages", "22 textMeshNetworkRelatedMessages 17 textMeshMultiplayerStatus 12 inGameMessageTextCentered 24 textServerIP 3 notificationTextPlayHaven 1 textCurrentLanguage"),
+			Menu("PurchaseStatus", "22 purchaseStatusMessage 27 buttonPurchaseFinish:OK") })
+		{
+			for (int i = 0; i < messages.childCount; i++) messages.GetChild(i).gameObject.SetActive(false);
+			messages.gameObject.SetActive(true);
+		}
 		Button intruder = MakeButton(typeof(Button), "UnauthorizedUserMsg", menus, new Vector3(0f, 9f, 0f), "UNAUTHORIZED_USER", null, 30f, 1.6f);
 		intruder.gameObject.SetActive(false);
 		menuView.UnauthorizedUserMsg = intruder;

@@ -710,6 +710,7 @@ public class Achievements
 	{
         if (GConst.SteamBuild && Steamworks.SteamInterface != null)
         {
+            Steamworks.SteamInterface.Stats.LeaderboardFindResult -= new ResultEvent<LeaderboardFindResult>(OnLeaderboardFound);
             Steamworks.SteamInterface.Stats.LeaderboardFindResult += new ResultEvent<LeaderboardFindResult>(OnLeaderboardFound);
         }
 	}

@@ -135,8 +135,8 @@ public abstract class BaseGameMode : MonoBehaviour
 		
 		gc.pauseMenuController.pauseCamera.enabled = false;
 		gc.pauseMenuController.mainCameraGrayscaleEffect.enabled = false;
-		gc.pauseMenuController.HidePerkSelectionMenu();
 		gc.pauseMenuController.WritePerksToPrefs();
+		gc.pauseMenuController.HidePerkSelectionMenu();
 		gc.currCamera.EnterPauseMenu(false);
 		
 		ResetPlayerPoints();

@@ -354,12 +354,14 @@ public class GamePlayController : MonoBehaviour {
 				));
 		}
 	
+		if(!SteamController.Instance) return;
 		SteamController.Instance.onLobbiesReceived += OnSteamLObbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived += OnSTEAMLobbyInviteReceived;
 	}
 
 	void OnDestroy()
 	{
+		if(!SteamController.Instance) return;
 		SteamController.Instance.onLobbiesReceived -= OnSteamLObbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived -= OnSTEAMLobbyInviteReceived;
 	}

@@ -635,6 +635,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		else 
 		{
 			buttonMultiplayerOnline.gameObject.SetActive(false);
+			ShowOnlineModeMenu(false);
 			ShowLocalMultiplayerMenu(true);
 			ShowMainMenu(false);
 		}

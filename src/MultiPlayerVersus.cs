@@ -124,6 +124,12 @@ public class MultiPlayerVersus : BaseGameMode {
 	}
 	
 	#region counters
+	// XpSet resets the points once the XP is booked; the muffin counts and heights stay for the scores
+	// until RestartLevel clears them for the next run
+	public override void ResetPlayerPoints() {
+		xpGathered = 0;
+	}
+	
 	public override int XpGathered {
 		get { return xpGathered; }
 		set { xpGathered = value; }

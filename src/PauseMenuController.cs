@@ -927,6 +927,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnPurchaseFailed(string error)
 	{
+		this.ShowTransactionStatus("Purchase failed", false);
 	}
 
 	private void ShowTransactionStatusDemoUpgrade(string p)

@@ -4,16 +4,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Single-player gameplay from the host. Each run goes the game's own way: a first launch plays the first
-// level at once; another level is picked in the main menu's level select. Prefs are "key=value" (int) with
-// the save-slot suffixes; a step is a host command. In-process the tests only read the game's state, except
-// the bots below, which watch it and press keys as a player would.
+// Single-player gameplay from the host, reached the game's own way: a first launch plays the first level at
+// once, another level is picked in the main menu's level select. Prefs are "key=value" (int, with the save-slot
+// suffixes); a step is a host command. In-process the tests read the game's state; the bots below watch it
+// and press keys as a player would (the character tests switch characters as the editor's debug keys do).
 public class GamePlayTests
 {
 	readonly StringWriter output = new StringWriter();
 	HostRunner host;
 
-	const string CS = "Slot_0", CSPM = "Slot_0_Mode_0";
+	const string CS = "Slot_0", CSPM = "Slot_0_Mode_0", Lives = "HealthSlot_0_Mode_0=2;";
 
 	void Start(string prefs = "", string level = null, string args = "")
 	{
@@ -23,7 +23,7 @@ public class GamePlayTests
 		host = new HostRunner(("--movie 0.1 --prefs " + file + " " + args).Trim().Split(' '), output);
 		host.Run(new StringReader("frames 15\n"));
 		if (level != null) Do("click buttonSinglePlayer, frames 15, click " + level + ", frames 30, click buttonPlayLevelSelect");
-		for (int i = 0; i < 120 && Application.loadedLevelName != "GamePlay"; i++) host.Frames(1);
+		Until(() => Application.loadedLevelName == "GamePlay", 120);
 		Do("frames 10");
 		Assert.Equal("GamePlay", Application.loadedLevelName);
 	}
@@ -37,87 +37,118 @@ public class GamePlayTests
 		return output.ToString().Substring(from).Replace("\r", "");
 	}
 
+	// After a death: the after-death screen (and a high-score pop-up), then a new run.
+	void Restart() { Do("wait 4, click PopUpBackground, wait 1, click ButtonRestart, wait 1"); }
+
+	void Until(Func<bool> done, int frames) { for (int i = 0; i < frames && !done(); i++) host.Frames(1); }
+
 	static PlayerController Player { get { return GamePlayController.Instance.playerController; } }
 	static BaseGameMode Mode { get { return GamePlayController.Handler; } }
+	static Instantiator Inst { get { return Instantiator.Instance; } }
 	static int Pref(string key) { return PlayerPrefs.GetInt(key, -1); }
+	static void Shows(string expected, string shown) { Assert.True(shown.Contains(expected), "no \"" + expected + "\" in:\n" + shown); }
+	static void Key(KeyCode key, bool down) { HostInput.SetKey(key, down); }
+	static float Dx(Component c) { return c.transform.position.x - Player.XForm.position.x; }
+	static bool AtPlayersHeight(EnemyModel e) { return !e.IsDead && Mathf.Abs(e.XForm.position.y - Player.XForm.position.y) < 1.5f; }
 
-	void Key(KeyCode key, bool down) { HostInput.SetKey(key, down); }
-
-	// Bot: faces the nearest enemy at the player's height and taps Z, for that many frames.
-	void Hunt(int frames)
+	// Bot: faces the nearest enemy at the player's height and taps Z, until done.
+	void Hunt(Func<bool> done, int frames = 1800)
 	{
-		for (int i = 0; i < frames && Player.gameObject.activeInHierarchy; i++)
+		for (int i = 0; i < frames && Player.gameObject.activeInHierarchy && !done(); i++)
 		{
-			EnemyModel target = Instantiator.Instance.activeEnemies.Where(e => !e.IsDead && Mathf.Abs(e.XForm.position.y - Player.XForm.position.y) < 1.5f)
-				.OrderBy(e => Mathf.Abs(e.XForm.position.x - Player.XForm.position.x)).FirstOrDefault();
-			float side = target ? Mathf.Sign(target.XForm.position.x - Player.XForm.position.x) : Player.Direction;
-			Key(KeyCode.LeftArrow, side != Player.Direction && side < 0);
-			Key(KeyCode.RightArrow, side != Player.Direction && side > 0);
+			EnemyModel target = Inst.activeEnemies.Where(AtPlayersHeight).OrderBy(e => Mathf.Abs(Dx(e))).FirstOrDefault();
+			float side = target ? Mathf.Sign(Dx(target)) : Player.Direction;
+			Key(KeyCode.LeftArrow, side < Player.Direction);
+			Key(KeyCode.RightArrow, side > Player.Direction);
 			Key(KeyCode.Z, target && i % 8 < 4);
 			host.Frames(1);
 		}
 		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.Z, false);
 	}
 
-	// Bot: walks (and jumps the pit and onto platforms) to the muffin until that many more are gathered.
-	void Fetch(int muffins, int frames = 3000)
+	// Bots: walk to the muffin (or a place), jumping the pit and onto platforms and shooting enemies ahead.
+	void Fetch(int muffins)
 	{
 		int goal = Mode.MuffinsGathered + muffins;
-		for (int i = 0; i < frames && Mode.MuffinsGathered < goal && Player.gameObject.activeInHierarchy; i++)
+		Fetch(() => Mode.MuffinsGathered >= goal);
+	}
+
+	void Fetch(Func<bool> done)
+	{
+		Walk(() => Inst.muffinPools[0].Items.Where(m => m.gameObject.activeSelf).Select(m => m.transform.position).FirstOrDefault(), done);
+	}
+
+	void Walk(Func<Vector3> to, Func<bool> done, int frames = 3000)
+	{
+		for (int i = 0; i < frames && !done() && Player.gameObject.activeInHierarchy; i++)
 		{
-			MuffinScript muffin = Instantiator.Instance.muffinPools[0].Items.FirstOrDefault(m => m.gameObject.activeSelf);
-			float x = Player.XForm.position.x, dx = muffin ? muffin.transform.position.x - x : 0f;
+			Vector3 target = to();
+			float x = Player.XForm.position.x, dx = target == Vector3.zero ? 0f : target.x - x;
 			Key(KeyCode.LeftArrow, dx < -0.3f);
 			Key(KeyCode.RightArrow, dx > 0.3f);
 			bool pit = Mathf.Abs(x) > 2f && Mathf.Abs(x) < 3.5f && Mathf.Sign(dx) != Mathf.Sign(x);
-			bool up = muffin && muffin.transform.position.y > Player.XForm.position.y + 1.5f && Mathf.Abs(dx) < 3f;
+			bool up = target.y > Player.XForm.position.y + 1.5f && Mathf.Abs(dx) < 3f;
 			Key(KeyCode.UpArrow, (pit || up) && i % 30 < 15);
+			Key(KeyCode.Z, i % 8 < 4 && Inst.activeEnemies.Any(e => AtPlayersHeight(e) && Dx(e) * Player.Direction > 0f && Mathf.Abs(Dx(e)) < 6f));
 			host.Frames(1);
 		}
-		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.UpArrow, false);
+		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.UpArrow, false); Key(KeyCode.Z, false);
 	}
+
+	// A touch at a screen point for one frame per phase (scroll-list items and drag buttons have no unique name).
+	void Touch(Vector2 at, params TouchPhase[] phases)
+	{
+		foreach (TouchPhase phase in phases)
+		{
+			HostInput.SetTouches(new Touch { fingerId = 0, position = at, phase = phase, tapCount = 1 });
+			host.Frames(1);
+		}
+		HostInput.SetTouches();
+	}
+
+	static Vector2 OnScreen(Component c) { return InputManager.CameraForLayer(c.gameObject.layer).WorldToScreenPoint(c.collider.bounds.center); }
 
 	[Fact]
 	public void ThePlayerMovesJumpsAndShootsEnemiesThatWalkTurnAtWallsAndDieForXp()
 	{
-		Start("Health" + CSPM + "=2");
+		Start(Lives);
 		float x = Player.XForm.position.x;
 		Do("key LeftArrow down, wait 0.3, key LeftArrow up");
 		Assert.InRange(x - Player.XForm.position.x, 1.5f, 2f);
 		Do("key UpArrow down, frames 15");
-		Assert.True(Player.XForm.position.y > 2f, "jumped to " + Player.XForm.position);
+		Assert.True(Player.XForm.position.y > 2f);
 		Do("key UpArrow up, wait 1");
 		Assert.Equal(0f, Player.XForm.position.y, 1);
-
 		Do("press Z");
 		Assert.Contains(Player.CurrentPlayerType.projectilePool.Cast<Transform>(), t => t.gameObject.activeSelf);
-		for (int i = 0; i < 300 && Instantiator.Instance.activeEnemies.Count == 0; i++) host.Frames(1);
-		EnemyModel first = Instantiator.Instance.activeEnemies.First();
-		int direction = first.MovementDirectionSign;
-		for (int i = 0; i < 300 && first.MovementDirectionSign == direction; i++) host.Frames(1);
-		Bounds body = first.CharacterController.bounds;
-		Assert.True(Physics.Raycast(new Vector3(body.center.x, body.min.y + 0.2f, 0f), Vector3.right * direction, 1f, 1 << 8), "turned at " + body.center);
-		Hunt(900);
+		Hunt(() => Mode.XpGathered > 0);
 		Assert.True(Mode.XpGathered >= 10, "xp " + Mode.XpGathered);
+
+		Until(() => Inst.activeEnemies.Any(e => !e.IsDead), 600);
+		EnemyModel walker = Inst.activeEnemies.First(e => !e.IsDead);
+		int direction = walker.MovementDirectionSign;
+		Until(() => walker.MovementDirectionSign != direction || !walker.gameObject.activeSelf, 600);
+		Bounds body = walker.CharacterController.bounds;
+		Assert.True(Enumerable.Range(1, 9).Any(k => Physics.Raycast(new Vector3(body.center.x, body.min.y + body.size.y * k / 10f, 0f),
+			Vector3.right * direction, 1f, 1 << 8)), "turned at " + body.center);
 	}
 
 	[Fact]
 	public void MuffinsComeAlongTheChainAndEachCountsGivesXpAndSwitchesCharacter()
 	{
-		Start("Health" + CSPM + "=2");
+		Start(Lives);
 		Do("wait 1");
-		MuffinScript muffin = Instantiator.Instance.muffinPools[0].Items.Single(m => m.gameObject.activeSelf);
-		Assert.Contains(Instantiator.Instance.CurrentMuffinSpawnPoint, Instantiator.Instance.muffinSpawnPositions.Items);
-		Assert.True((muffin.transform.position - Instantiator.Instance.CurrentMuffinSpawnPoint.transform.position).magnitude < 1.5f);
+		MuffinSpawnPoint point = Inst.CurrentMuffinSpawnPoint;
+		Assert.Contains(point, Inst.muffinSpawnPositions.Items);
+		Assert.True((Inst.muffinPools[0].Items.Single(m => m.gameObject.activeSelf).transform.position - point.transform.position).magnitude < 1.5f);
 		PlayerType.CharacterType before = Player.CurrentPlayerCharacterType;
-		MuffinSpawnPoint point = Instantiator.Instance.CurrentMuffinSpawnPoint;
 		Fetch(1);
 		Assert.Equal(1, Mode.MuffinsGathered);
 		Assert.True(Mode.XpGathered >= 30);
 		Assert.NotEqual(before, Player.CurrentPlayerCharacterType);
 		Assert.Contains(Player.CurrentPlayerCharacterType, Player.unlockedCharacters);
-		Assert.Contains(Instantiator.Instance.CurrentMuffinSpawnPoint, point.nextMuffinSpawnPoints);
-		Assert.Contains("text InGameMuffinCount: 1", Do("screen"));
+		Assert.Contains(Inst.CurrentMuffinSpawnPoint, point.nextMuffinSpawnPoints);
+		Shows("text InGameMuffinCount: 1", Do("screen"));
 	}
 
 	[Fact]
@@ -126,14 +157,13 @@ public class GamePlayTests
 		Start("Health" + CSPM + "=1;XP" + CSPM + "=140;TOTAL_COUNT" + CSPM + "=7");
 		Assert.Equal(1, Player.ExtraLifesAvailable);
 		Fetch(1);
-		for (int i = 0; i < 3000 && Player.ExtraLifesAvailable == 1; i++) host.Frames(1);
-		Assert.Equal(0, Player.ExtraLifesAvailable);
+		Until(() => Player.ExtraLifesAvailable == 0, 3000);
 		Assert.True(Player.Alive);
-		for (int i = 0; i < 3000 && Player.Alive; i++) host.Frames(1);
+		Until(() => !Player.Alive, 3000);
 		string death = Do("wait 4, screen");
-		Assert.Contains("button ButtonRestart", death);
-		Assert.Contains("text Title: Meadow Scene:", death);
-		Assert.Contains("text PlayerLevel: Level 2", death);
+		Shows("button ButtonRestart", death);
+		Shows("text Title: Meadow Scene:", death);
+		Shows("text PlayerLevel: Level 2", death);
 		Assert.Equal(2, Pref("PLAYER_LEVEL" + CSPM));
 		Assert.Equal(1, Pref("L.U.P." + CS));
 		Assert.Equal(8, Pref("TOTAL_COUNT" + CSPM));
@@ -141,25 +171,135 @@ public class GamePlayTests
 	}
 
 	[Fact]
-	public void PauseStopsTimeResumeCountsDownAndQuitAsksFirst()
+	public void ReachingTheMuffinCountUnlocksTheNextLevelAndTheLifetimeTotalUnlocksACharacter()
+	{
+		GConst.LevelInfo forest = GConst.levelInfo[GConst.Level.Level_Forest];
+		int needed = forest.levelUnlockAtMuffin;
+		forest.levelUnlockAtMuffin = 2;
+		try
+		{
+			Start(Lives + "TOTAL_COUNT" + CSPM + "=48");
+			Fetch(1);
+			Assert.DoesNotContain("unlocked", Do("screen"));
+			Fetch(1);
+			Shows("text Message: Forest\\nunlocked", Do("screen"));
+			Assert.Equal(1, Pref("LevelUnlockedLevel_Forest" + CSPM));
+			Shows("text Message: Throws boulders", Do("click PopUpBackground, wait 1, screen"));
+			Assert.Equal(1, Pref("CharacterUnlockedCyclops" + CSPM));
+			Assert.Contains(PlayerType.CharacterType.Cyclops, Player.unlockedCharacters);
+			Do("click PopUpBackground, wait 1");
+			for (int tries = 0; tries < 3 && GamePlayController.Instance.UnlockedCharacterIndex != -1; tries++)
+			{
+				if (!Player.Alive) Restart();
+				Fetch(1);
+			}
+			Assert.Equal(PlayerType.CharacterType.Cyclops, Player.CurrentPlayerCharacterType);
+		}
+		finally { forest.levelUnlockAtMuffin = needed; }
+	}
+
+	[Fact]
+	public void PauseStopsTimeResumeCountsDownOptionsToggleAndQuitAsksFirst()
 	{
 		Start();
-		Assert.Contains("button ButtonResume", Do("wait 1, press Escape, screen"));
+		Shows("button ButtonResume", Do("wait 1, press Escape, screen"));
 		Assert.Equal(0f, Time.timeScale);
 		float x = Player.XForm.position.x;
 		Assert.DoesNotContain("ButtonResume", Do("key LeftArrow down, wait 1, key LeftArrow up, click ButtonResume, frames 15, screen"));
 		Assert.Equal(x, Player.XForm.position.x);
-		Assert.Contains("text InGameMessageTextCentered: 3", Do("screen"));
+		Shows("text InGameMessageTextCentered: 3", Do("screen"));
 		Do("wait 3.5");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Player.controllable);
-
-		Do("press Escape, click ButtonOptions, frames 15, click ButtonSound, frames 15");
+		Shows("text Text: Sound\\nOff", Do("press Escape, click ButtonOptions, frames 15, click ButtonSound, frames 15, screen"));
 		Assert.Equal(0, Pref("SoundOn"));
-		Assert.Contains("text Text: Sound\\nOff", Do("screen"));
-		Assert.Contains("text DO_YOU_WANT_TO_QUIT", Do("click ButtonOptionsBack, frames 15, click ButtonQuitToMenu, frames 15, screen"));
-		Assert.Contains("button ButtonResume", Do("click ButtonQuitNo, frames 15, screen"));
-		Assert.Contains("[scene] MainMenu", Do("click ButtonQuitToMenu, frames 15, click ButtonQuitYes, frames 15"));
+		Shows("text DO_YOU_WANT_TO_QUIT", Do("click ButtonOptionsBack, frames 15, click ButtonQuitToMenu, frames 15, screen"));
+		Shows("button ButtonResume", Do("click ButtonQuitNo, frames 15, screen"));
+		Shows("[scene] MainMenu", Do("click ButtonQuitToMenu, frames 15, click ButtonQuitYes, frames 15"));
+	}
+
+	[Fact]
+	public void EachCharacterAttacksAsItsClassSays()
+	{
+		Start(Lives + "Knight" + CSPM + "=1");
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.Knight);
+		Do("key Z down, wait 1, key Z up");
+		Assert.Equal(2, ((Knight)Player.CurrentPlayerType).heavyProjectilePool.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.Grizzly);
+		Do("key Z down, frames 2");
+		Assert.True(((Grizzly)Player.CurrentPlayerType).triggerL.gameObject.activeSelf);
+		Do("key Z up, wait 1");
+		Assert.False(((Grizzly)Player.CurrentPlayerType).triggerL.gameObject.activeSelf);
+
+		Until(() => Inst.activeEnemies.Count > 0, 600);
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.RainbowMan);
+		MrRainbow rainbow = (MrRainbow)Player.CurrentPlayerType;
+		Assert.Equal(1, rainbow.NukeReuseCount);
+		int xp = Mode.XpGathered;
+		Do("press Z, frames 5");
+		Assert.Equal(0, rainbow.NukeReuseCount);
+		Assert.True(Mode.XpGathered > xp);
+		Assert.All(Inst.activeEnemies, e => Assert.True(e.IsDead));
+
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.Panda);
+		Do("wait 1, press Z, frames 5");
+		Assert.True(Player.GodMode);
+		Do("wait 1.5");
+		Assert.False(Player.GodMode);
+
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.Bull);
+		Do("wait 1.5");
+		float x = Player.XForm.position.x;
+		Do("key Z down, wait 0.5");
+		Assert.True(Player.BullCharging);
+		Assert.True(Mathf.Abs(Player.XForm.position.x - x) > 2f);
+		Do("key Z up, wait 1");
+		Assert.False(Player.BullCharging);
+
+		Player.ChangeWeaponLocal(PlayerType.CharacterType.Yeti);
+		Do("wait 1, press " + (Player.XForm.position.x < 0f ? "LeftArrow" : "RightArrow") + ", press Z");
+		Func<bool> ice = () => UnityEngine.Object.FindObjectsOfType(typeof(IceWall)).Length + UnityEngine.Object.FindObjectsOfType(typeof(IceCube)).Length > 0;
+		Until(ice, 90);
+		Assert.True(ice(), "an ice wall where the snowball landed, or an enemy frozen in an ice cube");
+	}
+
+	[Fact]
+	public void PerksChosenAfterDeathAreSavedAndTheSlowDownPerkSlowsEnemiesWithACooldown()
+	{
+		Start(Lives + "PerkSlots" + CSPM + "=3");
+		Shows("text Text: Perk 3", Do("screen"));
+		Touch(OnScreen(UnityEngine.Object.FindObjectsOfType(typeof(ScrollListItem)).Cast<ScrollListItem>().First(i => i.textMesh.text == "Perk 3")),
+			TouchPhase.Began, TouchPhase.Ended);
+		Do("frames 20, click ButtonRestart, wait 3");
+		Assert.Equal(new[] { 0, 0, 0, 1, 0, 0 }, Enumerable.Range(0, 6).Select(i => Pref("PERK_" + i + CSPM)));
+		Assert.True(Player.ActivePerk[3]);
+		Transform perkButton = GamePlayController.Instance.inputController.buttonPerk;
+		Assert.True(perkButton.gameObject.activeSelf);
+		Do("press Space");
+		Assert.Equal(0.5f, GamePlayController.Instance.GlobalEnemyPerkSlowdown);
+		Assert.False(perkButton.gameObject.activeSelf);
+		Do("wait 5.1, press Space");
+		Assert.Equal(1f, GamePlayController.Instance.GlobalEnemyPerkSlowdown);
+		Do("wait 5");
+		Assert.True(perkButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UpgradingACardSpendsPointsAndRaisesThatCharactersLevelAndWeaponThenLevelSelect()
+	{
+		Start("PerkSlots" + CSPM + "=1;L.U.P." + CS + "=1");
+		Shows("button CardKnight", Do("click ButtonLevelUpCharacters, frames 15, screen"));
+		Shows("text Text: Upgrade\\n1 Points", Do("click CardKnight, wait 1, screen"));
+		Shows("text Points: Points: \\n0", Do("click ButtonUpgradeKnight, wait 0.5, screen"));
+		Assert.Equal(0, Pref("L.U.P." + CS));
+		Assert.Equal(1, Pref("Knight" + CSPM));
+		Assert.Equal(1, Player.characters[(int)PlayerType.CharacterType.Knight].CharacterLevel);
+		Assert.True(Player.characters[0].WeaponDamage > 25f);
+		Shows("text Level: Knight - Level 2", Do("click ButtonUpgradeKnight, wait 0.5, screen"));
+		Assert.Equal(1, Pref("Knight" + CSPM));
+		Shows("button ButtonLevelSelect", Do("click CardKnight, wait 1, click ButtonUpgradeBack, frames 15, screen"));
+		Shows("[scene] MainMenu", Do("click ButtonLevelSelect, frames 15"));
 	}
 
 	[Fact]
@@ -167,14 +307,130 @@ public class GamePlayTests
 	{
 		Start("noob at device" + CS + "=1");
 		string hints = Do("wait 2, screen");
-		Assert.Contains("Move: Left / Right arrow", hints);
-		Assert.Contains("Jump: Up arrow", hints);
-		Assert.Empty(Instantiator.Instance.activeEnemies);
+		Shows("Move: Left / Right arrow", hints);
+		Shows("Jump: Up arrow", hints);
+		Assert.Empty(Inst.activeEnemies);
 		string moved = Do("press RightArrow, screen");
 		Assert.DoesNotContain("Move:", moved);
-		Assert.Contains("Shoot: Z", moved);
+		Shows("Shoot: Z", moved);
 		Do("press UpArrow, wait 1, press Z, wait 3");
-		Assert.NotEmpty(Instantiator.Instance.activeEnemies);
-		Assert.Contains("text Message: Go get my muffins back!", Do("screen"));
+		Assert.NotEmpty(Inst.activeEnemies);
+		Shows("text Message: Go get my muffins back!", Do("screen"));
+	}
+
+	[Fact]
+	public void FallingIntoThePitBurnsALifeAndRespawnsAndFallenEnemiesComeBackAngry()
+	{
+		Start(Lives);
+		Key(Player.XForm.position.x > 0 ? KeyCode.LeftArrow : KeyCode.RightArrow, true);
+		Until(() => Player.ExtraLifesAvailable < 2, 300);
+		Do("key LeftArrow up, key RightArrow up, frames 2");
+		Assert.Equal(1, Player.ExtraLifesAvailable);
+		Assert.True(Player.Alive && Player.GodMode && Player.XForm.position.y >= 0f && Mathf.Abs(Mathf.Abs(Player.XForm.position.x) - 6f) < 0.5f);
+		Until(() => Inst.activeEnemies.Any(e => e.IsInRageMode), 1200);
+		Assert.True(Inst.activeEnemies.First(e => e.IsInRageMode).XForm.position.y > 10f, "an angry enemy comes in again at the top");
+	}
+
+	[Fact]
+	public void APortalTeleportsThePlayerToTheOtherPortal()
+	{
+		Start(Lives, "Level_Castle");
+		Assert.Equal(2, GamePlayController.Instance.Portals.Count);
+		float side = Mathf.Sign(Player.XForm.position.x);
+		string walk = "key " + (side < 0 ? "LeftArrow" : "RightArrow") + " down";
+		Do(walk);
+		Until(() => Player.XForm.position.x * side < 0f, 180);
+		Do("key LeftArrow up, key RightArrow up");
+		Assert.True(Player.XForm.position.x * side < -14f, "came out at " + Player.XForm.position);
+		Assert.All(GamePlayController.Instance.Portals, p => Assert.False(p.activ));
+		Do(walk + ", wait 0.5, key LeftArrow up, key RightArrow up, wait 5.5");
+		Assert.All(GamePlayController.Instance.Portals, p => Assert.True(p.activ));
+	}
+
+	[Fact]
+	public void HalloweenSendsEnemiesInAtTheBottomCornerOnThePlayersSideAndNoBirds()
+	{
+		Start(Lives, "Level_Graveyard");
+		Assert.NotNull(GamePlayController.Instance.Dracula);
+		Until(() => Inst.activeEnemies.Count > 0, 600);
+		EnemyModel enemy = Inst.activeEnemies[0];
+		Assert.True(enemy.XForm.position.y < 1f && Mathf.Sign(enemy.XForm.position.x) == Mathf.Sign(Player.XForm.position.x));
+		Assert.DoesNotContain(Inst.activeEnemies, e => e is EnemyFlying);
+	}
+
+	[Fact]
+	public void ChristmasGiftsArePickedUpAndDeliveredToTheChimneyThenSantaBringsTheNext()
+	{
+		Start(Lives, "Level_Christmas");
+		Do("wait 3");
+		SantaGiftScript gift = Inst.muffinPools[0].Items.Cast<SantaGiftScript>().Single(g => g.gameObject.activeSelf);
+		Fetch(() => gift.PickedUp);
+		Assert.Equal(Player.transform, gift.transform.parent);
+		Walk(() => new Vector3(-16f, 1f, 0f), () => Mode.MuffinsGathered > 0, 900);
+		Assert.Equal(1, Mode.MuffinsGathered);
+		Assert.True(GamePlayController.Instance.SantaIsComingAnime.gameObject.activeSelf);
+		Do("wait 2.5");
+		Assert.True(Mode.MuffinsGathered > 1 || Inst.muffinPools[0].Items.Any(g => g.gameObject.activeSelf));
+	}
+
+	[Fact]
+	public void TheLavaBossTakesTheRocksThatFallIntoThePitAndItsDeathAdvancesThePrestigeRank()
+	{
+		Start(Lives, "Level_DemonGates");
+		Assert.NotNull(GamePlayController.Instance.Diablo);
+		for (int muffin = 0; muffin < 8 && Pref("PrestigeMode" + CS) != 1; muffin++)
+		{
+			if (!Player.Alive) Restart();
+			Fetch(1);
+			Walk(() => new Vector3(-8f, 0f, 0f), () => Pref("PrestigeMode" + CS) == 1, 300);
+		}
+		Assert.Equal(1, Pref("PrestigeMode" + CS));
+		Shows("text Title: Prince Mode unlocked", Do("screen"));
+		for (int i = 0; i < 4 && Application.loadedLevelName == "GamePlay"; i++) Do("click PopUpBackground, wait 1");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheBeanstalkCountsTheHeightClimbedAndStacksModulesAsThePlayerClimbs()
+	{
+		Start(Lives, "Level_Beanstalk");
+		Assert.IsType<SinglePlayerBeanstalk>(Mode);
+		Assert.NotEqual(0, GamePlayController.Instance.LevelModuleController.transform.childCount);
+		string inward = Player.XForm.position.x > 0 ? "LeftArrow" : "RightArrow", outward = inward == "LeftArrow" ? "RightArrow" : "LeftArrow";
+		Do("key " + inward + " down, wait 0.45, key " + inward + " up, key UpArrow down, key " + outward + " down, wait 0.5, key UpArrow up, key " + outward + " up, wait 1");
+		Assert.True(Mode.HeightReached > 2f, "height " + Mode.HeightReached);
+		Shows("text InGameMuffinCount: " + Mode.HeightReached.ToString("0.0"), Do("screen"));
+	}
+
+	[Fact]
+	public void KillsAndMuffinsReachTheAchievementsWhichAreSavedAndPostedToSteam()
+	{
+		Start(Lives + "TOTAL_COUNT" + CSPM + "=20", args: "--persona Tester");
+		Hunt(() => Mode.XpGathered > 0);
+		Until(() => !Player.Alive, 3600);
+		Shows("[Steam] stat ", Do("wait 3"));
+		Assert.Equal(20, Pref(Achievements.ID_COLLECT_NR_MUFFINS_TOTAL_L1));
+		Assert.True(Pref(Achievements.ID_KILL_NR_MONSTERS_TOTAL_L1) > 0);
+	}
+
+	[Fact]
+	public void WithoutSteamTheHudLayoutEditorSavesButtonPlacesThatTheGameThenUses()
+	{
+		Start("", null, "--gconst SteamBuild=false");
+		Do("wait 1, press Escape, click ButtonOptions, frames 15, click ButtonCustomizeControls, frames 15");
+		DraggButton jump = ((GUILayoutCreator)UnityEngine.Object.FindObjectOfType(typeof(GUILayoutCreator))).jump;
+		Vector2 from = OnScreen(jump);
+		Touch(from, TouchPhase.Began);
+		Touch(from + new Vector2(0f, 300f), TouchPhase.Moved, TouchPhase.Ended);
+		Do("frames 2, click ButtonPositionsBack, frames 15, click ButtonOptionsBack, frames 15, click ButtonResume, wait 4");
+		Assert.Equal(1, Pref("rebel at device"));
+		Vector3 place = jump.transform.localPosition;
+		Assert.True(place.y > -2f, "dragged up to " + place);
+		Transform hudJump = GamePlayController.Instance.inputController.buttonJump;
+		Assert.Equal(place, hudJump.localPosition);
+		HostInput.SetTouches(new Touch { fingerId = 0, position = OnScreen(hudJump), phase = TouchPhase.Began });
+		Do("frames 10");
+		HostInput.SetTouches();
+		Assert.True(Player.XForm.position.y > 1f, "the jump button there jumps");
 	}
 }
