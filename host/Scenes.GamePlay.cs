@@ -1,6 +1,5 @@
 // The "GamePlay" scene and the level scenes it loads additively: plain boxes, no art.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -15,6 +14,7 @@ public static partial class Scenes
 	{
 		gpSlots = new Dictionary<int, int>();
 		Physics.IgnoreLayerCollision(GpEnemy, GpEnemy);
+		Physics.IgnoreLayerCollision(GpPlayer, GpPlayer);
 
 		Language language = Add<Language>("Language");
 		language.allTextMeshesInThaHouse = new List<TextMesh>();
@@ -54,6 +54,8 @@ public static partial class Scenes
 
 		GameObject controller = Obj("GamePlayController");
 		GamePlayController gc = controller.AddComponent<GamePlayController>();
+		// network views are made here, in the same order in every process, so their ids match (multiplayer modes)
+		controller.AddComponent<NetworkView>();
 		controller.AddComponent<AudioSource>();
 		gc.currCamera = camera2D;
 		gc.cameraShowingOnlyPlayer = onlyPlayer;
@@ -202,8 +204,15 @@ public static partial class Scenes
 		gc.inGameMessageTextCentered = GpText("InGameMessageTextCentered", hud.transform, "");
 		gc.textMultiplayerNotifications = GpText("TextMultiplayerNotifications", hud.transform, "");
 		gc.multiplayerLoadingTextMesh = GpText("MultiplayerLoadingText", hud.transform, "");
+		// the off-screen markers of the multiplayer modes: where they start, and the marker prefabs
 		foreach (string dot in new[] { "muffinRadarDotTransform", "enemyRadarDotTransform", "enemyLargeRadarDotTransform", "playerRadarDotTransform" })
 			typeof(GamePlayController).GetField(dot).SetValue(gc, GpObj(dot, hud.transform, Vector3.zero).transform);
+		foreach (string dot in new[] { "muffinRadarDot", "muffinRadarDotRed", "muffinRadarDotBlue", "enemySmallRadarDot", "enemyLargeRadarDot", "playerRadarDot" })
+		{
+			GameObject prefab = Engine.CreatePrefab(dot);
+			prefab.AddComponent<MeshRenderer>().enabled = false;
+			typeof(GamePlayController).GetField(dot).SetValue(gc, prefab.AddComponent<RadarDot>());
+		}
 		return input;
 	}
 
@@ -375,6 +384,7 @@ public static partial class Scenes
 		pm.buttonBackFromNGUI = GpButton("ButtonControlsBack", pm.NGUIparent.transform, "BACK").gameObject.AddComponent<GameButton>();
 		pm.NGUIparent.SetActive(false);
 		pm.buttonMoreGames = GpButton("ButtonMoreGames", t, "MORE_GAMES");
+		pm.popupBuyAllCharactersPrefab = pm.popupBuyAllCharactersPrefabOuya = GpBuyPopUp(t.position);
 
 		// after death: XP bar, restart, level select, upgrades, perks, next unlock
 		pm.groupAfterDeathMenu = GpObj("AfterDeathGroup", t, Vector3.zero);
@@ -447,6 +457,21 @@ public static partial class Scenes
 		pm.buttonBuyPointsConnectionBack.gameObject.SetActive(false);
 		pm.buttonFinishTransaction.gameObject.SetActive(false);
 		return pm;
+	}
+
+	// The demo's buy pop-up (a prefab the pause menu copies when a demo-locked card is clicked).
+	static PopUpScreenshotsLevels GpBuyPopUp(Vector3 position)
+	{
+		GameObject go = Engine.CreatePrefab("PopUpBuyAllCharacters");
+		go.layer = GpMenu;
+		go.transform.position = position;
+		PopUpScreenshotsLevels popUp = go.AddComponent<PopUpScreenshotsLevels>();
+		popUp.buttonDismissPopup = GpButton("buttonDismissPopup", go.transform, "Later");
+		popUp.buttonGetFullVersion = GpButton("buttonGetFullVersion", go.transform, "GET_FULL_GAME");
+		popUp.buttonUnlockAllLevels = GpButton("buttonUnlockAllLevels", go.transform, "UNLOCK");
+		popUp.buyLevelsText = GpText("buyLevelsText", popUp.buttonUnlockAllLevels.transform, "");
+		GpPrefabFill(go);
+		return popUp;
 	}
 
 	// One upgrade card; its values are the level data: damage (and range) at level 0 .. 2, lives, perk slots.
@@ -522,6 +547,7 @@ public static partial class Scenes
 	{
 		GameObject go = Obj("Instantiator");
 		Instantiator inst = go.AddComponent<Instantiator>();
+		go.AddComponent<NetworkView>();
 		inst.debugMaxEnemiesOnScreen = 100;
 		inst.normalMuffinsPool = GpPool("NormalMuffins", 3, GpMuffin);
 		inst.silverMuffinsPool = GpPool("SilverMuffins", 1, GpMuffin);
@@ -615,6 +641,9 @@ public static partial class Scenes
 		player.AddComponent<AudioSource>();
 		PlayerController pc = player.AddComponent<PlayerController>();
 		pc.jumpSpeed = 15f;
+		player.AddComponent<NetworkView>();
+		player.AddComponent<NetworkPlayerSync>();
+		player.AddComponent<NetworkPlayerSyncGC>();
 		pc.ammoSpawnPosition = GpObj("AmmoSpawn", player.transform, new Vector3(0.35f, 1f, 0f)).transform;
 		pc.speedTrail = GpObj("SpeedTrail", player.transform, Vector3.zero).AddComponent<TrailRenderer>();
 		pc.santaSack = GpObj("SantaSack", player.transform, Vector3.zero);
@@ -623,6 +652,8 @@ public static partial class Scenes
 		pc.speedTrail.gameObject.SetActive(false);
 		pc.santaSack.SetActive(false);
 		GpPrefabFill(player);
+		// only the body is on the player layer (what touches it there is the player itself)
+		foreach (Transform part in player.GetComponentsInChildren<Transform>(true)) if (part != player.transform) part.gameObject.layer = 0;
 		return pc;
 	}
 
@@ -938,6 +969,9 @@ public static partial class Scenes
 		touch.size = new Vector3(width + 0.2f, height + 0.1f, 1f);
 		GpBox("Mesh", go.transform, cc.center, Vector3.zero);
 		go.AddComponent(kind);
+		go.AddComponent<NetworkView>();
+		go.AddComponent<NetworkEnemySync>();
+		if (kind == typeof(EnemySmall)) go.AddComponent<NetworkEnemySyncGC>();
 	}
 
 	// The filler gives every empty field an object; a level without these parts leaves them empty

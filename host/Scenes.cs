@@ -37,6 +37,7 @@ public static partial class Scenes
 			Engine.Out.WriteLine("[host] no scene named " + name);
 			return;
 		}
+		before = new HashSet<GameObject>(Engine.AllObjects);
 		builder();
 		Fill();
 	}
@@ -56,12 +57,15 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// As the editor would have: every still-null public Component/GameObject field of a scene
-	/// component gets a fresh object of that type, named after the field.
+	/// As the editor would have: every still-null public Component/GameObject field of a component
+	/// the scene's builder made gets a fresh object of that type, named after the field.
 	/// </summary>
+	static HashSet<GameObject> before;
+
 	static void Fill()
 	{
-		var queue = new Queue<Component>(Engine.AllObjects.SelectMany(o => o.GetComponents<Component>()));
+		var built = Engine.AllObjects.Where(o => !before.Contains(o));
+		var queue = new Queue<Component>(built.SelectMany(o => o.GetComponents<Component>()));
 		int budget = 5000;
 		while (queue.Count > 0 && budget-- > 0)
 		{

@@ -38,6 +38,17 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
     {
     thisMachineIP = UnityEngine.Network.player.ipAddress;
     }
+    //The receive callback runs on a thread-pool thread: what it found is handed on here, on the main thread
+    private System.Collections.Generic.Queue<String[]> serversFound = new System.Collections.Generic.Queue<String[]>();
+    private void Update()
+    {
+        lock (serversFound)
+            while (serversFound.Count > 0)
+            {
+                String[] found = serversFound.Dequeue();
+                if (currentState == enuState.Searching) delWhenServerFound(found[0], found[1]);
+            }
+    }
     //Called when this object should announce itself,
     //Sends broadcasts every .2 seconds
     private IEnumerator SendMessagesCoroutine()
@@ -86,7 +97,7 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
                 {
                 strMessage = Encoding.Unicode.GetString(objByteMessageReceived);
                 DebugMuffin.Log("found server with message = " + strMessage);
-                delWhenServerFound(RemoteEndPoint.Address.ToString(), strMessage);
+                lock (serversFound) serversFound.Enqueue(new String[] { RemoteEndPoint.Address.ToString(), strMessage });
                 }
             }
         }

@@ -4,10 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Single-player gameplay from the host, reached the game's own way: a first launch plays the first level at
-// once, another level is picked in the main menu's level select. Prefs are "key=value" (int, with the save-slot
-// suffixes); a step is a host command. In-process the tests read the game's state; the bots below watch it
-// and press keys as a player would (the character tests switch characters as the editor's debug keys do).
+// Single-player gameplay from the host, reached the game's own way (a first launch plays the first level, other
+// levels come from the menu's level select). Prefs are "key=value" ints; a step is a host command. The tests read
+// the game's state; the bots watch it and press keys (the character test switches as the editor's debug keys do).
 public class GamePlayTests
 {
 	readonly StringWriter output = new StringWriter();
@@ -95,7 +94,7 @@ public class GamePlayTests
 		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.UpArrow, false); Key(KeyCode.Z, false);
 	}
 
-	// A touch at a screen point for one frame per phase (scroll-list items and drag buttons have no unique name).
+	// A touch for one frame per phase (scroll-list items and drag buttons have no unique name to click).
 	void Touch(Vector2 at, params TouchPhase[] phases)
 	{
 		foreach (TouchPhase phase in phases)
@@ -124,10 +123,16 @@ public class GamePlayTests
 		Hunt(() => Mode.XpGathered > 0);
 		Assert.True(Mode.XpGathered >= 10, "xp " + Mode.XpGathered);
 
-		Until(() => Inst.activeEnemies.Any(e => !e.IsDead), 600);
-		EnemyModel walker = Inst.activeEnemies.First(e => !e.IsDead);
-		int direction = walker.MovementDirectionSign;
-		Until(() => walker.MovementDirectionSign != direction || !walker.gameObject.activeSelf, 600);
+		// an enemy walks until it turns at a wall (one that falls into the pit or dies meanwhile does not count)
+		EnemyModel walker = null;
+		int direction = 0;
+		for (int tries = 0; tries < 5 && (walker == null || walker.MovementDirectionSign == direction); tries++)
+		{
+			Until(() => Inst.activeEnemies.Any(e => !e.IsDead), 600);
+			walker = Inst.activeEnemies.First(e => !e.IsDead);
+			direction = walker.MovementDirectionSign;
+			Until(() => walker.MovementDirectionSign != direction || !walker.gameObject.activeSelf || walker.IsDead, 600);
+		}
 		Bounds body = walker.CharacterController.bounds;
 		Assert.True(Enumerable.Range(1, 9).Any(k => Physics.Raycast(new Vector3(body.center.x, body.min.y + body.size.y * k / 10f, 0f),
 			Vector3.right * direction, 1f, 1 << 8)), "turned at " + body.center);
@@ -362,11 +367,15 @@ public class GamePlayTests
 	public void ChristmasGiftsArePickedUpAndDeliveredToTheChimneyThenSantaBringsTheNext()
 	{
 		Start(Lives, "Level_Christmas");
-		Do("wait 3");
-		SantaGiftScript gift = Inst.muffinPools[0].Items.Cast<SantaGiftScript>().Single(g => g.gameObject.activeSelf);
-		Fetch(() => gift.PickedUp);
-		Assert.Equal(Player.transform, gift.transform.parent);
-		Walk(() => new Vector3(-16f, 1f, 0f), () => Mode.MuffinsGathered > 0, 900);
+		for (int tries = 0; tries < 3 && Mode.MuffinsGathered == 0; tries++)
+		{
+			if (!Player.Alive) Restart();
+			Do("wait 3");
+			SantaGiftScript gift = Inst.muffinPools[0].Items.Cast<SantaGiftScript>().Single(g => g.gameObject.activeSelf);
+			Fetch(() => gift.PickedUp);
+			Assert.True(!Player.Alive || gift.transform.parent == Player.transform);
+			Walk(() => new Vector3(-16f, 1f, 0f), () => Mode.MuffinsGathered > 0, 900);
+		}
 		Assert.Equal(1, Mode.MuffinsGathered);
 		Assert.True(GamePlayController.Instance.SantaIsComingAnime.gameObject.activeSelf);
 		Do("wait 2.5");

@@ -81,6 +81,8 @@ namespace ManagedSteam
 		{
 			internal State state = new State();
 			internal bool started, isHub;
+			internal int port;
+			internal TcpListener listener;
 			internal Conn hub;
 			internal int rq, replyTo;
 			internal ulong reply;
@@ -102,9 +104,14 @@ namespace ManagedSteam
 			Steam old;
 			lock (gate)
 			{
+				if (net.started && net.port != Steam.HubPort)
+				{
+					Relink();
+				}
 				if (!net.started)
 				{
 					net.started = true;
+					net.port = Steam.HubPort;
 					Connect();
 				}
 				net.locals.TryGetValue(id, out old);
@@ -239,7 +246,8 @@ namespace ManagedSteam
 					listener.Start();
 					net.isHub = true;
 					net.state.hub = pid;
-					Run(() => { for (;;) { Conn c = new Conn(listener.AcceptTcpClient()); Run(() => Serve(c)); } });
+					net.listener = listener;
+					Run(() => { try { for (;;) { Conn c = new Conn(listener.AcceptTcpClient()); Run(() => Serve(c)); } } catch (Exception) { } });
 					return;
 				}
 				catch (SocketException) { }
@@ -256,6 +264,21 @@ namespace ManagedSteam
 				catch (SocketException) { Thread.Sleep(20); }
 			}
 			net.isHub = true;
+		}
+
+		// Under gate. A user of another hub port (another run in this process): leave the old hub and its state.
+		static void Relink()
+		{
+			if (net.listener != null) net.listener.Stop();
+			foreach (Conn c in new HashSet<Conn>(net.route.Values)) c.Close();
+			if (net.hub != null) net.hub.Close();
+			net.listener = null;
+			net.hub = null;
+			net.isHub = net.started = false;
+			net.state = new State();
+			net.route.Clear();
+			net.locals.Clear();
+			net.outbox.Clear();
 		}
 
 		static void Run(ThreadStart body) { new Thread(body) { IsBackground = true }.Start(); }
@@ -310,6 +333,10 @@ namespace ManagedSteam
 			c.Close();
 			lock (gate)
 			{
+				if (net.hub != c)
+				{
+					return;
+				}
 				int old = net.state.hub;
 				net.hub = null;
 				Connect();
