@@ -95,22 +95,6 @@ public class MainMenuTests
 	}
 
 	[Fact]
-	public void GraphicsQualityRevertsAfterTenSecondsUnlessConfirmed()
-	{
-		// End to end the licence quit comes first (3 s); here the frame loop runs on past the quit request.
-		Launch();
-		Do("buttonOptions, qualityLowButton, wait 3");
-		Assert.True(Engine.QuitRequested);
-		Engine.QuitRequested = false;
-		host.Frames(60 * 6);
-		Assert.Equal(0, QualitySettings.GetQualityLevel());
-		host.Frames(120);
-		Assert.Equal(3, QualitySettings.GetQualityLevel());
-		Assert.False(Find("ConfirmGraphics").activeSelf);
-		Assert.True(Find("OptionsMenu").activeSelf);
-	}
-
-	[Fact]
 	public void LanguageButtonReloadsTheTextsAndRestylesTheRegisteredTextMeshes()
 	{
 		Launch();

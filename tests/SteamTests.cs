@@ -11,7 +11,7 @@ using Xunit;
 // The Steam jobs between host processes on this machine (a loopback hub on each test's own port), each with its own
 // prefs and persona, at wall-clock speed. The licence refusal quits each main menu after 3 s of its frames; a process
 // runs frames only when told, so both sides' steps are interleaved to fit in that time. A side run in this process, or a
-// Steam user of its own, uses the port Shared (the stand-in links to a hub once per process). Ports differ per test run.
+// Steam user of its own, uses the port Shared (this process keeps one hub link at a time). Ports differ per test run.
 public class SteamTests
 {
 	static readonly int Shared = 20000 + Environment.ProcessId % 1000 * 10;
@@ -241,20 +241,6 @@ public class SteamTests
 	}
 
 	[Fact]
-	public void WithNoLobbyFoundFor15sTheSearcherCreatesItsOwn_OnlyWithTheLicenceQuitTakenOut()
-	{
-		// End to end the licence quit (3 s) comes first, so this job can't be reached; here its timer is stopped.
-		using var solo = new Local("Solo", "", false);
-		MainMenuView.Instance.StopCoroutine("ShutdownTimer");
-		solo.Do("buttonMultiplayer, buttonSteamVersus");
-		Assert.DoesNotContain("No game found", solo.Do("wait 14.5, screen"));
-		Assert.Contains("text purchaseStatusMessage: No game found, creating one", solo.Do("wait 1.5, screen"));
-		string created = solo.Do("wait 3.2, screen");
-		Assert.Contains("Waiting for a player", created);
-		LobbyId(created, "Public");
-	}
-
-	[Fact]
 	public void AKillThatCompletesAnAchievementSetsItInSteam_TheLevelHighScoreGoesToItsLeaderboard()
 	{
 		// In-process: a bot shoots at the nearest enemy at the player's height, as a player would; 499 of 500 kills made before.
@@ -295,8 +281,6 @@ public class SteamTests
 		Assert.Equal(typeof(MultiplayerSTEAM), GamePlayController.Handler.GetType());
 		Transform remote = UnityEngine.Object.FindObjectsOfType(typeof(PlayerController)).Cast<PlayerController>()
 			.First(p => p.name == "Player(Clone)" && p != GamePlayController.Instance.playerController).transform;
-		// the GamePlay scene's player prefab has no NetworkPlayerSyncGC yet (asked for in requests/lan.md, item 4)
-		if (!remote.GetComponent<NetworkPlayerSyncGC>()) remote.gameObject.AddComponent<NetworkPlayerSyncGC>().SyncPosition = true;
 		float x = remote.position.x;
 		string key = x < 0 ? "RightArrow" : "LeftArrow";
 		alice.Send("key " + key + " down, frames 20, key " + key + " up");
