@@ -97,6 +97,11 @@ public class HostRunner
 			case "gui": GUI.ClickNext(arg); Frames(1); break;
 			case "type": GUI.TypeNext(arg); Frames(1); break;
 			case "screen": Screen(); break;
+			case "where":
+				foreach (GameObject o in Engine.AllObjects.Where(o => o.name == arg && o.activeInHierarchy))
+					output.WriteLine("[where] " + o.name + " " + o.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture)
+						+ " " + o.transform.position.y.ToString("0.00", CultureInfo.InvariantCulture));
+				break;
 			case "quit": return false;
 			default: output.WriteLine("[host] unknown command: " + verb); break;
 		}

@@ -68,7 +68,7 @@ public static partial class Scenes
 		menuView.slidingMenuExtras = Slider("SlidingMenuExtras", mainButtons, extras, menuView.buttonYouTube, menuView.buttonFacebook, menuView.buttonTwitter);
 		menuView.slidingMenuGameCenter = Slider("SlidingMenuGameCenter", mainButtons, menuView.buttonGameCenter, menuView.buttonAchievements, menuView.buttonLeaderboards);
 		Button modes = MakeButton(typeof(Button), "buttonMultiplayerModes", mainButtons, Slot(6), "MORE");
-		modes.gameObject.SetActive(false);
+		modes.gameObject.SetActive(!GConst.SteamBuild);
 		menuView.slidingMenuMultiplayer = Slider("SlidingMenuMultiplayer", mainButtons, modes, menuView.buttonMultiplayerLocal, menuView.buttonMultiplayerOnline);
 		menuView.buttonSinglePlayer.setSelectedOnEnable = true;
 		menuView.logoMuffinKnight = Obj("Logo", main).transform;
@@ -298,6 +298,8 @@ public static partial class Scenes
 		slider.activationButton = activation;
 		slider.buttons = new List<Button>(buttons);
 		slider.slidingBackground = Obj("SlidingBackground", slider.transform, typeof(Animation));
+		foreach (string clip in new[] { "MainMenuScalingButton", "MainMenuScalingButtonReverse" })
+			slider.slidingBackground.animation.AddClip(new AnimationClip { name = clip, length = 0.3f }, clip);
 		return slider;
 	}
 
