@@ -299,6 +299,15 @@ public class PlayerController : MonoBehaviour
 		ActivePerk[perkIndex] = active;
 	}
 	#endregion
+
+	// The chimney (the "Finish"-tagged trigger a gift is delivered to) takes the player in too.
+	void OnTriggerEnter(Collider col)
+	{
+		if (col.CompareTag("Finish") && GamePlayController.Handler != null)
+		{
+			GamePlayController.Handler.OnPlayerEnterChimney(this);
+		}
+	}
 	
 	#region movement
 	void FixedUpdate()

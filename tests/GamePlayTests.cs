@@ -377,6 +377,8 @@ public class GamePlayTests
 			Walk(() => new Vector3(-16f, 1f, 0f), () => Mode.MuffinsGathered > 0, 900);
 		}
 		Assert.Equal(1, Mode.MuffinsGathered);
+		Walk(() => new Vector3(-16f, 1f, 0f), () => Player.XForm.position.y > 5f, 300);
+		Assert.True(Player.XForm.position.y > 5f || !Player.Alive); // the chimney takes the player in, out at the teleport point
 		Assert.True(GamePlayController.Instance.SantaIsComingAnime.gameObject.activeSelf);
 		Do("wait 2.5");
 		Assert.True(Mode.MuffinsGathered > 1 || Inst.muffinPools[0].Items.Any(g => g.gameObject.activeSelf));
