@@ -14,25 +14,13 @@ public class MainMenuTests
 
 	void Launch(string prefs = "", string args = "", bool firstLaunch = false)
 	{
-		string file = HostRun.TempPrefs();
-		if (!firstLaunch) prefs = "FIRST_TIME_RUNNING_GAME=0 " + prefs;
-		File.WriteAllLines(file, prefs.Split(' ').Where(p => p.Length > 0).Select(p => "i\t" + p.Replace("=", "\t")));
+		string file = HostRun.Prefs((firstLaunch ? "" : "FIRST_TIME_RUNNING_GAME=0 ") + prefs);
 		host = new HostRunner(("--movie 0.1 --prefs " + file + " " + args).Trim().Split(' '), output);
 		host.Run(new StringReader("frames 20\n"));
 	}
 
 	// Runs the steps and returns what they printed.
-	string Do(string steps)
-	{
-		int from = output.ToString().Length;
-		foreach (string step in steps.Split(',').Select(s => s.Trim()))
-		{
-			string line = step.Contains(' ') || step == "screen" ? step : "click " + step + "\nframes 12";
-			foreach (string[] w in line.Split('\n').Select(l => l.Split(' ', 2)))
-				if (!Engine.QuitRequested) host.Command(w[0], w.Length > 1 ? w[1] : "");
-		}
-		return output.ToString().Substring(from);
-	}
+	string Do(string steps) { return HostRun.Do(host, output, steps); }
 
 	static int Pref(string key) { return PlayerPrefs.GetInt(key, -1); }
 

@@ -12,28 +12,17 @@ public class StoreTests : IDisposable
 	readonly StringWriter output = new StringWriter();
 	HostRunner host;
 
-	public void Dispose() { Scenes.MovieSeconds = 5f; CmBillingAndroid.Paid = false; }
+	public void Dispose() { CmBillingAndroid.Paid = false; }
 
 	void Launch(string args, string prefs = "")
 	{
-		string file = HostRun.TempPrefs();
-		File.WriteAllLines(file, ("FIRST_TIME_RUNNING_GAME=0 L.U.P.Slot_0=3 " + prefs).Split(' ').Where(p => p.Length > 0).Select(p => "i\t" + p.Replace("=", "\t")));
+		string file = HostRun.Prefs("FIRST_TIME_RUNNING_GAME=0 L.U.P.Slot_0=3 " + prefs);
 		host = new HostRunner(("--movie 0.1 --prefs " + file + " " + args).Trim().Split(' '), output);
 		host.Run(new StringReader("frames 20\n"));
 	}
 
 	// Steps: host commands, or a button name (a click and the frames of its press animation).
-	string Do(string steps)
-	{
-		int from = output.ToString().Length;
-		foreach (string step in steps.Split(',').Select(s => s.Trim()))
-		{
-			string line = step.Contains(' ') || step == "screen" ? step : "click " + step + "\nframes 12";
-			foreach (string[] w in line.Split('\n').Select(l => l.Split(' ', 2)))
-				if (!Engine.QuitRequested) host.Command(w[0], w.Length > 1 ? w[1] : "");
-		}
-		return output.ToString().Substring(from);
-	}
+	string Do(string steps) { return HostRun.Do(host, output, steps); }
 
 	[Fact]
 	public void DemoLocksLaterLevelsBehindTheBuyPopUpWhoseButtonsLinkWaitAndClose()
