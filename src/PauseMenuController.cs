@@ -803,6 +803,22 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 	private void OnButtonBuyPointsPressed(object sender, EventArgs ea)
 	{
 		this.ShowCharacterUpgradeMenu(false);
+		if (GConst.OuyaBuild)
+		{
+			this.ShowConnectionProgressMenu(true);
+			this.buyPointsConnectionMessage.SetText(Language.Instance.GetText("CONNECTING_TO_SERVER"), true);
+			this.ouyaRequestType = OuyaRequestType.MORE_LEVELS;
+			List<OuyaSDK.Purchasable> list = new List<OuyaSDK.Purchasable>();
+			foreach (string points in new string[] { "5", "15", "25", "50", "100" })
+			{
+				list.Add(new OuyaSDK.Purchasable("com.zenvavo.muffinknight." + points + "points.m"));
+			}
+			OuyaSDK.requestProductList(list);
+		}
+		else
+		{
+			this.ShowBuyPointsMenu(true, null, null);
+		}
 	}
 
 	private void OnButtonGetMorePointsChineseLmMobPressed(object sender, EventArgs ea)
@@ -970,6 +986,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void ShowTransactionStatus(string message, bool success)
 	{
+		base.StopCoroutine("BuyPointsTimer");
 		if (success)
 		{
 			StoreKitProduct storeKitProductForProdId = this.GetStoreKitProductForProdId(message);
@@ -994,6 +1011,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void ShowTransactionStatusOuya(string message, bool success)
 	{
+		base.StopCoroutine("BuyPointsTimer");
 		if (success)
 		{
 			OuyaSDK.Product ouyaProductForProdId = this.GetOuyaProductForProdId(message);
@@ -1014,6 +1032,19 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		}
 		this.buttonFinishTransaction.gameObject.SetActive(true);
 		this.buyPointsConnectionMessage.SetText(message, true);
+	}
+
+	private void OnAndroidCB(string msg)
+	{
+		int pt = 0;
+		foreach (int points in new int[] { 5, 15, 25, 50, 100 })
+		{
+			if (msg.Contains("." + points + "points"))
+			{
+				pt = points;
+			}
+		}
+		this.ShowTransactionStatusAndroid(pt, msg.Contains("PURCHASED"));
 	}
 
 	private void ShowTransactionStatusAndroid(int pt, bool success)

@@ -92,4 +92,22 @@ public class StoreTests : IDisposable
 		Assert.Equal("GamePlay", Application.loadedLevelName);
 		Assert.Equal(6, PlayerPrefs.GetInt("LevelToLoad"));
 	}
+
+	[Theory]
+	[InlineData("")]
+	[InlineData("--gconst UseAmazonIAP=true")]
+	[InlineData("--gconst OuyaBuild=true")]
+	[InlineData("--gconst ChinaMobile=true")]
+	public void AfterDeathBuyingPointsFromTheUpgradeScreenEndsInAFailureThatStaysAndOkGoesBack(string build)
+	{
+		string file = HostRun.TempPrefs();
+		File.WriteAllText(file, "i\tnoob at deviceSlot_0\t0\ni\tL.U.P.Slot_0\t3\n"); // a first launch plays the first level, no hints
+		host = new HostRunner(("--movie 0.1 --prefs " + file + " " + build).Trim().Split(' '), output);
+		host.Run(new StringReader("frames 15\n"));
+		string pit = GamePlayController.Instance.playerController.XForm.position.x > 0 ? "LeftArrow" : "RightArrow";
+		Do("key " + pit + " down, wait 3, key " + pit + " up, wait 5");
+		Assert.Matches("text BuyPointsConnection: Purchase (failed|not made)", Do("ButtonLevelUpCharacters, ButtonBuyPoints, ButtonBuy5, wait 31, screen"));
+		Assert.Equal(3, PlayerPrefs.GetInt("L.U.P.Slot_0"));
+		Assert.Contains("button ButtonBuyPoints", Do("ButtonFinishTransaction, screen"));
+	}
 }
