@@ -28,6 +28,7 @@ public class MultiPlayerVersus : BaseGameMode {
 	private bool inDeathScreen;
 	private bool leaving;
 	private bool pausedForUnlock;
+	private bool spawning;
 	private bool bossDead;
 	private int speedPlayerID;
 	private int modulesSpawned;
@@ -348,6 +349,7 @@ public class MultiPlayerVersus : BaseGameMode {
 	}
 	
 	protected override IEnumerator InitPlayers() {
+		spawning = true;
 		PlayerController pc = Local;
 		pc.CurrentPlayerType.StopAnimDie();
 		pc.XForm.position = gc.playerSpawnPositions[localID % gc.playerSpawnPositions.Items.Count].position;
@@ -363,8 +365,16 @@ public class MultiPlayerVersus : BaseGameMode {
 		
 		if(IsHost) {
 			Send("CountDownAndStartGameGC", Pack(localID));
-			gc.StartCoroutine(gc.CountDownAndStartGame());
+			StartCoroutine(CountDownAfterSpawnCR());
 		}
+	}
+	
+	// the HUD shown once the players are spawned hides the centred text: the countdown comes after it
+	IEnumerator CountDownAfterSpawnCR() {
+		do {
+			yield return null;
+		} while(spawning);
+		gc.StartCoroutine(gc.CountDownAndStartGame());
 	}
 	
 	public override void OnRestoreTimeScale() {
@@ -457,10 +467,10 @@ public class MultiPlayerVersus : BaseGameMode {
 			if(height > heights[localID]) {
 				heights[localID] = height;
 				UpdateInGameMuffinCount();
-				if(now >= nextHeightSync) {
-					nextHeightSync = now + 0.5f;
-					Send("SetRemoteHeightGC", Pack(localID, height));
-				}
+			}
+			if(now >= nextHeightSync) {
+				nextHeightSync = now + 0.5f;
+				Send("SetRemoteHeightGC", Pack(localID, heights[localID]));
 			}
 		}
 	}
@@ -654,6 +664,7 @@ public class MultiPlayerVersus : BaseGameMode {
 	}
 	
 	public override void ShowGUI() {
+		spawning = false;
 		gc.playerLivesUI[0].transform.parent.localPosition = gc.playerLivesPositionInMultiplayer
 			? gc.playerLivesPositionInMultiplayer.localPosition : gc.initialPlayerLivesParentPosition;
 		int material = gc.ChristmasLevelLoaded ? 3 : (gc.BeanStalkLevelLoaded ? 6 : 0);
@@ -1263,6 +1274,9 @@ public class MultiPlayerVersus : BaseGameMode {
 			return;
 		}
 		gc.popUpSystem.HideStatusMessage(false);
+		while(gc.popUpSystem.ShowingMessage) {
+			gc.popUpSystem.OnCompleteFadeOut();
+		}
 		gc.popUpSystem.AddSimpleMessage(Language.Instance.GetText("OTHER_PLAYER_HAS_DISCONNECTED"),
 			OnPopUpHideOnClickClicked, gc.popUpSystem.popupSimple, false);
 		gc.popUpSystem.ShowAllMessages();
@@ -1782,7 +1796,7 @@ public class MultiPlayerVersus : BaseGameMode {
 	[RPC]
 	public void CountDownAndStartGameGC(byte[] bytes) {
 		if(Read(bytes) != null) {
-			gc.StartCoroutine(gc.CountDownAndStartGame());
+			StartCoroutine(CountDownAfterSpawnCR());
 		}
 	}
 	

@@ -203,11 +203,16 @@ public class LanTests : IDisposable
 	[Fact]
 	public void PlayLoadsTheLevelForBoth_BothFallingInTheFireEndsTheRunForBoth_AQuitSendsTheOtherToTheMenu()
 	{
-		(Peer host, Peer client) = Play(Versus, "0   0");
-		Assert.All(ToPit(host, client, "RightArrow", "LeftArrow"), shown => Assert.Contains("text ScoreRed: 0\n  text ScoreBlue: 0", shown));
+		// a high score below 0 makes the host's run of 0 muffins a new one: its pop-up is up when the client quits
+		(Peer host, Peer client) = Play(Versus, "0   0", "LevelHighScore_Level_MeadowSlot_0_Mode_0=-1");
+		string[] end = ToPit(host, client, "RightArrow", "LeftArrow");
+		Assert.All(end, shown => Assert.Contains("text ScoreRed: 0\n  text ScoreBlue: 0", shown));
+		Assert.Contains("text Title: Meadow Scene:", Last(end[0]));
 		client.Send("quit");
 		Assert.True(client.Exited);
-		Assert.Contains("[scene] MainMenu", host.Do("wait 3.5"));
+		string left = host.Do("wait 0.5, screen, wait 3");
+		Assert.Contains("text Message: The other player has disconnected", left);
+		Assert.Contains("[scene] MainMenu", left);
 	}
 
 	// Bot: walks (and jumps the pit and onto the side platforms) to its own muffin until the HUD shows the count.

@@ -266,19 +266,20 @@ public class SteamTests
 	}
 
 	[Fact]
-	public void PlayLoadsBothIntoSteamVersus_TheRemotePlayerMoves_QuittingTellsTheOther()
+	public void PlayLoadsBothIntoSteamVersusOnTheBeanstalk_TheRemotePlayerMovesAndClimbs_QuittingTellsTheOther()
 	{
-		using var alice = new Peer("Alice6", Shared, "HealthSlot_0_Mode_0=2");
+		using var alice = new Peer("Alice6", Shared, "HealthSlot_0_Mode_0=2;LevelUnlockedLevel_BeanstalkSlot_0_Mode_0=1");
 		using var bob = new Local("Bob6", "HealthSlot_0_Mode_0=2");
 		Pair(alice, "Alice6", bob, "Bob6");
-		alice.Send("buttonPlayLevelSelectSTEAM");
+		alice.Send("Level_Beanstalk, wait 0.5, buttonPlayLevelSelectSTEAM");
 		// both load the level, wait for each other, count down together (3 s) and start
 		string[] all = Together(alice, "Centered: 1", bob, "Centered: 1", "frames 10, screen", 60), seen = all;
 		for (int i = 0; i < 10 && (seen[0] + seen[1]).Contains("Centered"); i++) seen = Together(alice, "", bob, "", "frames 10, screen", 1);
+		Assert.All(all, s => Assert.Contains("Centered: 1", s));
 		Assert.Contains("Message: Waiting for players", all[1]);
-		Assert.All(seen, s => Assert.Contains("InGameMuffinCount: 0   0", s));
+		Assert.All(seen, s => Assert.Contains("InGameMuffinCount: 0.0   0.0", s));
 		Assert.DoesNotContain("Centered", seen[0] + seen[1]);
-		Assert.Equal(typeof(MultiplayerSTEAM), GamePlayController.Handler.GetType());
+		Assert.Equal(typeof(MultiplayerSTEAMBeanstalk), GamePlayController.Handler.GetType());
 		Transform remote = UnityEngine.Object.FindObjectsOfType(typeof(PlayerController)).Cast<PlayerController>()
 			.First(p => p.name == "Player(Clone)" && p != GamePlayController.Instance.playerController).transform;
 		float x = remote.position.x;
@@ -287,6 +288,12 @@ public class SteamTests
 		bob.Do("frames 30");
 		alice.Wait();
 		Assert.InRange(Mathf.Abs(remote.position.x - x), 1f, 4f);
+		// the climber's height shows on the other screen within a second
+		string back = key == "LeftArrow" ? "RightArrow" : "LeftArrow";
+		alice.Send("key " + key + " down, frames 8, key " + key + " up, key UpArrow down, key " + back + " down, frames 30, key UpArrow up, key " + back + " up, frames 30, screen, frames 60");
+		string onBob = bob.Do("frames 100, screen"), height = alice.Wait().Split('\n').First(t => t.Contains("InGameMuffinCount"));
+		Assert.DoesNotContain("Count: 0.0", height);
+		Assert.Contains(height, onBob);
 
 		alice.Do("key Escape down, frames 2, key Escape up, ButtonQuitToMenu, ButtonQuitYes");
 		string left = bob.Do("frames 20, screen") + bob.Do("wait 3.5");
