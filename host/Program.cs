@@ -45,13 +45,10 @@ public class HostRunner
 				case "--persona": ManagedSteam.Steam.PersonaName = value; i++; break;
 				case "--steamid": ManagedSteam.Steam.UserId = ulong.Parse(value); i++; break;
 				case "--steamport": ManagedSteam.Steam.HubPort = int.Parse(value); i++; break;
-				default: Options[args[i].TrimStart('-')] = value; if (value != null && !value.StartsWith("-")) i++; break;
+				default: output.WriteLine("[host] unknown option: " + args[i]); break;
 			}
 		}
 	}
-
-	// host settings that the stand-ins read (e.g. the Steam persona name)
-	public static readonly Dictionary<string, string> Options = new Dictionary<string, string>();
 
 	static void SetGConst(string assignment)
 	{

@@ -14,6 +14,8 @@ public static partial class Scenes
 	static Transform menus;
 	static Font menuFont;
 	static Material fontMaterial;
+	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider); the filler skips them too
+	static readonly string[] leftEmpty = { "slidingMenuGameCenter", "buttonGameCenter", "buttonAchievements", "buttonLeaderboards" };
 
 	static void BuildMainMenu()
 	{
@@ -60,13 +62,12 @@ public static partial class Scenes
 		// the main menu: MainMenu/Buttons/buttonSinglePlayer, as ShowMainMenu takes the grandparent
 		Transform main = Menu("MainMenu", "2 buttonSinglePlayer:SINGLE_PLAYER 7 buttonMultiplayer:MULTIPLAYER 12 buttonOptions:OPTIONS 17 buttonQuit:QUIT "
 			+ "4 buttonOptionsTopRight:OPTIONS 0 buttonOptionsTopLeft:OPTIONS 29 buttonOptionsLowerRight:OPTIONS 26 buttonNearMe 28 buttonMoreGamesChinaMobile:MORE_GAMES "
-			+ "3 buttonMoreGames:MORE_GAMES 5 buttonTheApps 14 buttonPurchaseFullVersionKorean:GET_FULL_GAME 27 buttonGameCenter:ACHIEVEMENTS "
-			+ "8 buttonMultiplayerLocal:LOCAL buttonMultiplayerOnline:ONLINE 20 buttonYouTube buttonFacebook buttonTwitter buttonAchievements:ACHIEVEMENTS buttonLeaderboards:LEADERBOARDS");
+			+ "3 buttonMoreGames:MORE_GAMES 5 buttonTheApps 14 buttonPurchaseFullVersionKorean:GET_FULL_GAME "
+			+ "8 buttonMultiplayerLocal:LOCAL buttonMultiplayerOnline:ONLINE 20 buttonYouTube buttonFacebook buttonTwitter");
 		Transform mainButtons = Obj("Buttons", main).transform;
 		while (main.childCount > 1) main.GetChild(0).parent = mainButtons;
 		Button extras = MakeButton(typeof(Button), "buttonExtras", mainButtons, Slot(25), "MORE");
 		menuView.slidingMenuExtras = Slider("SlidingMenuExtras", mainButtons, extras, menuView.buttonYouTube, menuView.buttonFacebook, menuView.buttonTwitter);
-		menuView.slidingMenuGameCenter = Slider("SlidingMenuGameCenter", mainButtons, menuView.buttonGameCenter, menuView.buttonAchievements, menuView.buttonLeaderboards);
 		Button modes = MakeButton(typeof(Button), "buttonMultiplayerModes", mainButtons, Slot(6), "MORE");
 		modes.gameObject.SetActive(!GConst.SteamBuild);
 		menuView.slidingMenuMultiplayer = Slider("SlidingMenuMultiplayer", mainButtons, modes, menuView.buttonMultiplayerLocal, menuView.buttonMultiplayerOnline);
@@ -195,7 +196,7 @@ public static partial class Scenes
 		// any Button the code names that no menu above holds (so no stray box lands on screen)
 		Transform unused = Obj("Unused", menus).transform;
 		foreach (FieldInfo f in typeof(MainMenuView).GetFields())
-			if (typeof(Button).IsAssignableFrom(f.FieldType) && f.GetValue(menuView) as Button == null)
+			if (typeof(Button).IsAssignableFrom(f.FieldType) && f.GetValue(menuView) as Button == null && Array.IndexOf(leftEmpty, f.Name) < 0)
 				f.SetValue(menuView, MakeButton(f.FieldType, f.Name, unused, Vector3.zero, null));
 		unused.gameObject.SetActive(false);
 

@@ -73,7 +73,7 @@ public static partial class Scenes
 			if (c == null || c.GetType().Assembly == typeof(GameObject).Assembly) continue;
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
-				if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null) continue;
+				if (f.IsInitOnly || leftEmpty.Contains(f.Name) || f.GetCustomAttribute<NonSerializedAttribute>() != null) continue;
 				object value = f.GetValue(c);
 				if (value is UnityEngine.Object && (UnityEngine.Object)value != null) continue;
 				if (f.FieldType == typeof(GameObject))

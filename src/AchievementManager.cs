@@ -37,7 +37,6 @@ public class AchievementManager
 	static Dictionary<string, int> cached = new Dictionary<string, int>();
 	static HashSet<string> changed = new HashSet<string>();
 	static bool loaded;
-	static bool socialNetworkInitialized;
 
 	static void Load()
 	{
@@ -115,11 +114,7 @@ public class AchievementManager
 	public static void InitAchManager()
 	{
 		Load();
-		if (!socialNetworkInitialized)
-		{
-			Achievements.SocialNetworkInitialize();
-			socialNetworkInitialized = true;
-		}
+		Achievements.SocialNetworkInitialize();
 	}
 
 	public static void SaveCachedToPrefs()

@@ -693,12 +693,10 @@ public class Achievements
 
 	public static void SocialNetworkShowAchievements()
 	{
-		GameCenterBinding.showAchievements();
 	}
 	
 	public static void SocialNetworkShowLeaderboards()
 	{
-		GameCenterBinding.showLeaderboards();
 	}
 	
 	public static bool SocialNetworkIsAvailable()

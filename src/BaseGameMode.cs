@@ -315,10 +315,10 @@ public abstract class BaseGameMode : MonoBehaviour
 	
 	#region what each mode decides
 	public abstract void OnGodModeTimer(PlayerController player);
-	public abstract void OnEnemyInRageMode(int enemyType, int poolIndex);
-	public abstract void OnMuffinFallThroughHole(MuffinScript muffinScript);
+	public virtual void OnEnemyInRageMode(int enemyType, int poolIndex) { }
+	public virtual void OnMuffinFallThroughHole(MuffinScript muffinScript) { }
 	public abstract void OnPlayerChangeWeapon(int newCharacterType, int playerID);
-	public abstract void OnPlayerStun(int playerID);
+	public virtual void OnPlayerStun(int playerID) { }
 	public abstract void OnFinishedUpdatingXPBar(PauseMenuController pauseMenuController, int displayPlayerLevel);
 	public abstract void OnPumpkinHitCollider(Pumpkin pumpkin, float p);
 	public abstract void ShowPerkSelectionMenu();
@@ -328,7 +328,7 @@ public abstract class BaseGameMode : MonoBehaviour
 	public abstract void OnEnemyHitCollider(EnemyModel enemyModel, int newDir);
 	public abstract void OnInstantiatorSpawnedEnemy(int enemyType, int enemyPoolIndex, int spawnPointIndex, bool angryEnemy);
 	public abstract void OnNetworkSyncScriptAwake(MonoBehaviour networkPlayerSync);
-	public abstract void OnMineExploded(PlayerController ownerID, int PoolIndex);
+	public virtual void OnMineExploded(PlayerController ownerID, int PoolIndex) { }
 	public abstract void OnPlayerHitByEnemy(EnemyModel aEnemy, PlayerController aPC);
 	public abstract void UpdateInGameMuffinCount();
 	public abstract void OnPlayerTouchedMuffin(PlayerController aPC, MuffinScript aMuffin);

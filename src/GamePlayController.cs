@@ -354,14 +354,12 @@ public class GamePlayController : MonoBehaviour {
 				));
 		}
 	
-		if(!SteamController.Instance) return;
 		SteamController.Instance.onLobbiesReceived += OnSteamLObbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived += OnSTEAMLobbyInviteReceived;
 	}
 
 	void OnDestroy()
 	{
-		if(!SteamController.Instance) return;
 		SteamController.Instance.onLobbiesReceived -= OnSteamLObbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived -= OnSTEAMLobbyInviteReceived;
 	}

@@ -107,7 +107,10 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
             BeginAsyncReceive();
         }
         }
-        catch (System.Exception) { } // the socket was closed by StopBroadCasting
+        // StopBroadCasting closed the socket (and dropped it) before or while this ran
+        catch (ObjectDisposedException) { }
+        catch (NullReferenceException) { }
+        catch (SocketException e) { if (e.SocketErrorCode != SocketError.OperationAborted) throw; }
     }
     void StartAnnouncing()
     {

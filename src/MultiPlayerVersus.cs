@@ -534,13 +534,6 @@ public class MultiPlayerVersus : BaseGameMode {
 		return 0;
 	}
 	
-	public override void OnMuffinFallThroughHole(MuffinScript muffinScript) {
-		muffinScript.gameObject.SetActive(false);
-		if(IsHost) {
-			SpawnNextMuffin(MuffinType(muffinScript));
-		}
-	}
-	
 	public override void OnPlayerTouchedMuffin(PlayerController aPC, MuffinScript aMuffin) {
 		int type = MuffinType(aMuffin);
 		if(aPC != Local || !aPC.Alive || (!Coop && type != localID)) {
@@ -743,13 +736,6 @@ public class MultiPlayerVersus : BaseGameMode {
 		OnInstantiatorSpawnedEnemy(aEnemy.EnemyType(), aEnemy.PoolIndex, UnityEngine.Random.Range(-1, 2), true);
 	}
 	
-	public override void OnEnemyInRageMode(int enemyType, int poolIndex) {
-		inst.enemyPools[enemyType][poolIndex].IsInRageMode = true;
-		if(IsHost) {
-			Send("EnemyInRageModeGC", Pack(enemyType, poolIndex));
-		}
-	}
-	
 	public override void OnFlyEnabled(EnemyFlying enemyFlying) {
 		enemyFlying.StartCoroutine(enemyFlying.UpdateCR());
 	}
@@ -822,13 +808,6 @@ public class MultiPlayerVersus : BaseGameMode {
 		}
 	}
 	
-	public override void OnPlayerStun(int playerID) {
-		players[playerID].Stun();
-		if(playerID == localID) {
-			Send("StunGC", Pack(localID));
-		}
-	}
-	
 	public override void OnGodModeTimer(PlayerController player) {
 		player.StopCoroutine("GodModeTimer");
 		player.StartCoroutine("GodModeTimer", 1f);
@@ -885,13 +864,6 @@ public class MultiPlayerVersus : BaseGameMode {
 		NetworkPlayerSyncGC sync = pc.GetComponent<NetworkPlayerSyncGC>();
 		if(sync) {
 			sync.ResetPosition(new Vector2(position.x, position.y));
-		}
-	}
-	
-	public override void OnMineExploded(PlayerController ownerID, int PoolIndex) {
-		if(ownerID == Local) {
-			ownerID.DetonateMine(PoolIndex);
-			Send("MineExplodedGC", Pack(localID, PoolIndex));
 		}
 	}
 	

@@ -367,21 +367,24 @@ public class GamePlayTests
 	public void ChristmasGiftsArePickedUpAndDeliveredToTheChimneyThenSantaBringsTheNext()
 	{
 		Start(Lives, "Level_Christmas");
-		for (int tries = 0; tries < 3 && Mode.MuffinsGathered == 0; tries++)
+		bool carried = false;
+		for (int tries = 0; tries < 3 && (Mode.MuffinsGathered == 0 || !Player.Alive); tries++)
 		{
 			if (!Player.Alive) Restart();
 			Do("wait 3");
 			SantaGiftScript gift = Inst.muffinPools[0].Items.Cast<SantaGiftScript>().Single(g => g.gameObject.activeSelf);
 			Fetch(() => gift.PickedUp);
-			Assert.True(!Player.Alive || gift.transform.parent == Player.transform);
+			carried = gift.transform.parent == Player.transform;
 			Walk(() => new Vector3(-16f, 1f, 0f), () => Mode.MuffinsGathered > 0, 900);
+			Walk(() => new Vector3(-16f, 1f, 0f), () => Player.XForm.position.y > 5f, 300);
 		}
+		Assert.True(carried);
 		Assert.Equal(1, Mode.MuffinsGathered);
-		Walk(() => new Vector3(-16f, 1f, 0f), () => Player.XForm.position.y > 5f, 300);
-		Assert.True(Player.XForm.position.y > 5f || !Player.Alive); // the chimney takes the player in, out at the teleport point
+		Assert.True(Player.XForm.position.y > 5f); // the chimney takes the player in, out at the teleport point
 		Assert.True(GamePlayController.Instance.SantaIsComingAnime.gameObject.activeSelf);
+		Assert.DoesNotContain(Inst.muffinPools[0].Items, g => g.gameObject.activeSelf);
 		Do("wait 2.5");
-		Assert.True(Mode.MuffinsGathered > 1 || Inst.muffinPools[0].Items.Any(g => g.gameObject.activeSelf));
+		Assert.Contains(Inst.muffinPools[0].Items, g => g.gameObject.activeSelf);
 	}
 
 	[Fact]

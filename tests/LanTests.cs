@@ -178,7 +178,10 @@ public class LanTests : IDisposable
 		Peer host = Start(hostPrefs), client = Start();
 		Both((host, menu + ", buttonCreateWifiServer, wait 0.8"), (client, menu + Manual + "127.0.0.1" + Connect + ", wait 0.3"));
 		foreach (string shown in Both((host, "buttonPlayLevelSelectWL, wait 4.5, screen"), (client, "wait 4.7, screen")))
-			Assert.Contains("[scene] GamePlay\n[scene] Level_Meadow\n[screen] scene GamePlay\n  text InGameMuffinCount: " + count + "\n", shown);
+		{
+			Assert.Contains("[scene] GamePlay\n[scene] Level_Meadow\n", shown);
+			Assert.Contains("[screen] scene GamePlay\n  text InGameMuffinCount: " + count + "\n", shown);
+		}
 		return (host, client);
 	}
 

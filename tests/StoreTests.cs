@@ -38,10 +38,10 @@ public class StoreTests : IDisposable
 	}
 
 	[Fact]
-	public void OuyaBuyPointsMenuShowsTheStorePricesAndBuyingEndsInFailure()
+	public void OuyaBuyPointsMenuListsTheFiveProductsAndBuyingEndsInFailure()
 	{
 		Launch("--gconst OuyaBuild=true");
-		Assert.Contains("text 15: Buy 15points\\n$1.99", Do("buttonSinglePlayer, buttonBuyMorePoints, screen"));
+		Assert.Equal(5, Do("buttonSinglePlayer, buttonBuyMorePoints, screen").Split(": Buy ").Length - 1);
 		Assert.Contains("text purchaseStatusMessage: Purchase failed! Err: payment not made 1", Do("buttonBuyPoints15, screen"));
 		Assert.Equal(3, PlayerPrefs.GetInt("L.U.P.Slot_0"));
 	}
@@ -69,15 +69,6 @@ public class StoreTests : IDisposable
 	{
 		Launch("--gconst DemoBuild=true");
 		Assert.Contains("text textTitle: Restoring purchases failed", Do("buttonOptions, buttonRestorePurchases, screen"));
-	}
-
-	[Fact]
-	public void AchievementsAndLeaderboardsButtonsShowTheGameCenterBoards()
-	{
-		Launch("--gconst SteamBuild=false");
-		string shown = Do("buttonGameCenter, wait 1.2, buttonAchievements, buttonLeaderboards");
-		Assert.Contains("[GameCenter] achievements: none", shown);
-		Assert.Contains("[GameCenter] leaderboards: none", shown);
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Stand-in for the Amazon in-app purchasing plug-in: purchases end in purchaseFailedEvent unless a test sets Paid.
+// Stand-in for the Amazon in-app purchasing plug-in: purchases end in purchaseFailedEvent.
 using System;
 using System.Collections.Generic;
 
@@ -9,35 +9,25 @@ public class AmazonReceipt
 
 public static class AmazonIAP
 {
-	// Set only by tests: purchases then succeed and are reported again by purchase updates.
-	public static bool Paid;
-	static readonly List<string> owned = new List<string>();
-
 	public static void initiatePurchaseRequest(string sku)
 	{
-		bool paid = Paid;
 		PluginFrames.Later(() =>
 		{
-			if (paid)
-			{
-				owned.Add(sku);
-				if (AmazonIAPManager.purchaseSuccessfulEvent != null) AmazonIAPManager.purchaseSuccessfulEvent(new AmazonReceipt { sku = sku });
-			}
-			else if (AmazonIAPManager.purchaseFailedEvent != null)
+			if (AmazonIAPManager.purchaseFailedEvent != null)
 			{
 				AmazonIAPManager.purchaseFailedEvent(sku);
 			}
 		});
 	}
 
-	// Answers with the receipts of what was bought (nothing unless paid) and no revoked skus.
+	// Answers with no receipts (nothing was bought) and no revoked skus.
 	public static void initiatePurchaseUpdatesRequest()
 	{
 		PluginFrames.Later(() =>
 		{
 			if (AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent != null)
 			{
-				AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent(new List<string>(), owned.ConvertAll(s => new AmazonReceipt { sku = s }));
+				AmazonIAPManager.purchaseUpdatesRequestSuccessfulEvent(new List<string>(), new List<AmazonReceipt>());
 			}
 		});
 	}
@@ -45,7 +35,6 @@ public static class AmazonIAP
 
 public static class AmazonIAPManager
 {
-	public static Action<AmazonReceipt> purchaseSuccessfulEvent;
 	public static Action<string> purchaseFailedEvent;
 	public static Action<List<string>, List<AmazonReceipt>> purchaseUpdatesRequestSuccessfulEvent;
 }

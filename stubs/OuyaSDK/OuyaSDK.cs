@@ -1,11 +1,8 @@
-// Stand-in for the OUYA store SDK: product lists answered with plain prices; purchases end unpaid (failure) unless a test sets Paid.
+// Stand-in for the OUYA store SDK: product lists answered with plain prices; purchases end unpaid (failure).
 using System.Collections.Generic;
 
 public static class OuyaSDK
 {
-	// Set only by tests: purchases then succeed.
-	public static bool Paid;
-
 	public interface IGetProductsListener
 	{
 		void OuyaGetProductsOnSuccess(List<Product> products);
@@ -58,20 +55,11 @@ public static class OuyaSDK
 	// The live scripts implementing IPurchaseListener get the outcome on a later frame.
 	public static void requestPurchase(Purchasable purchasable)
 	{
-		Product product = Describe(purchasable.productId);
-		bool paid = Paid;
 		PluginFrames.Later(() =>
 		{
 			foreach (IPurchaseListener l in PluginFrames.Listeners<IPurchaseListener>())
 			{
-				if (paid)
-				{
-					l.OuyaPurchaseOnSuccess(product);
-				}
-				else
-				{
-					l.OuyaPurchaseOnFailure(1, "payment not made");
-				}
+				l.OuyaPurchaseOnFailure(1, "payment not made");
 			}
 		});
 	}
