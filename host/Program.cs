@@ -91,6 +91,10 @@ public class HostRunner
 				Frames(1);
 				break;
 			case "click": Click(arg); break;
+			case "drag":
+				string[] by = arg.Split(' ');
+				Drag(by[0], new Vector2(float.Parse(by[1], CultureInfo.InvariantCulture), float.Parse(by[2], CultureInfo.InvariantCulture)));
+				break;
 			case "gui": GUI.ClickNext(arg); Frames(1); break;
 			case "type": GUI.TypeNext(arg); Frames(1); break;
 			case "screen": Screen(); break;
@@ -126,9 +130,8 @@ public class HostRunner
 	/// <summary>A touch at the centre of the named on-screen button, through the game's own input path.</summary>
 	public void Click(string name)
 	{
-		GameObject target = Engine.AllObjects.Where(o => o.name == name && o.activeInHierarchy)
-			.OrderByDescending(o => o.GetComponent<Button>() != null).FirstOrDefault();
-		if (target == null) { output.WriteLine("[host] nothing to click named " + name); return; }
+		GameObject target = Target(name);
+		if (target == null) return;
 		Vector2 at = ScreenPoint(target);
 		HostInput.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Began, tapCount = 1 });
 		HostInput.SetMouse(at);
@@ -139,6 +142,29 @@ public class HostRunner
 		Frames(1);
 		HostInput.SetTouches();
 		Frames(1);
+	}
+
+	/// <summary>A touch that begins at the centre of the named on-screen button and moves by the given pixels over five frames.</summary>
+	public void Drag(string name, Vector2 by)
+	{
+		GameObject target = Target(name);
+		if (target == null) return;
+		Vector2 at = ScreenPoint(target);
+		for (int i = 0; i <= 6; i++)
+		{
+			HostInput.SetTouches(new Touch { fingerId = 0, position = at + by * (Mathf.Min(i, 5) / 5f), phase = i == 0 ? TouchPhase.Began : i < 6 ? TouchPhase.Moved : TouchPhase.Ended });
+			Frames(1);
+		}
+		HostInput.SetTouches();
+		Frames(1);
+	}
+
+	GameObject Target(string name)
+	{
+		GameObject target = Engine.AllObjects.Where(o => o.name == name && o.activeInHierarchy)
+			.OrderByDescending(o => o.GetComponent<Button>() != null).FirstOrDefault();
+		if (target == null) output.WriteLine("[host] nothing to click named " + name);
+		return target;
 	}
 
 	static Vector2 ScreenPoint(GameObject target)

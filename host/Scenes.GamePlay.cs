@@ -46,6 +46,7 @@ public static partial class Scenes
 			loading.textTip = GpText("Tip", loading.transform, "");
 			loading.characterStatValues = GpTexts(loading.transform, "CharacterStat", 3);
 			loading.monsterStatValues = GpTexts(loading.transform, "MonsterStat", 3);
+			Fill(loading);
 		}
 
 		// kept across scenes (the first one stays, a later copy goes)
@@ -74,7 +75,6 @@ public static partial class Scenes
 		GpInstantiator();
 		gc.playerController = GpPlayerPrefab();
 
-		Fill();
 		GpEditorDefaults();
 	}
 
@@ -390,6 +390,7 @@ public static partial class Scenes
 		pm.groupAfterDeathMenu = GpObj("AfterDeathGroup", t, Vector3.zero);
 		Transform dead = pm.groupAfterDeathMenu.transform;
 		pm.buttonRestart = GpButton("ButtonRestart", dead, "CLICK_HERE_TO_START");
+		pm.buttonRestart.setSelectedOnEnable = true;
 		pm.restartButtonRightTransform = GpObj("RestartRight", dead, new Vector3(14f, -8f, 0f)).transform;
 		pm.buttonLevelSelect = GpButton("ButtonLevelSelect", dead, "LEVEL SELECT");
 		pm.buttonLevelUpCharacters = GpButton("ButtonLevelUpCharacters", dead, "UPGRADE");
@@ -419,7 +420,7 @@ public static partial class Scenes
 		pm.textMeshRequiredLarge = GpText("RequiredLarge", pm.nextUnlockText[0].transform.parent, "");
 		pm.perkScrollList1 = GpObj("PerkList1", dead, new Vector3(-4f, -3f, 0f)).AddComponent<UIScrollList>();
 		pm.perkScrollList2 = GpObj("PerkList2", dead, new Vector3(4f, -3f, 0f)).AddComponent<UIScrollList>();
-		pm.perkScrollList1.gameObject.AddComponent<ScrollListNavElement>();
+		pm.perkScrollList1.gameObject.AddComponent<ScrollListNavElement>().setSelectedOnEnable = true;
 		pm.perkScrollList2.gameObject.AddComponent<ScrollListNavElement>();
 		GameObject item = Engine.CreatePrefab("PerkItem");
 		item.layer = GpMenu;
@@ -858,12 +859,7 @@ public static partial class Scenes
 		for (int i = 0; i < points.Length; i++) chain[i].nextMuffinSpawnPoints = Array.ConvertAll(next[i], n => chain[n]);
 
 		GpLevelParts(level, setup, chain);
-
-		string[] missing = Array.FindAll(new[] { "lavaBoss", "levelModuleController", "doubleRainbow", "santaIsComingAnime", "doorAnimation",
-			"playerTeleportPoint", "lavaRocksPool" }, f => (UnityEngine.Object)setup.GetType().GetField(f).GetValue(setup) == null);
-		Fill();
 		GpEditorDefaults();
-		root.AddComponent<GpLeaveEmpty>().Set(setup, missing);
 	}
 
 	// What some levels have besides the arena.
@@ -892,6 +888,7 @@ public static partial class Scenes
 			chimney.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
 			setup.chimneyON = GpObj("ChimneyOn", chimney.transform, Vector3.zero);
 			setup.chimneyOFF = GpObj("ChimneyOff", chimney.transform, Vector3.zero);
+			setup.chimneyON.SetActive(false);
 			setup.santaIsComingAnime = GpObj("SantaIsComing", t, new Vector3(0f, 15f, 0f)).AddComponent<Animation>();
 			for (int i = 1; i <= chain.Length; i++) setup.santaIsComingAnime.AddClip(new AnimationClip { name = "spawn" + i }, "spawn" + i);
 			setup.santaIsComingAnime.gameObject.SetActive(false);
@@ -972,32 +969,5 @@ public static partial class Scenes
 		go.AddComponent<NetworkView>();
 		go.AddComponent<NetworkEnemySync>();
 		if (kind == typeof(EnemySmall)) go.AddComponent<NetworkEnemySyncGC>();
-	}
-
-	// The filler gives every empty field an object; a level without these parts leaves them empty
-	// (done on Awake, after the scene's last fill, before LevelSetUp.Start hands them on).
-	class GpLeaveEmpty : MonoBehaviour
-	{
-		Component owner;
-		string[] fields;
-
-		public void Set(Component aOwner, params string[] aFields)
-		{
-			owner = aOwner;
-			fields = aFields;
-		}
-
-		void Awake()
-		{
-			foreach (string name in fields)
-			{
-				FieldInfo f = owner.GetType().GetField(name);
-				Component filled = f.GetValue(owner) as Component;
-				if (filled == null) continue;
-				filled.gameObject.SetActive(false);
-				Destroy(filled.gameObject);
-				f.SetValue(owner, null);
-			}
-		}
 	}
 }

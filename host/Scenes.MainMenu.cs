@@ -14,7 +14,7 @@ public static partial class Scenes
 	static Transform menus;
 	static Font menuFont;
 	static Material fontMaterial;
-	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider); the filler skips them too
+	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider)
 	static readonly string[] leftEmpty = { "slidingMenuGameCenter", "buttonGameCenter", "buttonAchievements", "buttonLeaderboards" };
 
 	static void BuildMainMenu()
@@ -34,6 +34,7 @@ public static partial class Scenes
 
 		MusicManager music = Add<MusicManager>("MusicManager");
 		music.gamePlayAudioSource = music.gameObject.AddComponent<AudioSource>();
+		music.gamePlayAudioSource.loop = true;
 		music.gamePlayAudioClip = new AudioClip { name = "MenuTheme" };
 		music.musicFadeInLength = music.musicFadeOutLength = 1f;
 		music.volumeGamePlayMusic = 1f;
@@ -201,6 +202,7 @@ public static partial class Scenes
 		unused.gameObject.SetActive(false);
 
 		foreach (GameObject o in Engine.AllObjects) SerializeLists(o);
+		Fill(menuView);
 	}
 
 	static Vector3 Slot(int i)

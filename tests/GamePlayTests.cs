@@ -65,6 +65,13 @@ public class GamePlayTests
 		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.Z, false);
 	}
 
+	// Bot: walks into the pit until dead.
+	void Die()
+	{
+		for (int i = 0; i < 1200 && Player.Alive; i++, host.Frames(1)) { Key(KeyCode.LeftArrow, Player.XForm.position.x > 0f); Key(KeyCode.RightArrow, Player.XForm.position.x < 0f); }
+		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false);
+	}
+
 	// Bots: walk to the muffin (or a place), jumping the pit and onto platforms and shooting enemies ahead.
 	void Fetch(int muffins)
 	{
@@ -94,7 +101,7 @@ public class GamePlayTests
 		Key(KeyCode.LeftArrow, false); Key(KeyCode.RightArrow, false); Key(KeyCode.UpArrow, false); Key(KeyCode.Z, false);
 	}
 
-	// A touch for one frame per phase (scroll-list items and drag buttons have no unique name to click).
+	// A touch for one frame per phase (scroll-list items have no unique name to click).
 	void Touch(Vector2 at, params TouchPhase[] phases)
 	{
 		foreach (TouchPhase phase in phases)
@@ -111,6 +118,7 @@ public class GamePlayTests
 	public void ThePlayerMovesJumpsAndShootsEnemiesThatWalkTurnAtWallsAndDieForXp()
 	{
 		Start(Lives);
+		Assert.Equal(new[] { Player }, UnityEngine.Object.FindObjectsOfType(typeof(PlayerController)));
 		float x = Player.XForm.position.x;
 		Do("key LeftArrow down, wait 0.3, key LeftArrow up");
 		Assert.InRange(x - Player.XForm.position.x, 1.5f, 2f);
@@ -288,6 +296,10 @@ public class GamePlayTests
 		Assert.Equal(1f, GamePlayController.Instance.GlobalEnemyPerkSlowdown);
 		Do("wait 5");
 		Assert.True(perkButton.gameObject.activeSelf);
+		// after a death the perk list has the keyboard focus again
+		Die();
+		Do("wait 4, click PopUpBackground, wait 1, press LeftArrow, click ButtonRestart, wait 1");
+		Assert.Equal(new[] { 0, 0, 1, 0, 0, 0 }, Enumerable.Range(0, 6).Select(i => Pref("PERK_" + i + CSPM)));
 	}
 
 	[Fact]
@@ -334,6 +346,15 @@ public class GamePlayTests
 		Assert.True(Player.Alive && Player.GodMode && Player.XForm.position.y >= 0f && Mathf.Abs(Mathf.Abs(Player.XForm.position.x) - 6f) < 0.5f);
 		Until(() => Inst.activeEnemies.Any(e => e.IsInRageMode), 1200);
 		Assert.True(Inst.activeEnemies.First(e => e.IsInRageMode).XForm.position.y > 10f, "an angry enemy comes in again at the top");
+		// the very first play ends in the pit: Return starts it over (the after-death screen has the focus), and
+		// after the next death Level Select shows the level's name and Play loads it
+		Die();
+		Do("wait 4, click PopUpBackground, wait 1, press Return");
+		Until(() => Player.Alive, 300);
+		Assert.True(Player.Alive);
+		Die();
+		Shows("text textMeshLevelName: Scene Meadow", Do("wait 4, click PopUpBackground, wait 1, click ButtonLevelSelect, frames 30, screen"));
+		Shows("[scene] Level_Meadow", Do("click buttonPlayLevelSelect, frames 60"));
 	}
 
 	[Fact]
@@ -367,6 +388,7 @@ public class GamePlayTests
 	public void ChristmasGiftsArePickedUpAndDeliveredToTheChimneyThenSantaBringsTheNext()
 	{
 		Start(Lives, "Level_Christmas");
+		Assert.False(GamePlayController.Instance.ChimneyON.activeSelf);
 		bool carried = false;
 		for (int tries = 0; tries < 3 && (Mode.MuffinsGathered == 0 || !Player.Alive); tries++)
 		{
@@ -387,18 +409,33 @@ public class GamePlayTests
 		Assert.Contains(Inst.muffinPools[0].Items, g => g.gameObject.activeSelf);
 	}
 
+	// Bot: fetches muffins (each makes the boss throw a rock that rolls into the pit) and waits on the left, until done.
+	void Rocks(Func<bool> done, int muffins)
+	{
+		for (int i = 0; i < muffins && !done(); i++)
+		{
+			if (!Player.Alive) Restart();
+			Fetch(1);
+			Walk(() => new Vector3(-8f, 0f, 0f), done, 300);
+		}
+	}
+
 	[Fact]
 	public void TheLavaBossTakesTheRocksThatFallIntoThePitAndItsDeathAdvancesThePrestigeRank()
 	{
 		Start(Lives, "Level_DemonGates");
-		Assert.NotNull(GamePlayController.Instance.Diablo);
-		for (int muffin = 0; muffin < 8 && Pref("PrestigeMode" + CS) != 1; muffin++)
-		{
-			if (!Player.Alive) Restart();
-			Fetch(1);
-			Walk(() => new Vector3(-8f, 0f, 0f), () => Pref("PrestigeMode" + CS) == 1, 300);
-		}
-		Assert.Equal(1, Pref("PrestigeMode" + CS));
+		GamePlayController.Instance.Diablo.ballHitsToKill = 2; // (the bot seldom lives through three rocks)
+		Transform health = GamePlayController.Instance.BossHealthBar.fill;
+		Func<bool> hit = () => health.localScale.x < 1f, prestige = () => Pref("PrestigeMode" + CS) == 1;
+		Rocks(hit, 8);
+		// one rock, then a death and a restart: the boss takes its full count again
+		Die();
+		Restart();
+		Assert.Equal(1f, health.localScale.x);
+		Rocks(hit, 8);
+		Assert.Equal(0.5f, health.localScale.x);
+		Rocks(prestige, 20);
+		Assert.True(prestige());
 		Shows("text Title: Prince Mode unlocked", Do("screen"));
 		for (int i = 0; i < 4 && Application.loadedLevelName == "GamePlay"; i++) Do("click PopUpBackground, wait 1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -433,18 +470,13 @@ public class GamePlayTests
 		Start("", null, "--gconst SteamBuild=false");
 		Do("wait 1, press Escape, click ButtonOptions, frames 15, click ButtonCustomizeControls, frames 15");
 		DraggButton jump = ((GUILayoutCreator)UnityEngine.Object.FindObjectOfType(typeof(GUILayoutCreator))).jump;
-		Vector2 from = OnScreen(jump);
-		Touch(from, TouchPhase.Began);
-		Touch(from + new Vector2(0f, 300f), TouchPhase.Moved, TouchPhase.Ended);
-		Do("frames 2, click ButtonPositionsBack, frames 15, click ButtonOptionsBack, frames 15, click ButtonResume, wait 4");
+		Do("drag JumpButton 0 300, click ButtonPositionsBack, frames 15, click ButtonOptionsBack, frames 15, click ButtonResume, wait 4");
 		Assert.Equal(1, Pref("rebel at device"));
 		Vector3 place = jump.transform.localPosition;
 		Assert.True(place.y > -2f, "dragged up to " + place);
 		Transform hudJump = GamePlayController.Instance.inputController.buttonJump;
 		Assert.Equal(place, hudJump.localPosition);
-		HostInput.SetTouches(new Touch { fingerId = 0, position = OnScreen(hudJump), phase = TouchPhase.Began });
-		Do("frames 10");
-		HostInput.SetTouches();
+		Do("click ButtonJump, frames 8");
 		Assert.True(Player.XForm.position.y > 1f, "the jump button there jumps");
 	}
 }

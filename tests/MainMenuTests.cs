@@ -55,7 +55,10 @@ public class MainMenuTests
 		string before = Do("buttonOptions, screen");
 		Assert.DoesNotContain("Checkmark_SOUND", before);
 		Assert.Contains("text Checkmark_MUSIC: [x]", before);
-		string after = Do("buttonSoundToggle, buttonMusicToggle, buttonVfxToggle, buttonJoystickUpToggle, buttonBluetoothToggle, screen");
+		Do("buttonSoundToggle, buttonVfxToggle, buttonJoystickUpToggle, buttonBluetoothToggle");
+		AudioSource music = MainMenuView.Instance.musicManager.gamePlayAudioSource;
+		Assert.True(music.isPlaying);
+		string after = Do("buttonMusicToggle, screen");
 		Assert.Contains("text Checkmark_SOUND: [x]", after);
 		Assert.DoesNotContain("Checkmark_MUSIC", after);
 		Assert.DoesNotContain("Checkmark_VOICEFX", after);
@@ -63,9 +66,11 @@ public class MainMenuTests
 		Assert.Contains("text Checkmark_BLUETOOTH: [x]", after);
 		Assert.Equal(new[] { 1, 0, 0, 1, 1 }, new[] { "SoundOn", "MusicOn", "VoiceFxOn", "JoystickUpJumps", "BluetoothArcadeOn" }.Select(Pref));
 		Assert.True(AudioUtils.SfxOn);
-		Assert.False(MainMenuView.Instance.musicManager.gamePlayAudioSource.isPlaying);
+		Assert.False(music.isPlaying);
 		Assert.False((bool)typeof(VoiceManager).GetField("vfxOn", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
 		Assert.True(InputPoller.jumpWithJoystickUp);
+		Do("buttonMusicToggle");
+		Assert.True(music.isPlaying);
 	}
 
 	[Fact]

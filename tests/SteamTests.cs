@@ -229,6 +229,7 @@ public class SteamTests
 			Assert.True(carol.Matchmaking.InviteUserToLobby(lobby, new SteamID(4242)));
 			string shown = "";
 			for (int i = 0; i < 10 && !shown.Contains("invited"); i++) shown = bob.Do("frames 3, screen");
+			Assert.Contains("text textTitle: Game invite", shown);
 			Assert.Contains("text textMessage: Carol invited you to play", shown);
 			Assert.Contains("Gathering the other player's data", bob.Do("buttonPositive, frames 4, screen"));
 			for (int i = 0; i < 100 && carol.Matchmaking.GetNumLobbyMembers(lobby) < 2; i++) Thread.Sleep(10);
