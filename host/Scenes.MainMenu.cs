@@ -14,7 +14,7 @@ public static partial class Scenes
 	static Transform menus;
 	static Font menuFont;
 	static Material fontMaterial;
-	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider)
+	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider); the filler skips them too
 	static readonly string[] leftEmpty = { "slidingMenuGameCenter", "buttonGameCenter", "buttonAchievements", "buttonLeaderboards" };
 
 	static void BuildMainMenu()
@@ -202,7 +202,6 @@ public static partial class Scenes
 		unused.gameObject.SetActive(false);
 
 		foreach (GameObject o in Engine.AllObjects) SerializeLists(o);
-		Fill(menuView);
 	}
 
 	static Vector3 Slot(int i)

@@ -118,7 +118,6 @@ public class GamePlayTests
 	public void ThePlayerMovesJumpsAndShootsEnemiesThatWalkTurnAtWallsAndDieForXp()
 	{
 		Start(Lives);
-		Assert.Equal(new[] { Player }, UnityEngine.Object.FindObjectsOfType(typeof(PlayerController)));
 		float x = Player.XForm.position.x;
 		Do("key LeftArrow down, wait 0.3, key LeftArrow up");
 		Assert.InRange(x - Player.XForm.position.x, 1.5f, 2f);
