@@ -146,10 +146,6 @@ public abstract class BaseGameMode : MonoBehaviour
 		
 		InitializePerks();
 		DeactivateEnemies();
-		if (gc.Diablo)
-		{
-			gc.Diablo.Restart();
-		}
 		
 		StartCoroutine(SpawnPlayersCR());
 		

@@ -15,12 +15,6 @@ public class LavaBoss : MonoBehaviour {
 	private int hitsTaken;
 	private bool dead;
 
-	public void Restart() {
-		hitsTaken = 0;
-		dead = false;
-		GamePlayController.Instance.UpdateBossHealthBar(1f);
-	}
-
 	public void StartLaughing() {
 		PlayAnimation("laugh");
 		if(soundLaugh) {

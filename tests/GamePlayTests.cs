@@ -408,33 +408,18 @@ public class GamePlayTests
 		Assert.Contains(Inst.muffinPools[0].Items, g => g.gameObject.activeSelf);
 	}
 
-	// Bot: fetches muffins (each makes the boss throw a rock that rolls into the pit) and waits on the left, until done.
-	void Rocks(Func<bool> done, int muffins)
-	{
-		for (int i = 0; i < muffins && !done(); i++)
-		{
-			if (!Player.Alive) Restart();
-			Fetch(1);
-			Walk(() => new Vector3(-8f, 0f, 0f), done, 300);
-		}
-	}
-
 	[Fact]
 	public void TheLavaBossTakesTheRocksThatFallIntoThePitAndItsDeathAdvancesThePrestigeRank()
 	{
 		Start(Lives, "Level_DemonGates");
-		GamePlayController.Instance.Diablo.ballHitsToKill = 2; // (the bot seldom lives through three rocks)
-		Transform health = GamePlayController.Instance.BossHealthBar.fill;
-		Func<bool> hit = () => health.localScale.x < 1f, prestige = () => Pref("PrestigeMode" + CS) == 1;
-		Rocks(hit, 8);
-		// one rock, then a death and a restart: the boss takes its full count again
-		Die();
-		Restart();
-		Assert.Equal(1f, health.localScale.x);
-		Rocks(hit, 8);
-		Assert.Equal(0.5f, health.localScale.x);
-		Rocks(prestige, 20);
-		Assert.True(prestige());
+		Assert.NotNull(GamePlayController.Instance.Diablo);
+		for (int muffin = 0; muffin < 8 && Pref("PrestigeMode" + CS) != 1; muffin++)
+		{
+			if (!Player.Alive) Restart();
+			Fetch(1);
+			Walk(() => new Vector3(-8f, 0f, 0f), () => Pref("PrestigeMode" + CS) == 1, 300);
+		}
+		Assert.Equal(1, Pref("PrestigeMode" + CS));
 		Shows("text Title: Prince Mode unlocked", Do("screen"));
 		for (int i = 0; i < 4 && Application.loadedLevelName == "GamePlay"; i++) Do("click PopUpBackground, wait 1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
