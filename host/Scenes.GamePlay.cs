@@ -46,6 +46,7 @@ public static partial class Scenes
 			loading.textTip = GpText("Tip", loading.transform, "");
 			loading.characterStatValues = GpTexts(loading.transform, "CharacterStat", 3);
 			loading.monsterStatValues = GpTexts(loading.transform, "MonsterStat", 3);
+			Fill(loading);
 		}
 
 		// kept across scenes (the first one stays, a later copy goes)
@@ -75,7 +76,6 @@ public static partial class Scenes
 		GpInstantiator();
 		gc.playerController = GpPlayerPrefab();
 
-		Fill();
 		GpEditorDefaults();
 	}
 
@@ -860,12 +860,7 @@ public static partial class Scenes
 		for (int i = 0; i < points.Length; i++) chain[i].nextMuffinSpawnPoints = Array.ConvertAll(next[i], n => chain[n]);
 
 		GpLevelParts(level, setup, chain);
-
-		string[] missing = Array.FindAll(new[] { "lavaBoss", "levelModuleController", "doubleRainbow", "santaIsComingAnime", "doorAnimation",
-			"playerTeleportPoint", "lavaRocksPool" }, f => (UnityEngine.Object)setup.GetType().GetField(f).GetValue(setup) == null);
-		Fill();
 		GpEditorDefaults();
-		root.AddComponent<GpLeaveEmpty>().Set(setup, missing);
 	}
 
 	// What some levels have besides the arena.
@@ -975,32 +970,5 @@ public static partial class Scenes
 		go.AddComponent<NetworkView>();
 		go.AddComponent<NetworkEnemySync>();
 		if (kind == typeof(EnemySmall)) go.AddComponent<NetworkEnemySyncGC>();
-	}
-
-	// The filler gives every empty field an object; a level without these parts leaves them empty
-	// (done on Awake, after the scene's last fill, before LevelSetUp.Start hands them on).
-	class GpLeaveEmpty : MonoBehaviour
-	{
-		Component owner;
-		string[] fields;
-
-		public void Set(Component aOwner, params string[] aFields)
-		{
-			owner = aOwner;
-			fields = aFields;
-		}
-
-		void Awake()
-		{
-			foreach (string name in fields)
-			{
-				FieldInfo f = owner.GetType().GetField(name);
-				Component filled = f.GetValue(owner) as Component;
-				if (filled == null) continue;
-				filled.gameObject.SetActive(false);
-				Destroy(filled.gameObject);
-				f.SetValue(owner, null);
-			}
-		}
 	}
 }

@@ -14,7 +14,7 @@ public static partial class Scenes
 	static Transform menus;
 	static Font menuFont;
 	static Material fontMaterial;
-	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider); the filler skips them too
+	// MainMenuView fields the desktop scene leaves empty (no GameCenter slider)
 	static readonly string[] leftEmpty = { "slidingMenuGameCenter", "buttonGameCenter", "buttonAchievements", "buttonLeaderboards" };
 
 	static void BuildMainMenu()
@@ -202,6 +202,7 @@ public static partial class Scenes
 		unused.gameObject.SetActive(false);
 
 		foreach (GameObject o in Engine.AllObjects) SerializeLists(o);
+		Fill(menuView);
 	}
 
 	static Vector3 Slot(int i)

@@ -2,7 +2,6 @@
 // objects with the project's components and sets the references its scripts look up (no scene files).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -37,9 +36,7 @@ public static partial class Scenes
 			Engine.Out.WriteLine("[host] no scene named " + name);
 			return;
 		}
-		before = new HashSet<GameObject>(Engine.AllObjects);
 		builder();
-		Fill();
 	}
 
 	/// <summary>A new scene object with the given components, under an optional parent.</summary>
@@ -57,42 +54,24 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// As the editor would have: every still-null public Component/GameObject field of a component
-	/// the scene's builder made gets a fresh object of that type, named after the field.
+	/// As the editor would have: each still-null public GameObject or engine Component field of the scripts a builder
+	/// passes (those whose parts it does not lay out one by one) gets a fresh object of that type, named after the field.
+	/// A field that names a game script links to another script: the builder sets it where the scene holds one, else
+	/// the game sets it at run time (a target, a loader) or it stays empty.
 	/// </summary>
-	static HashSet<GameObject> before;
-
-	static void Fill()
+	static void Fill(params Component[] scripts)
 	{
-		var built = Engine.AllObjects.Where(o => !before.Contains(o));
-		var queue = new Queue<Component>(built.SelectMany(o => o.GetComponents<Component>()));
-		int budget = 5000;
-		while (queue.Count > 0 && budget-- > 0)
-		{
-			Component c = queue.Dequeue();
-			if (c == null || c.GetType().Assembly == typeof(GameObject).Assembly) continue;
+		foreach (Component c in scripts)
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
-				if (f.IsInitOnly || leftEmpty.Contains(f.Name) || f.GetCustomAttribute<NonSerializedAttribute>() != null) continue;
+				if (f.IsInitOnly || f.GetCustomAttribute<NonSerializedAttribute>() != null) continue;
 				object value = f.GetValue(c);
 				if (value is UnityEngine.Object && (UnityEngine.Object)value != null) continue;
 				if (f.FieldType == typeof(GameObject))
 					f.SetValue(c, new GameObject(f.Name));
-				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
-				{
-					// a scene script or camera the field names is the one already in the scene
-					Component made = f.FieldType.Assembly == typeof(SplashScreen).Assembly || f.FieldType == typeof(Camera)
-						? (Component)UnityEngine.Object.FindObjectOfType(f.FieldType) : null;
-					if (made == null)
-					{
-						made = f.FieldType == typeof(Transform) ? new GameObject(f.Name).transform
-							: new GameObject(f.Name).AddComponent(f.FieldType);
-						queue.Enqueue(made);
-					}
-					f.SetValue(c, made);
-				}
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType.Assembly != typeof(SplashScreen).Assembly)
+					f.SetValue(c, f.FieldType == typeof(Transform) ? new GameObject(f.Name).transform : new GameObject(f.Name).AddComponent(f.FieldType));
 			}
-		}
 	}
 
 	// ---- the first scene: the splash screen ----
@@ -108,5 +87,6 @@ public static partial class Scenes
 		Obj("Steamworks", null, typeof(Steamworks));
 		Camera cam = Add<Camera>("Main Camera");
 		cam.tag = "MainCamera";
+		Fill(splash);
 	}
 }

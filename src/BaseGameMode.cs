@@ -146,6 +146,10 @@ public abstract class BaseGameMode : MonoBehaviour
 		
 		InitializePerks();
 		DeactivateEnemies();
+		if (gc.Diablo)
+		{
+			gc.Diablo.Restart();
+		}
 		
 		StartCoroutine(SpawnPlayersCR());
 		

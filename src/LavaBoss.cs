@@ -15,6 +15,12 @@ public class LavaBoss : MonoBehaviour {
 	private int hitsTaken;
 	private bool dead;
 
+	public void Restart() {
+		hitsTaken = 0;
+		dead = false;
+		GamePlayController.Instance.UpdateBossHealthBar(1f);
+	}
+
 	public void StartLaughing() {
 		PlayAnimation("laugh");
 		if(soundLaugh) {

@@ -86,15 +86,16 @@ public class GamePlayTests
 
 	void Walk(Func<Vector3> to, Func<bool> done, int frames = 3000)
 	{
-		for (int i = 0; i < frames && !done() && Player.gameObject.activeInHierarchy; i++)
+		for (int i = 0, jump = 0; i < frames && !done() && Player.gameObject.activeInHierarchy; i++, jump--)
 		{
 			Vector3 target = to();
 			float x = Player.XForm.position.x, dx = target == Vector3.zero ? 0f : target.x - x;
 			Key(KeyCode.LeftArrow, dx < -0.3f);
 			Key(KeyCode.RightArrow, dx > 0.3f);
-			bool pit = Mathf.Abs(x) > 2f && Mathf.Abs(x) < 3.5f && Mathf.Sign(dx) != Mathf.Sign(x);
+			bool pit = Mathf.Abs(x) > 1.9f && Mathf.Abs(x) < 2.5f && Mathf.Sign(dx) != Mathf.Sign(x);
 			bool up = target.y > Player.XForm.position.y + 1.5f && Mathf.Abs(dx) < 3f;
-			Key(KeyCode.UpArrow, (pit || up) && i % 30 < 15);
+			if ((pit || up) && jump < -15) jump = 15; // a full jump, then the key is up long enough to land
+			Key(KeyCode.UpArrow, jump > 0);
 			Key(KeyCode.Z, i % 8 < 4 && Inst.activeEnemies.Any(e => AtPlayersHeight(e) && Dx(e) * Player.Direction > 0f && Mathf.Abs(Dx(e)) < 6f));
 			host.Frames(1);
 		}
@@ -118,6 +119,7 @@ public class GamePlayTests
 	public void ThePlayerMovesJumpsAndShootsEnemiesThatWalkTurnAtWallsAndDieForXp()
 	{
 		Start(Lives);
+		Assert.Equal(new[] { Player }, UnityEngine.Object.FindObjectsOfType(typeof(PlayerController)));
 		float x = Player.XForm.position.x;
 		Do("key LeftArrow down, wait 0.3, key LeftArrow up");
 		Assert.InRange(x - Player.XForm.position.x, 1.5f, 2f);
@@ -130,7 +132,8 @@ public class GamePlayTests
 		Hunt(() => Mode.XpGathered > 0);
 		Assert.True(Mode.XpGathered >= 10, "xp " + Mode.XpGathered);
 
-		// an enemy walks until it turns at a wall (one that falls into the pit or dies meanwhile does not count)
+		// an enemy walks until it turns at a wall (one that falls into the pit, to come back at the top, or dies meanwhile
+		// does not count)
 		EnemyModel walker = null;
 		int direction = 0;
 		for (int tries = 0; tries < 5 && (walker == null || walker.MovementDirectionSign == direction); tries++)
@@ -138,7 +141,7 @@ public class GamePlayTests
 			Until(() => Inst.activeEnemies.Any(e => !e.IsDead), 600);
 			walker = Inst.activeEnemies.First(e => !e.IsDead);
 			direction = walker.MovementDirectionSign;
-			Until(() => walker.MovementDirectionSign != direction || !walker.gameObject.activeSelf || walker.IsDead, 600);
+			Until(() => walker.MovementDirectionSign != direction || !walker.gameObject.activeSelf || walker.IsDead || walker.XForm.position.y < -1f, 600);
 		}
 		Bounds body = walker.CharacterController.bounds;
 		Assert.True(Enumerable.Range(1, 9).Any(k => Physics.Raycast(new Vector3(body.center.x, body.min.y + body.size.y * k / 10f, 0f),
@@ -408,18 +411,35 @@ public class GamePlayTests
 		Assert.Contains(Inst.muffinPools[0].Items, g => g.gameObject.activeSelf);
 	}
 
+	// Bot: fetches muffins (each makes the boss throw a rock that rolls into the pit) and waits on the left, until done.
+	void Rocks(Func<bool> done, int muffins)
+	{
+		for (int i = 0; i < muffins && !done(); i++)
+		{
+			if (!Player.Alive) Restart();
+			Fetch(1);
+			Walk(() => new Vector3(-8f, 0f, 0f), done, 300);
+		}
+	}
+
 	[Fact]
 	public void TheLavaBossTakesTheRocksThatFallIntoThePitAndItsDeathAdvancesThePrestigeRank()
 	{
 		Start(Lives, "Level_DemonGates");
-		Assert.NotNull(GamePlayController.Instance.Diablo);
-		for (int muffin = 0; muffin < 8 && Pref("PrestigeMode" + CS) != 1; muffin++)
-		{
-			if (!Player.Alive) Restart();
-			Fetch(1);
-			Walk(() => new Vector3(-8f, 0f, 0f), () => Pref("PrestigeMode" + CS) == 1, 300);
-		}
-		Assert.Equal(1, Pref("PrestigeMode" + CS));
+		LavaBoss boss = GamePlayController.Instance.Diablo;
+		boss.ballHitsToKill = 10; // (more than the rocks still rolling when the player dies)
+		Transform health = GamePlayController.Instance.BossHealthBar.fill;
+		Func<bool> hit = () => health.localScale.x < 1f, prestige = () => Pref("PrestigeMode" + CS) == 1;
+		Rocks(hit, 8);
+		// some rocks, then a death and a restart: the boss takes its full count again
+		Die();
+		Restart();
+		Assert.Equal(1f, health.localScale.x);
+		Rocks(hit, 8);
+		Assert.Equal(1f - 1f / boss.ballHitsToKill, health.localScale.x, 3);
+		boss.ballHitsToKill = 2; // (the bot seldom lives through three rocks)
+		Rocks(prestige, 20);
+		Assert.True(prestige());
 		Shows("text Title: Prince Mode unlocked", Do("screen"));
 		for (int i = 0; i < 4 && Application.loadedLevelName == "GamePlay"; i++) Do("click PopUpBackground, wait 1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -441,10 +461,11 @@ public class GamePlayTests
 	public void KillsAndMuffinsReachTheAchievementsWhichAreSavedAndPostedToSteam()
 	{
 		Start(Lives + "TOTAL_COUNT" + CSPM + "=20", args: "--persona Tester");
-		Hunt(() => Mode.XpGathered > 0);
+		Hunt(() => Mode.KillCount > 0);
 		Until(() => !Player.Alive, 3600);
+		int muffins = Mode.MuffinsGathered; // (the hunt may pick one up)
 		Shows("[Steam] stat ", Do("wait 3"));
-		Assert.Equal(20, Pref(Achievements.ID_COLLECT_NR_MUFFINS_TOTAL_L1));
+		Assert.Equal(20 + muffins, Pref(Achievements.ID_COLLECT_NR_MUFFINS_TOTAL_L1));
 		Assert.True(Pref(Achievements.ID_KILL_NR_MONSTERS_TOTAL_L1) > 0);
 	}
 
