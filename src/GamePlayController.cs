@@ -323,7 +323,7 @@ public class GamePlayController : MonoBehaviour {
 			  && GConst.UNLOCK_ORDER[i] != PlayerType.CharacterType.PerkSlots
 			  && GConst.UNLOCK_ORDER[i] != PlayerType.CharacterType.Unknown) {
 				
-				string key = "CharacterUnlocked" + (PlayerType.CharacterType)i;
+				string key = "CharacterUnlocked" + GConst.UNLOCK_ORDER[i];
 
 				// unlocked characters
 				PrefKeeper.SetValueCSPM<bool>(key,true);

@@ -209,6 +209,10 @@ public class GamePlayTests
 				Fetch(1);
 			}
 			Assert.Equal(PlayerType.CharacterType.Cyclops, Player.CurrentPlayerCharacterType);
+			// a start with that lifetime total unlocks the card under its own name
+			Start(Lives + "TOTAL_COUNT" + CSPM + "=50");
+			Assert.Equal(1, Pref("CharacterUnlockedCyclops" + CSPM));
+			Assert.Equal(-1, Pref("CharacterUnlockedNinjaKitty" + CSPM));
 		}
 		finally { forest.levelUnlockAtMuffin = needed; }
 	}
