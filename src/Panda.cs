@@ -37,6 +37,9 @@ public class Panda : PlayerType {
 		if (shooting) {
 			StopCoroutine("AirAttack");
 			StopCoroutine("GroundAttack");
+			if(airSpinSound != null) {
+				AudioUtils.StopLoopingSound(owner.CachedAudioSource, airSpinSound);
+			}
 
 			shooting = false;
 			owner.ShouldApplyGravity = true;

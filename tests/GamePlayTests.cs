@@ -266,9 +266,14 @@ public class GamePlayTests
 		Assert.True(Player.GodMode);
 		Do("wait 1.5");
 		Assert.False(Player.GodMode);
+		// a switch during the air attack's spin stops the looping spin sound
+		AudioClip spin = ((Panda)Player.CurrentPlayerType).airSpinSound;
+		Do("key UpArrow down, frames 8, press Z, key UpArrow up");
+		Assert.True(Player.CachedAudioSource.isPlaying && Player.CachedAudioSource.clip == spin);
 
 		Player.ChangeWeaponLocal(PlayerType.CharacterType.Bull);
 		Do("wait 1.5");
+		Assert.False(Player.CachedAudioSource.isPlaying && Player.CachedAudioSource.clip == spin);
 		float x = Player.XForm.position.x;
 		Do("key Z down, wait 0.5");
 		Assert.True(Player.BullCharging);
