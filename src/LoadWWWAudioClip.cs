@@ -6,7 +6,7 @@ public class LoadWWWAudioClip : MonoBehaviour {
 	IEnumerator Start() {
 	string file = Application.dataPath+audioFileName;
 		if(!file.StartsWith("file://")){
-			file = "file:/" + file;
+			file = (file.StartsWith("/") ? "file://" : "file:/") + file;
 		}	
 		DebugMuffin.Log(file);
 		WWW www = new WWW (file);
