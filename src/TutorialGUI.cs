@@ -236,7 +236,7 @@ public class TutorialGUI : MonoBehaviour
 	{
 		showingGUI = true;
 		
-		psButtons = Instantiate(keyboardButtonsPrefab) as PSButtonsGUI;
+		psButtons = Instantiate(controllerOuyaButtonsPrefab) as PSButtonsGUI;
 		
 		MonoBehaviourExtensions.AddNewTextMeshesToLanguageUpdates(psButtons.gameObject);
 		psButtons.ShowButtonsGUI(true, true, true);
