@@ -63,7 +63,7 @@ public class AudioUtils
 		    source.volume = volume;
 		    source.rolloffMode = AudioRolloffMode.Linear;
 		    source.Play ();
-		    Object.Destroy (go, soundClip.length);
+		    Object.Destroy (go, soundClip.length / Mathf.Abs(pitch));
 	    }
 	}
 
