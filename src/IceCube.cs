@@ -215,12 +215,16 @@ public class IceCube : MonoBehaviour
 		if(gameObject.activeInHierarchy)
 		{
 			StopCoroutine("FreezeCR");
+			iTween.StopByName(gameObject, "IceShake");
+			xForm.localRotation = Quaternion.identity;
 			
 			if(breakSound)
 				AudioUtils.PlayClipAtPoint(breakSound, xForm.position);
 			
 			if(freezeTarget)
 			{
+				iTween.StopByName(freezeTarget.gameObject, "IceShake");
+				freezeTarget.XForm.localRotation = freezeTargetInitialRotation;
 				freezeTarget.Frozen = false;
 				
 				freezeTarget.SetEnemySpeedTo(1.0f);
