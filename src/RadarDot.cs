@@ -67,7 +67,7 @@ public class RadarDot : MonoBehaviour {
 			
 			yield return null;
 		}
-			
+		thisRenderer.enabled = false;
 	}
 	
 }
