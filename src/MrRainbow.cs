@@ -52,12 +52,15 @@ public class MrRainbow : PlayerType {
 			break;
 		case 1:
 			rainbowTrailRenderer.time = 0.2f;
+			rainbowTrailRenderer.gameObject.SetActive(true);
 			break;
 		case 2:
 			rainbowTrailRenderer.time = 0.3f;
+			rainbowTrailRenderer.gameObject.SetActive(true);
 			break;
 		case 3:
 			rainbowTrailRenderer.time = 0.4f;
+			rainbowTrailRenderer.gameObject.SetActive(true);
 			
 			break;
 		}
