@@ -18,6 +18,7 @@ public class SinglePlayer : BaseGameMode
     private bool tutorialUnspentPointsShown;
     private bool animateLevelSelectButton = false;
     private int draculaAppearCount;
+    private IEnumerator perkSlowDownCR;
     #endregion
 
     #region syncvar methods
@@ -208,9 +209,9 @@ public class SinglePlayer : BaseGameMode
     {
         gc.StopCoroutine("DisplayPerkButtonWhenSlowdownIsAvailableAgain");
 
-        StopCoroutine("ChangeGameSpeedCR");
         if(inSlowDownByPerk)
         {
+            StopCoroutine(perkSlowDownCR);
             gc.SetGlobalEnemyAnimationSpeed(1.0f, inSlowDownByPerk);
             
             gc.musicManager.FadePitch(1.0f, 0.1f);
@@ -1033,7 +1034,12 @@ public class SinglePlayer : BaseGameMode
 
     public override void ChangeGameSpeed(float slowdownTime, float enemySlowSpeed, bool slowedDownByPerk, int playerID = 0)
     {
-        StartCoroutine(ChangeGameSpeedCR(slowdownTime, enemySlowSpeed, slowedDownByPerk));
+        IEnumerator speedCR = ChangeGameSpeedCR(slowdownTime, enemySlowSpeed, slowedDownByPerk);
+        if (slowedDownByPerk)
+        {
+            perkSlowDownCR = speedCR;
+        }
+        StartCoroutine(speedCR);
     }
     
     protected override IEnumerator ChangeGameSpeedCR(float slowdownTime, float enemySlowSpeed, bool slowedDownByPerk)
