@@ -93,6 +93,7 @@ public class Portal : MonoBehaviour {
 
 	void ForceReactivate() {
 		StopCoroutine("DeactivationTimer");
+		portalAnimation.gameObject.SetActive(true);
 		activ = true;
 	}
 }
