@@ -48,7 +48,7 @@ public class Knight : PlayerType {
 		base.AnimationsInit ();
 		
 		if(anim) {
-			if(shootUpperMixingTransform) {
+			if(shootUpperMixingTransform && anim[animHeavyShoot]) {
 				anim[animHeavyShoot].AddMixingTransform(shootUpperMixingTransform, true);
 			}
 			
@@ -107,7 +107,7 @@ public class Knight : PlayerType {
 	}
 	
 	private void VisualAudioEffects() {
-		if(shootSound) {
+		if(heavyShootSound) {
 			AudioUtils.PlaySoundClip(owner.CachedAudioSource, heavyShootSound);
 		}
 		Vector2 shakeDetails = new Vector2(heavyCameraShake, heavyChargeTime/2f);
