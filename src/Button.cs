@@ -15,8 +15,9 @@ using UnityEngine;
 public class Button : MonoBehaviour {
 	
 	/// <summary>
-	/// Frame number of the latest click by any button; buttons updated later in that same frame
-	/// skip their input, so one touch cannot click two stacked buttons.
+	/// Frame number of the latest click, or press that starts a click animation, by any button;
+	/// buttons updated later in that same frame skip their input, so one touch cannot click two
+	/// stacked buttons.
 	/// </summary>
 	public static int lastButtonPressedAt;
 		
@@ -225,7 +226,8 @@ public class Button : MonoBehaviour {
 			{
 				if(touch.phase == TouchPhase.Began && InsideBoundaries(touch.position))
 				{
-					// Scale up/down and then execute code
+					// Scale up/down and then execute code; the frame guard is set now, not after the delay
+					lastButtonPressedAt = Time.frameCount;
 					StartCoroutine(ScaleUpDownAndExecute());
 				}
 			}

@@ -184,6 +184,16 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void OneTouchOnTwoStackedButtonsClicksOnlyOne()
+	{
+		Launch();
+		Do("buttonOptions");
+		MainMenuView.Instance.buttonMusicToggle.SetButtonBoundaries(MainMenuView.Instance.buttonSoundToggle.ButtonPixelBoundaries);
+		string shown = Do("buttonSoundToggle, screen");
+		Assert.NotEqual(shown.Contains("Checkmark_SOUND"), shown.Contains("Checkmark_MUSIC"));
+	}
+
+	[Fact]
 	public void CreditsAndTheBackButtonsReturnToTheMenuBefore()
 	{
 		Launch();
