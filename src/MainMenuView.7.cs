@@ -461,7 +461,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// Walks levels from the last one down, stopping above Level_Meadow, and adds up the monsters
 	/// of each locked level until the first unlocked level is met. For example, with
 	/// MONSTER_LIST_END at 20 and the last two levels locked holding 3 and 4 monsters, it returns
-	/// 13. If the locked count reaches MONSTER_LIST_END, it returns -1.
+	/// 12, the index of the last unlocked monster. If the locked count reaches MONSTER_LIST_END, it returns -1.
 	/// </summary>
 	private int GetLastUnlockedMonster()
 	{
@@ -479,7 +479,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 		if (lockedMonsterCount >= (int)MonsterType.MONSTER_LIST_END)
 			return -1;
-		return (int)MonsterType.MONSTER_LIST_END - lockedMonsterCount;
+		return (int)MonsterType.MONSTER_LIST_END - lockedMonsterCount - 1;
 	}
 
 	/// <summary>

@@ -181,6 +181,13 @@ public class MainMenuTests
 		Assert.Contains("[screen] scene GamePlay", shown);
 		Assert.Contains("text LOADING: Loading", shown);
 		Assert.Equal(2, Pref("LevelToLoad"));
+		// with every level unlocked, seed 171 draws the stats of the last monster of the list
+		Launch(string.Join(" ", GConst.levelInfo.Values.Select(l => "LevelUnlocked" + l.sceneName + "Slot_0_Mode_0=1")));
+		Do("buttonSinglePlayer");
+		Random.seed = 171;
+		Do("click buttonPlayLevelSelect");
+		while (Application.loadedLevelName != "GamePlay" && Time.frameCount < 300) host.Frames(1);
+		Assert.Contains("text textMonsterName: Beanstalk: flying", Do("screen"));
 	}
 
 	[Fact]
