@@ -96,9 +96,8 @@ public class Language : MonoBehaviour {
 				string line;
 				line = stringReader.ReadLine();
 	            // Header row: column 0 holds keys and each further cell a language name matched
-	            // against SystemLanguage.ToString(). RemoveEmptyEntries drops empty cells, so a
-	            // blank cell shifts later columns left.
-	            string[] words = line.Split(new char[] {'|'}, StringSplitOptions.RemoveEmptyEntries);
+	            // against SystemLanguage.ToString(). Empty cells are kept, so columns never shift.
+	            string[] words = line.Split(new char[] {'|'});
 	            int colIndex = -1;
 	            int nn = words.Length;
 				for(int i = 0; i < nn; i++){
@@ -119,7 +118,8 @@ public class Language : MonoBehaviour {
 				
 	            int lines = 0;
 	            while ((line = stringReader.ReadLine()) != null) {
-	                words = line.Split(new char[] {'|'}, StringSplitOptions.RemoveEmptyEntries);
+					if (line.Trim().Length == 0) continue;
+	                words = line.Split(new char[] {'|'});
 					// A literal backslash-n in the file becomes a real line break; on a duplicate
 					// key the first value is kept and an error logged.
 					string wordAtColIndex = words[colIndex].Replace("\\n","\n");
@@ -233,7 +233,7 @@ public class Language : MonoBehaviour {
 			}
 			// The first live mesh decides for all: if it already uses the new language's font,
 			// font, size and position work is skipped and only the texts are refreshed.
-			if(aSampleTM.font == correspondingFonts[colIndex]){
+			if(aSampleTM != null && aSampleTM.font == correspondingFonts[colIndex]){
 				languageTheSame = true;
 			}
 			

@@ -105,6 +105,25 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void ALanguagesFileWithABlankLineAndAnEmptyCellKeepsEachTextInItsColumn()
+	{
+		string original = Engine.ResourcesDir, dir = Path.Combine(Path.GetTempPath(), "host-test-" + Path.GetRandomFileName());
+		foreach (string file in Directory.GetFiles(original, "*", SearchOption.AllDirectories))
+			File.Copy(file, Directory.CreateDirectory(Path.GetDirectoryName(file.Replace(original, dir))).FullName + "/" + Path.GetFileName(file));
+		string[] rows = File.ReadAllLines(dir + "/Languages.txt");
+		File.WriteAllLines(dir + "/Languages.txt", rows.Take(1).Append("").Concat(rows.Skip(1).Select(r => r.StartsWith("OPTIONS|") ? "OPTIONS||Optionen" : r)));
+		Engine.ResourcesDir = dir;
+		try
+		{
+			Launch();
+			string shown = Do("screen");
+			Assert.Contains("text SINGLE_PLAYER: Single Player", shown);
+			Assert.DoesNotContain("Optionen", shown);
+		}
+		finally { Engine.ResourcesDir = original; }
+	}
+
+	[Fact]
 	public void SaveSlotLabelsShowEachSlotsProgressAndPickingOneStoresCharacterSlot()
 	{
 		Launch("PLAYER_LEVELSlot_1_Mode_0=3 TOTAL_COUNTSlot_1_Mode_0=42");
