@@ -63,6 +63,10 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 						Language.Instance.GetText(this.hostInfoMessagesReceived[i].maxLevelUnlockedName)
 					}), true);
 				}
+				for (int i = currentCount; i < aHostArray.Items.Count; i++)
+				{
+					aHostArray.Items[i].gameObject.SetActive(false);
+				}
 			}
 			aStatusTextMesh.gameObject.SetActive(currentCount == 0);
 			if (aStatusTextMesh.gameObject.activeInHierarchy)

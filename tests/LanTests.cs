@@ -137,6 +137,15 @@ public class LanTests : IDisposable
 	}
 
 	[Fact]
+	public void AHostThatStopsAnnouncingLeavesTheJoinList()
+	{
+		Peer host = Start(), client = Start();
+		Assert.Contains("text HostLabel: " + Name, Both((host, Versus + ", buttonCreateWifiServer, wait 1"), (client, Versus + ", buttonJoin, wait 0.6, screen"))[1]);
+		host.Do("quit");
+		Assert.DoesNotContain("HostLabel", client.Do("wait 1.1, screen"));
+	}
+
+	[Fact]
 	public void TypingTheLoopbackAddressConnects_AnInvalidAddressIsRefused()
 	{
 		Peer host = Start(), client = Start();
