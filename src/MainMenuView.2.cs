@@ -490,8 +490,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 		foreach (Button button in characterSlots.Items)
 		{
-			button.clicked += OnCharacterSlotPressed;
-
 			SetCharacterSlotText(button);
 		}
 		
@@ -559,7 +557,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		yield return null;
 		ShowOptionsMenu(false);
 		confirmGraphicsSettingsParent.SetActive(true);
-		StartCoroutine(DelayRevertQualitySettings());
+		StopCoroutine("DelayRevertQualitySettings");
+		StartCoroutine("DelayRevertQualitySettings");
 	}
 
 	private IEnumerator DelayRevertQualitySettings()
