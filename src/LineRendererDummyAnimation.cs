@@ -91,8 +91,8 @@ public class LineRendererDummyAnimation : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		intermediateSegments = new Vector3[lineSegmentCount];
-		tempControlPointsPositions = new Vector3[lineSegmentCount];
+		intermediateSegments = new Vector3[Mathf.Max(lineSegmentCount, dummyBezierPoints.Length)];
+		tempControlPointsPositions = new Vector3[Mathf.Max(lineSegmentCount, dummyBezierPoints.Length)];
 		increaseAmount = 1.0f /(float)lineSegmentCount;
 		lineRenderer.SetVertexCount(lineSegmentCount + 1);
 		

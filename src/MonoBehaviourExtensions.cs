@@ -19,7 +19,7 @@ public static class MonoBehaviourExtensions{
         int languageIndex = Language.Instance.GetIndex(Language.Instance.CurrentLanguage);
         foreach (TextMesh aTextMesh in textMeshes)
         {
-            if(aTextMesh.transform.parent.GetComponent<TextMesh>() == null){
+            if(aTextMesh.transform.parent == null || aTextMesh.transform.parent.GetComponent<TextMesh>() == null){
                 if(aTextMesh != null){            
                     Language.Instance.UpdateTextMesh(aTextMesh, languageIndex, true);
                     string cleanName = aTextMesh.CleanName();

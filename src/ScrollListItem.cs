@@ -81,6 +81,7 @@ public class ScrollListItem : MonoBehaviour
 			{
 				textRenderers = textMesh.GetComponentsInChildren<Renderer>(true);
 			}
+			initialized = true;
 		}
 	}
 	
@@ -306,7 +307,13 @@ public class ScrollListItem : MonoBehaviour
 	public TextMesh ItemTextMesh{
 		get{
 			if( textMesh == null)
+			{
 				textMesh = GetComponentInChildren<TextMesh>();
+				if (textMesh)
+				{
+					textRenderers = textMesh.GetComponentsInChildren<Renderer>(true);
+				}
+			}
 			
 			return textMesh;
 		}
