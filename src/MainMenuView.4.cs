@@ -71,7 +71,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			
 			buttonPlayLevelSelectSTEAM.gameObject.SetActive(false);
 			levelPreviewSTEAMParent.gameObject.SetActive(false);
-			textMeshPlayerInfoSTEAM.gameObject.SetActive(false);
+			textMeshPlayerInfoSTEAM.gameObject.SetActive(true);
 
 			GeneralPurposeVariables.STEAMopponentName = null;
 
@@ -447,7 +447,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		if (activateICloudIcon)
 		{
 			float time = 3.0f;
-			while (time >= 0.0f || !GeneralPurposeVariables.ReceivedUpdatesFromICloud)
+			while (time >= 0.0f && !GeneralPurposeVariables.ReceivedUpdatesFromICloud)
 			{
 				yield return null;
 				time -= Time.deltaTime;

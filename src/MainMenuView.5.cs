@@ -708,7 +708,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 
             if (Network.isServer)
             {
-                if (Network.connections.Length >= 0)
+                if (Network.connections.Length > 0)
                 {
                     DebugConsole.LogRenrania(PrefsWriter.PlayMode.ToString());
 
@@ -808,7 +808,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
             }
             else
             {
-                TextMeshExtensions.DisplayTextMessage(textMeshNetworkRelatedMessages, this, 1, "Unlock with " + GConst.levelInfo[(GConst.Level)(selectedLevelIndex)].levelUnlockAtMuffin + " at level " + selectedLevelIndex);
+                TextMeshExtensions.DisplayTextMessage(textMeshNetworkRelatedMessages, this, 1, "Unlock with " + GConst.levelInfo[(GConst.Level)(selectedLevelIndex+2)].levelUnlockAtMuffin + " at level " + selectedLevelIndex);
             }
         }
     }
