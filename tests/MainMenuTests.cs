@@ -105,6 +105,25 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void ALanguagesFileWithABlankLineAndAnEmptyCellKeepsEachTextInItsColumn()
+	{
+		string original = Engine.ResourcesDir, dir = Path.Combine(Path.GetTempPath(), "host-test-" + Path.GetRandomFileName());
+		foreach (string file in Directory.GetFiles(original, "*", SearchOption.AllDirectories))
+			File.Copy(file, Directory.CreateDirectory(Path.GetDirectoryName(file.Replace(original, dir))).FullName + "/" + Path.GetFileName(file));
+		string[] rows = File.ReadAllLines(dir + "/Languages.txt");
+		File.WriteAllLines(dir + "/Languages.txt", rows.Take(1).Append("").Concat(rows.Skip(1).Select(r => r.StartsWith("OPTIONS|") ? "OPTIONS||Optionen" : r)));
+		Engine.ResourcesDir = dir;
+		try
+		{
+			Launch();
+			string shown = Do("screen");
+			Assert.Contains("text SINGLE_PLAYER: Single Player", shown);
+			Assert.DoesNotContain("Optionen", shown);
+		}
+		finally { Engine.ResourcesDir = original; }
+	}
+
+	[Fact]
 	public void SaveSlotLabelsShowEachSlotsProgressAndPickingOneStoresCharacterSlot()
 	{
 		Launch("PLAYER_LEVELSlot_1_Mode_0=3 TOTAL_COUNTSlot_1_Mode_0=42");
@@ -181,6 +200,23 @@ public class MainMenuTests
 		Assert.Contains("[screen] scene GamePlay", shown);
 		Assert.Contains("text LOADING: Loading", shown);
 		Assert.Equal(2, Pref("LevelToLoad"));
+		// with every level unlocked, seed 171 draws the stats of the last monster of the list
+		Launch(string.Join(" ", GConst.levelInfo.Values.Select(l => "LevelUnlocked" + l.sceneName + "Slot_0_Mode_0=1")));
+		Do("buttonSinglePlayer");
+		Random.seed = 171;
+		Do("click buttonPlayLevelSelect");
+		while (Application.loadedLevelName != "GamePlay" && Time.frameCount < 300) host.Frames(1);
+		Assert.Contains("text textMonsterName: Beanstalk: flying", Do("screen"));
+	}
+
+	[Fact]
+	public void OneTouchOnTwoStackedButtonsClicksOnlyOne()
+	{
+		Launch();
+		Do("buttonOptions");
+		MainMenuView.Instance.buttonMusicToggle.SetButtonBoundaries(MainMenuView.Instance.buttonSoundToggle.ButtonPixelBoundaries);
+		string shown = Do("buttonSoundToggle, screen");
+		Assert.NotEqual(shown.Contains("Checkmark_SOUND"), shown.Contains("Checkmark_MUSIC"));
 	}
 
 	[Fact]
