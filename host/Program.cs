@@ -45,6 +45,7 @@ public class HostRunner
 				case "--persona": ManagedSteam.Steam.PersonaName = value; i++; break;
 				case "--steamid": ManagedSteam.Steam.UserId = ulong.Parse(value); i++; break;
 				case "--steamport": ManagedSteam.Steam.HubPort = int.Parse(value); i++; break;
+				case "--joystick": HostInput.JoystickNames = new[] { value }; i++; break;
 				default: output.WriteLine("[host] unknown option: " + args[i]); break;
 			}
 		}

@@ -130,9 +130,9 @@ public class JoyStickInputHelper {
     	// Left.
     	cInput.allowDuplicates = true;
 		if(GConst.SteamBuild){
-			// Steam passes DownArrow with Joy1 Axis 7+ as the up pair and UpArrow with Axis 7- as
+			// Both builds pass DownArrow with Joy1 Axis 7+ as the up pair and UpArrow with Axis 7- as
 			// the down pair, so UpArrow feeds DownNAV, pulls VerticalNAV negative and yields
-			// upNavigation; the call below swaps only the arrow keys.
+			// upNavigation.
 			SetControl(
 				"LeftArrow", "Joy1 Axis 6-",
 				"RightArrow", "Joy1 Axis 6+",
@@ -150,8 +150,8 @@ public class JoyStickInputHelper {
 			SetControl(
 				"LeftArrow", "Joy1 Axis 6-",
 				"RightArrow", "Joy1 Axis 6+",
-				"UpArrow", "Joy1 Axis 7+",
-				"DownArrow", "Joy1 Axis 7-",
+				"DownArrow", "Joy1 Axis 7+",
+				"UpArrow", "Joy1 Axis 7-",
 				"Return",
 				"Escape",
 				"UpArrow", "Joystick1Button0",
@@ -222,7 +222,7 @@ public class JoyStickInputHelper {
 		// Game Controls
 		cInput.ChangeKey("Jump", "UpArrow", "Joystick1Button2");
 		cInput.ChangeKey("Shoot", "Z", "Joystick1Button3");
-		cInput.ChangeKey("Perk", "Space", "Joystick1Button2");
+		cInput.ChangeKey("Perk", "Space", "Joystick1Button1");
 		cInput.ChangeKey("Pause", "Escape", "Joystick1Button12");
 		cInput.ChangeKey("Left", "LeftArrow", "Joy1 Axis 1-");
 		cInput.ChangeKey("Right", "RightArrow", "Joy1 Axis 1+");
@@ -230,14 +230,14 @@ public class JoyStickInputHelper {
 	
 	/// <summary>
 	/// Unlike the other two mappings, navigation and movement use Axis 5 and 6, and UpNAV takes
-	/// UpArrow with Axis 6-.
+	/// DownArrow with Axis 6-.
 	/// </summary>
 	public static void SetupLogitechController() {
 		// Nav Controls
 		cInput.ChangeKey("LeftNAV", "LeftArrow", "Joy1 Axis 5-");
 		cInput.ChangeKey("RightNAV", "RightArrow", "Joy1 Axis 5+");
-		cInput.ChangeKey("UpNAV", "UpArrow", "Joy1 Axis 6-");
-		cInput.ChangeKey("DownNAV", "DownArrow", "Joy1 Axis 6+");
+		cInput.ChangeKey("UpNAV", "DownArrow", "Joy1 Axis 6-");
+		cInput.ChangeKey("DownNAV", "UpArrow", "Joy1 Axis 6+");
 		cInput.ChangeKey("SelectNAV", "Return", "Joystick1Button1");
 		cInput.ChangeKey("BackNAV", "Escape", "Joystick1Button2");
 		// Game Controls

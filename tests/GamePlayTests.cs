@@ -282,7 +282,7 @@ public class GamePlayTests
 	[Fact]
 	public void PerksChosenAfterDeathAreSavedAndTheSlowDownPerkSlowsEnemiesWithACooldown()
 	{
-		Start(Lives + "PerkSlots" + CSPM + "=3");
+		Start(Lives + "PerkSlots" + CSPM + "=3", null, "--joystick Gamepad");
 		Shows("text Text: Perk 3", Do("screen"));
 		Touch(OnScreen(UnityEngine.Object.FindObjectsOfType(typeof(ScrollListItem)).Cast<ScrollListItem>().First(i => i.textMesh.text == "Perk 3")),
 			TouchPhase.Began, TouchPhase.Ended);
@@ -291,6 +291,9 @@ public class GamePlayTests
 		Assert.True(Player.ActivePerk[3]);
 		Transform perkButton = GamePlayController.Instance.inputController.buttonPerk;
 		Assert.True(perkButton.gameObject.activeSelf);
+		Do("key Joystick1Button2 down, frames 15, key Joystick1Button2 up");
+		Assert.True(Player.XForm.position.y > 2f, "a generic pad's jump button jumps");
+		Assert.Equal(1f, GamePlayController.Instance.GlobalEnemyPerkSlowdown);
 		Do("press Space");
 		Assert.Equal(0.5f, GamePlayController.Instance.GlobalEnemyPerkSlowdown);
 		Assert.False(perkButton.gameObject.activeSelf);
@@ -319,6 +322,15 @@ public class GamePlayTests
 		Assert.Equal(1, Pref("Knight" + CSPM));
 		Shows("button ButtonLevelSelect", Do("click CardKnight, wait 1, click ButtonUpgradeBack, frames 15, screen"));
 		Shows("[scene] MainMenu", Do("click ButtonLevelSelect, frames 15"));
+	}
+
+	[Fact]
+	public void WithoutSteamTheUpArrowZoomsTheUpgradeCardOutAndLeavesTheUpgradeScreen()
+	{
+		Start("PerkSlots" + CSPM + "=1", null, "--gconst SteamBuild=false");
+		Do("click ButtonLevelUpCharacters, frames 15, click CardKnight, wait 1");
+		Shows("button ButtonUpgradeBack", Do("press UpArrow, wait 1, screen"));
+		Shows("button ButtonLevelUpCharacters", Do("press UpArrow, frames 15, screen"));
 	}
 
 	[Fact]
