@@ -246,7 +246,7 @@ public class Achievements
         {
 			if (currentLeaderboard.Key != string.Empty)
 			{
-				Steamworks.SteamInterface.Stats.UploadLeaderboardScore(result.Leaderboard, LeaderboardUploadScoreMethod.KeepBest, currentLeaderboard.Value, new int[1]);
+				Steamworks.SteamInterface.Stats.UploadLeaderboardScore(result.Leaderboard, LeaderboardUploadScoreMethod.KeepBest, leaderboardsToPostTo[currentLeaderboard.Key], new int[1]);
 				leaderboardsToPostTo.Remove(currentLeaderboard.Key);
 				if (leaderboardsToPostTo.Count > 0)
 				{	
@@ -266,7 +266,8 @@ public class Achievements
 		}
 		else
 		{
-			//If there is IO error, don't retry.
+			//If there is IO error, don't retry now: the score stays queued for the next post.
+			postingLeaderboard = false;
 		}
 	}
 	
