@@ -115,6 +115,7 @@ public class SteamController : MonoBehaviour
 
 		public void OnDestroy ()
 		{
+				Steamworks.CleanupLibrary -= CleanUp;
 				if (GConst.SteamBuild && Steamworks.SteamInterface != null) {
 						Steamworks.SteamInterface.Matchmaking.LobbyChatUpdate -= OnLobbyChatUpdated;
 						Steamworks.SteamInterface.Matchmaking.LobbyMatchListResult -= OnLobbiesReceived;
@@ -262,7 +263,7 @@ public class SteamController : MonoBehaviour
 		private IEnumerator WaitToLeaveLobby ()
 		{
 				DebugConsole.Log ("Leave Lobby 1");
-				while (!leaveLobbyInGame || !leaveLobbyInGameAck) {
+				while ((!leaveLobbyInGame || !leaveLobbyInGameAck) && Steamworks.SteamInterface.Matchmaking.GetNumLobbyMembers (lobbyId) > 1) {
 						yield return new WaitForSeconds (0.3f);
 						SendStringMessage ("LeaveLobbySTEAM", string.Empty);
 				}
