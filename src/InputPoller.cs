@@ -3,6 +3,7 @@ using UnityEngine;
 public class InputPoller {
 	private static MogaButtonState oldMogaState;   
 	private static iCadeState oldiCadeState = iCadeBinding.state;
+	private static iCadeState newiCadeState = iCadeBinding.state;
 	public static bool jumpWithJoystickUp = false;
 	private bool oldMogaButton;
 	private bool oldMogaJoystickUp;
@@ -37,15 +38,20 @@ public class InputPoller {
 	}
 
 	public static bool GetiCadeButtonDown(ActionButtons actionButton) {
+		if (Time.frameCount > lastFrameInputRead) {
+			oldiCadeState = newiCadeState;
+			newiCadeState = iCadeBinding.state;
+			lastFrameInputRead = Time.frameCount;
+		}
 		switch ( actionButton ) {
 		case ActionButtons.Jump:
-			return ( !oldiCadeState.ButtonH && iCadeBinding.state.ButtonH ) || ( !oldiCadeState.JoystickUp && iCadeBinding.state.JoystickUp && jumpWithJoystickUp );
+			return ( !oldiCadeState.ButtonH && newiCadeState.ButtonH ) || ( !oldiCadeState.JoystickUp && newiCadeState.JoystickUp && jumpWithJoystickUp );
 		
 		case ActionButtons.Perk:
-			return !oldiCadeState.ButtonG && iCadeBinding.state.ButtonG;
+			return !oldiCadeState.ButtonG && newiCadeState.ButtonG;
 		
 		case ActionButtons.Pause:
-			return !oldiCadeState.ButtonA && iCadeBinding.state.ButtonA;
+			return !oldiCadeState.ButtonA && newiCadeState.ButtonA;
 		}
 		return false;
 	}

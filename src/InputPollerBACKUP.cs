@@ -3,6 +3,7 @@ using UnityEngine;
 public class InputPollerBACKUP {
 	private static MogaButtonState oldMogaState;   
 	private static iCadeState oldiCadeState = iCadeBinding.state;
+	private static iCadeState newiCadeState = iCadeBinding.state;
 	public static bool jumpWithJoystickUp = false;
 	private bool oldMogaButton;
 	private bool oldMogaJoystickUp;
@@ -39,15 +40,20 @@ public class InputPollerBACKUP {
 	}
 
 	public static bool GetiCadeButtonDown(ActionButtons actionButton) {
+		if (Time.frameCount > lastFrameInputRead) {
+			oldiCadeState = newiCadeState;
+			newiCadeState = iCadeBinding.state;
+			lastFrameInputRead = Time.frameCount;
+		}
 		switch ( actionButton ) {
 		case ActionButtons.Jump:
-			return ( !oldiCadeState.ButtonH && iCadeBinding.state.ButtonH ) || ( !oldiCadeState.JoystickUp && iCadeBinding.state.JoystickUp && jumpWithJoystickUp );
+			return ( !oldiCadeState.ButtonH && newiCadeState.ButtonH ) || ( !oldiCadeState.JoystickUp && newiCadeState.JoystickUp && jumpWithJoystickUp );
 		
 		case ActionButtons.Perk:
-			return !oldiCadeState.ButtonG && iCadeBinding.state.ButtonG;
+			return !oldiCadeState.ButtonG && newiCadeState.ButtonG;
 		
 		case ActionButtons.Pause:
-			return !oldiCadeState.ButtonA && iCadeBinding.state.ButtonA;
+			return !oldiCadeState.ButtonA && newiCadeState.ButtonA;
 		}
 		return false;
 	}
