@@ -247,6 +247,7 @@ public class InputController : MonoBehaviour {
 		pressingZoomInButton = false;
 		pressingZoomOutButton = false;
 		holdingJumpButton = false;
+		zoomDistance = 0f;
 		for ( int i = 0; i < touchCount; ++i ) {
 
 			touch = Input.GetTouch(i);
@@ -291,8 +292,6 @@ public class InputController : MonoBehaviour {
 		}
 		
 		if ( touchCount == 2 && !touchedUI) {
-			zoomDistance = 0f;
-			
 			touch1 = Input.GetTouch(0);
 			touch2 = Input.GetTouch(1);
 			

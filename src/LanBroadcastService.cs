@@ -126,8 +126,8 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
     }
     void StartSearching()
     {
-        BeginAsyncReceive();
         currentState = enuState.Searching;
+        BeginAsyncReceive();
         strMessage = "Searching for other players, on port: " + port;
     }
     void StopSearching()

@@ -98,7 +98,7 @@ public class NetworkPlayerSync : MonoBehaviour {
 				
 				// check if we just need to set the position
 				positionDifferenceThreshold = (deltaTime*PLAYER_MOVEMENT_SPEED_PER_SECOND)*(deltaTime*PLAYER_MOVEMENT_SPEED_PER_SECOND);
-				if(positionSqrtDistance < positionDifferenceThreshold || oldPosition.x == newPosition.x) {
+				if(positionSqrtDistance < positionDifferenceThreshold || oldPosition == newPosition) {
 					// if it is a static remotely controlled player also just set the position
 					pc.Position = positionReceived;
 				}
