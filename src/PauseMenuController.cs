@@ -272,9 +272,9 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 	{
 		if (ConditionalCompile.UseButtonNavigation)
 		{
-			ScrollListNavElement component = aScrollList.GetComponent<ScrollListNavElement>();
-			component.Selected = true;
-			component.UpdateAppearanceBasedOnSelected();
+			ScrollListNavElement navElement = aScrollList.GetComponent<ScrollListNavElement>();
+			navElement.Selected = true;
+			navElement.UpdateAppearanceBasedOnSelected();
 			if (aScrollList.SelectedItem != null)
 			{
 				aScrollList.SelectedItem.SetHighlightEnabled(false);
@@ -531,8 +531,8 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnbuttonSoundTogglePressed(object sender, EventArgs ea)
 	{
-		bool flag = PrefsWriter.GetValue<bool>("SoundOn", true);
-		PrefsWriter.SetValue<bool>("SoundOn", !flag);
+		bool soundOn = PrefsWriter.GetValue<bool>("SoundOn", true);
+		PrefsWriter.SetValue<bool>("SoundOn", !soundOn);
 		AudioUtils.SfxOn = PrefsWriter.GetValue<bool>("SoundOn", true);
 		this.buttonSoundToggle.buttonText.SetText((!PrefsWriter.GetValue<bool>("SoundOn", true)) ? (Language.Instance.GetText("SOUND") + "\n" + Language.Instance.GetText("OFF")) : (Language.Instance.GetText("SOUND") + "\n" + Language.Instance.GetText("ON")), true);
 		if (PrefsWriter.GetValue<bool>("SoundOn", true))
@@ -549,11 +549,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnbuttonMusicTogglePressed(object sender, EventArgs ea)
 	{
-		bool flag = PrefsWriter.GetValue<bool>("MusicOn", true);
-		bool flag2 = !flag;
-		PrefsWriter.SetValue<bool>("MusicOn", flag2);
-		MusicManager.MusicOn = flag2;
-		if (flag2)
+		bool musicOn = !PrefsWriter.GetValue<bool>("MusicOn", true);
+		PrefsWriter.SetValue<bool>("MusicOn", musicOn);
+		MusicManager.MusicOn = musicOn;
+		if (musicOn)
 		{
 			Analytics.logEvent("SETTINGS", "MUSIC", "ON");
 			GamePlayController.Instance.musicManager.StopCoroutine("FadeGameplayMusic");
@@ -571,11 +570,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnbuttonVoiceFXTogglePressed(object sender, EventArgs ea)
 	{
-		bool flag = PrefsWriter.GetValue<bool>("VoiceFxOn", true);
-		bool flag2 = !flag;
-		PrefsWriter.SetValue<bool>("VoiceFxOn", flag2);
-		VoiceManager.VfxOn = flag2;
-		if (flag2)
+		bool voiceFxOn = !PrefsWriter.GetValue<bool>("VoiceFxOn", true);
+		PrefsWriter.SetValue<bool>("VoiceFxOn", voiceFxOn);
+		VoiceManager.VfxOn = voiceFxOn;
+		if (voiceFxOn)
 		{
 			Analytics.logEvent("SETTINGS", "VOICEFX", "ON");
 		}
@@ -618,10 +616,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		this.buttonBackButtonPositions.transform.parent.gameObject.SetActive(p);
 		if (p)
 		{
-			GUILayoutCreator component = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
-			if (component)
+			GUILayoutCreator layoutCreator = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
+			if (layoutCreator)
 			{
-				component.Init();
+				layoutCreator.Init();
 			}
 			else
 			{
@@ -696,10 +694,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnbuttonResetButtonPositionsPressed(object sender, EventArgs ea)
 	{
-		GUILayoutCreator component = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
-		if (component)
+		GUILayoutCreator layoutCreator = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
+		if (layoutCreator)
 		{
-			component.LoadDefaultButtonPosFromPref();
+			layoutCreator.LoadDefaultButtonPosFromPref();
 		}
 		else
 		{
@@ -709,10 +707,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnbuttonBackButtonPositionsPressed(object sender, EventArgs ea)
 	{
-		GUILayoutCreator component = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
-		if (component)
+		GUILayoutCreator layoutCreator = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
+		if (layoutCreator)
 		{
-			component.CalculateColidersAndSaveButtonsPositions();
+			layoutCreator.CalculateColidersAndSaveButtonsPositions();
 			(GamePlayController.Instance.inputController.mainGUILayouts[2] as CustomGUILayout).ReadPostionFromPrefs();
 			GamePlayController.Instance.inputController.InitUIControlsBounds();
 		}
@@ -1263,9 +1261,8 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnButtonBluetoothTogglePressed(object sender, EventArgs ea)
 	{
-		bool flag = PrefsWriter.GetValue<bool>("BluetoothArcadeOn", false);
-		bool flag2 = !flag;
-		PrefsWriter.SetValue<bool>("BluetoothArcadeOn", flag2);
+		bool bluetoothArcadeOn = !PrefsWriter.GetValue<bool>("BluetoothArcadeOn", false);
+		PrefsWriter.SetValue<bool>("BluetoothArcadeOn", bluetoothArcadeOn);
 		this.buttonBluetoothToggle.buttonText.SetText((!PrefsWriter.GetValue<bool>("BluetoothArcadeOn", true)) ? (Language.Instance.GetText("BLUETOOTH") + "\n" + Language.Instance.GetText("OFF")) : (Language.Instance.GetText("BLUETOOTH") + "\n" + Language.Instance.GetText("ARCADE")), true);
 	}
 
