@@ -444,8 +444,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		this.LoadSelectedPerksFromPrefs();
 		if (this.perkScrollList1.gameObject.activeInHierarchy)
 		{
-			PerkType perkType = this.perkSelected1;
-			switch (perkType)
+			switch (this.perkSelected1)
 			{
 			case PerkType.None:
 				this.perkScrollList1.ScrollPosition = 1f;
@@ -457,8 +456,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		}
 		if (this.perkScrollList2.gameObject.activeInHierarchy)
 		{
-			PerkType perkType = this.perkSelected2;
-			switch (perkType)
+			switch (this.perkSelected2)
 			{
 			case PerkType.None:
 				this.perkScrollList2.ScrollPosition = 1f;
@@ -643,9 +641,9 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private void OnSceneExit()
 	{
-		int num = GamePlayController.Instance.PrefKeeper.MuffinCount;
-		AchievementManager.AchTotalMuffinsCollected(num);
-		Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffins, num, false);
+		int muffinCount = GamePlayController.Instance.PrefKeeper.MuffinCount;
+		AchievementManager.AchTotalMuffinsCollected(muffinCount);
+		Achievements.PostLeaderboardResult(Achievements.Leaderboard.TotalMuffins, muffinCount, false);
 		if (PrefsWriter.PlayMode != PlayMode.MultiplayerCOOPLocal)
 		{
 			this.PostLeaderBoardHighScore(GamePlayController.Instance.PrefKeeper.LevelHighScore);
@@ -656,28 +654,28 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 	{
 		this.MuffinCountSet(GamePlayController.Handler.MuffinsGathered);
 		int playerLevel = GamePlayController.Instance.PrefKeeper.PlayerLevel;
-		int num;
-		int num2;
+		int baseXp;
+		int totalXp;
 		if (GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier < 1f)
 		{
-			num = Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
-			num2 = num;
+			baseXp = Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+			totalXp = baseXp;
 		}
 		else
 		{
-			num = GamePlayController.Handler.XpGathered;
-			num2 = Mathf.CeilToInt((float)num * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+			baseXp = GamePlayController.Handler.XpGathered;
+			totalXp = Mathf.CeilToInt((float)baseXp * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
 		}
 		if (GamePlayController.Instance.playerController.PrestigeModeLevel > 0)
 		{
-			num2 += Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * GConst.PRESTIGE_MODE_MULTIPLIER[GamePlayController.Instance.playerController.PrestigeModeLevel - 1] - (float)GamePlayController.Handler.XpGathered);
+			totalXp += Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * GConst.PRESTIGE_MODE_MULTIPLIER[GamePlayController.Instance.playerController.PrestigeModeLevel - 1] - (float)GamePlayController.Handler.XpGathered);
 		}
 		if (GamePlayController.Handler is MultiPlayerGC || GamePlayController.Handler is MultiplayerSTEAM)
 		{
-			num2 += Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * 1.2f - (float)GamePlayController.Handler.XpGathered);
+			totalXp += Mathf.CeilToInt((float)GamePlayController.Handler.XpGathered * 1.2f - (float)GamePlayController.Handler.XpGathered);
 		}
-		int value = GamePlayController.Instance.PrefKeeper.XP;
-		this.UpdatePointsAndStuff(playerLevel, num2 + value);
+		int storedXp = GamePlayController.Instance.PrefKeeper.XP;
+		this.UpdatePointsAndStuff(playerLevel, totalXp + storedXp);
 	}
 
 	private void OnbuttonQuitYesPressed(object sender, EventArgs ea)
@@ -1199,10 +1197,10 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 			{
 				GamePlayController.Handler.OnWritePerksToPrefs("PERK_" + i, 0);
 			}
-			int num = this.PerksUnlocked();
-			if (num > 0)
+			int perkTypeLimit = this.PerksUnlocked();
+			if (perkTypeLimit > 0)
 			{
-				num++;
+				perkTypeLimit++;
 			}
 			if (this.perkScrollList1.gameObject.activeInHierarchy)
 			{
@@ -1214,7 +1212,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 				{
 					this.perkSelected1 = (PerkType)(this.perkScrollList1.SelectedItem.Index + 1);
 				}
-				if (num > (int)this.perkSelected1)
+				if (perkTypeLimit > (int)this.perkSelected1)
 				{
 					GamePlayController.Handler.OnWritePerksToPrefs("PERK_" + (int)this.perkSelected1, 1);
 				}
@@ -1229,7 +1227,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 				{
 					this.perkSelected2 = (PerkType)(this.perkScrollList2.SelectedItem.Index + 1);
 				}
-				if (num > (int)this.perkSelected2)
+				if (perkTypeLimit > (int)this.perkSelected2)
 				{
 					GamePlayController.Handler.OnWritePerksToPrefs("PERK_" + (int)this.perkSelected2, 1);
 				}
@@ -1376,24 +1374,24 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		{
 			characterCard = this.characterUpgradeMenus[0];
 		}
-		int num = characterCard.muffinsRequiredToUnlock - totalMuffins;
+		int muffinsStillNeeded = characterCard.muffinsRequiredToUnlock - totalMuffins;
 		switch (nextCharacterUnlockThumb)
 		{
 		case NextCharacterUnlockThumb.afterDeathSmall:
 			this.nextUnlockThumb[1].material.mainTexture = ResourceLoader.LoadCharacterTexture(characterCard.playerType, true);
 			this.nextUnlockText[1].SetText(Language.Instance.GetText("NEXT_UNLOCK") + " : ", true);
-			GConst.SetRequiredText(this.textMeshRequiredSmall, this.textMeshUnlockCost, num);
+			GConst.SetRequiredText(this.textMeshRequiredSmall, this.textMeshUnlockCost, muffinsStillNeeded);
 			this.nextUnlockText[1].transform.parent.gameObject.SetActive(true);
 			this.nextUnlockText[0].transform.parent.gameObject.SetActive(false);
 			break;
 		case NextCharacterUnlockThumb.afterDeathLarge:
 			this.nextUnlockThumb[0].material.mainTexture = ResourceLoader.LoadCharacterTexture(characterCard.playerType, true);
-			GConst.SetRequiredTextLarge(this.nextUnlockText[0], this.textMeshRequiredLarge, num);
+			GConst.SetRequiredTextLarge(this.nextUnlockText[0], this.textMeshRequiredLarge, muffinsStillNeeded);
 			this.nextUnlockText[0].transform.parent.gameObject.SetActive(true);
 			this.nextUnlockText[1].transform.parent.gameObject.SetActive(false);
 			break;
 		case NextCharacterUnlockThumb.pauseThumb:
-			this.pauseNextCharacterUnlockMuffinCount.SetText(num.ToString(), true);
+			this.pauseNextCharacterUnlockMuffinCount.SetText(muffinsStillNeeded.ToString(), true);
 			this.pauseNextUnlockThumb.material.mainTexture = ResourceLoader.LoadCharacterTexture(characterCard.playerType, true);
 			break;
 		}
@@ -1428,9 +1426,9 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 			this.buttonRestart.buttonText.SetText("CLICK_HERE_TO_START_SP", true);
 			this.buttonRestart.transform.position = this.restartButtonRightTransform.position;
 			this.buttonRestart.transform.localScale = this.restartButtonRightTransform.localScale;
-			Vector3 one = this.restartButtonColliderSize;
-			one.x = one.x / 2f;
-			boxCollider.size = one;
+			Vector3 halfWidthSize = this.restartButtonColliderSize;
+			halfWidthSize.x = halfWidthSize.x / 2f;
+			boxCollider.size = halfWidthSize;
 			this.buttonRestart.ComputeRectangleBoundaries();
 		}
 	}
@@ -1453,25 +1451,25 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		this.AnimateLevelSelectIfNeeded();
 		this.buttonLevelSelect.gameObject.SetActive(true);
 		this.buttonLevelUpCharacters.gameObject.SetActive(true);
-		int num = GamePlayController.Instance.PrefKeeper.LevelUpPoints;
-		if (num > 0)
+		int levelUpPoints = GamePlayController.Instance.PrefKeeper.LevelUpPoints;
+		if (levelUpPoints > 0)
 		{
-			this.notificationBadgeText.SetText(num.ToString(), true);
+			this.notificationBadgeText.SetText(levelUpPoints.ToString(), true);
 		}
 		else
 		{
 			this.notificationBadge.gameObject.SetActive(false);
 		}
-		int num2 = GamePlayController.Instance.PrefKeeper.MuffinCount;
-		int num3 = this.PerksUnlocked();
-		bool flag = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>(PlayerType.CharacterType.PerkSlots.ToString(), 0) == 6;
-		if (num3 == 0)
+		int muffinCount = GamePlayController.Instance.PrefKeeper.MuffinCount;
+		int perksUnlocked = this.PerksUnlocked();
+		bool secondPerkSlotUnlocked = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>(PlayerType.CharacterType.PerkSlots.ToString(), 0) == 6;
+		if (perksUnlocked == 0)
 		{
 			this.perkScrollList1.gameObject.SetActive(false);
 			this.perkScrollList2.gameObject.SetActive(false);
-			if (!this.AllCharactersHaveBeenUnlocked(num2))
+			if (!this.AllCharactersHaveBeenUnlocked(muffinCount))
 			{
-				this.ShowNextUnlockGroup(NextCharacterUnlockThumb.afterDeathLarge, num2);
+				this.ShowNextUnlockGroup(NextCharacterUnlockThumb.afterDeathLarge, muffinCount);
 			}
 			else
 			{
@@ -1481,16 +1479,16 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		}
 		else
 		{
-			if (!this.AllCharactersHaveBeenUnlocked(num2))
+			if (!this.AllCharactersHaveBeenUnlocked(muffinCount))
 			{
-				this.ShowNextUnlockGroup(NextCharacterUnlockThumb.afterDeathSmall, num2);
+				this.ShowNextUnlockGroup(NextCharacterUnlockThumb.afterDeathSmall, muffinCount);
 				this.textBelowXPBar.gameObject.SetActive(false);
 			}
 			else
 			{
 				this.HideNextUnlockGroup();
 				this.textBelowXPBar.gameObject.SetActive(true);
-				if (!flag)
+				if (!secondPerkSlotUnlocked)
 				{
 					this.textBelowXPBar.SetText("CHOOSE_YOUR_PERK", true);
 				}
@@ -1499,22 +1497,22 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 					this.textBelowXPBar.SetText("CHOOSE_YOUR_PERKS", true);
 				}
 			}
-			if (!flag)
+			if (!secondPerkSlotUnlocked)
 			{
 				Vector3 localPosition = this.perkScrollList1.transform.localPosition;
 				localPosition.x = 0f;
 				this.perkScrollList1.transform.localPosition = localPosition;
 				this.perkScrollList1.gameObject.SetActive(true);
 				this.perkScrollList2.gameObject.SetActive(false);
-				this.AddPerksInList(num3, this.perkScrollList1);
+				this.AddPerksInList(perksUnlocked, this.perkScrollList1);
 			}
 			else
 			{
 				this.perkScrollList1.transform.localPosition = this.oldPerkSelectPoz;
 				this.perkScrollList1.gameObject.SetActive(true);
 				this.perkScrollList2.gameObject.SetActive(true);
-				this.AddPerksInList(num3, this.perkScrollList1);
-				this.AddPerksInList(num3, this.perkScrollList2);
+				this.AddPerksInList(perksUnlocked, this.perkScrollList1);
+				this.AddPerksInList(perksUnlocked, this.perkScrollList2);
 			}
 			this.SetPerkListToSelectedPerk();
 		}
@@ -1545,8 +1543,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	private bool AllCharactersHaveBeenUnlocked(int totalMuffins)
 	{
-		int num = GConst.UNLOCK_ORDER.Length;
-		return totalMuffins >= this.characterUpgradeMenus[(int)GConst.UNLOCK_ORDER[num - 1]].muffinsRequiredToUnlock;
+		return totalMuffins >= this.characterUpgradeMenus[(int)GConst.UNLOCK_ORDER[GConst.UNLOCK_ORDER.Length - 1]].muffinsRequiredToUnlock;
 	}
 
 	private void AnimateLevelSelectIfNeeded()
@@ -1597,19 +1594,19 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 	public bool MuffinCountSet(int muffinsGathered)
 	{
 		bool result = false;
-		string text = "LevelHighScore_" + GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].sceneName;
-		int valueCSPM = GamePlayController.Instance.PrefKeeper.LevelHighScore;
-		if (valueCSPM < muffinsGathered && PrefsWriter.PlayMode != PlayMode.MultiplayerCOOPLocal)
+		string highScoreKey = "LevelHighScore_" + GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].sceneName;
+		int levelHighScore = GamePlayController.Instance.PrefKeeper.LevelHighScore;
+		if (levelHighScore < muffinsGathered && PrefsWriter.PlayMode != PlayMode.MultiplayerCOOPLocal)
 		{
 			result = true;
-			GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>(text, muffinsGathered);
+			GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>(highScoreKey, muffinsGathered);
 			GamePlayController.Instance.PrefKeeper.LevelHighScore = muffinsGathered;
 			AchievementManager.AchLevelHighscoreCheck(GamePlayController.Instance.LEVEL_ACTUALLY_LOADED, muffinsGathered);
 			this.PostLeaderBoardHighScore(muffinsGathered);
 		}
-		int num = GamePlayController.Instance.PrefKeeper.MuffinCount + muffinsGathered;
-		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("TOTAL_COUNT", num);
-		GamePlayController.Instance.PrefKeeper.MuffinCount = num;
+		int totalMuffins = GamePlayController.Instance.PrefKeeper.MuffinCount + muffinsGathered;
+		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("TOTAL_COUNT", totalMuffins);
+		GamePlayController.Instance.PrefKeeper.MuffinCount = totalMuffins;
 		return result;
 	}
 
@@ -1651,31 +1648,31 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 	public void XpSet(int gatheredXP)
 	{
 		int playerLevel = GamePlayController.Instance.PrefKeeper.PlayerLevel;
-		int num;
-		int num2;
+		int baseXp;
+		int totalXp;
 		if (GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier < 1f)
 		{
-			num = Mathf.CeilToInt((float)gatheredXP * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
-			num2 = num;
+			baseXp = Mathf.CeilToInt((float)gatheredXP * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+			totalXp = baseXp;
 		}
 		else
 		{
-			num = gatheredXP;
-			num2 = Mathf.CeilToInt((float)num * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+			baseXp = gatheredXP;
+			totalXp = Mathf.CeilToInt((float)baseXp * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
 		}
 		if (GamePlayController.Instance.playerController.PrestigeModeLevel > 0)
 		{
-			num2 += Mathf.CeilToInt((float)gatheredXP * GConst.PRESTIGE_MODE_MULTIPLIER[GamePlayController.Instance.playerController.PrestigeModeLevel - 1] - (float)gatheredXP);
+			totalXp += Mathf.CeilToInt((float)gatheredXP * GConst.PRESTIGE_MODE_MULTIPLIER[GamePlayController.Instance.playerController.PrestigeModeLevel - 1] - (float)gatheredXP);
 		}
 		if (GamePlayController.Handler is MultiPlayerGC || GamePlayController.Handler is MultiplayerSTEAM)
 		{
-			num2 += Mathf.CeilToInt((float)gatheredXP * 1.2f - (float)gatheredXP);
+			totalXp += Mathf.CeilToInt((float)gatheredXP * 1.2f - (float)gatheredXP);
 		}
-		int value = GamePlayController.Instance.PrefKeeper.XP;
+		int storedXp = GamePlayController.Instance.PrefKeeper.XP;
 		if (!GConst.DemoModeCharacters || playerLevel < 20)
 		{
-			this.UpdatePointsAndStuff(playerLevel, num2 + value);
-			base.StartCoroutine(this.UpdateXPBarWithMultipliers(playerLevel, num, value));
+			this.UpdatePointsAndStuff(playerLevel, totalXp + storedXp);
+			base.StartCoroutine(this.UpdateXPBarWithMultipliers(playerLevel, baseXp, storedXp));
 		}
 		else
 		{
@@ -1684,15 +1681,15 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		}
 		for (int i = 2; i < GConst.levelInfo.Count; i++)
 		{
-			string text = "LevelUnlocked" + GConst.levelInfo[(GConst.Level)i].sceneName;
-			if (!GamePlayController.Instance.PrefKeeper.GetLevelUnlock(text) && GamePlayController.Instance.PrefKeeper.PlayerLevel >= DifficultyManager.PlayerLevelRequierdToUnlockLevel(i))
+			string levelUnlockKey = "LevelUnlocked" + GConst.levelInfo[(GConst.Level)i].sceneName;
+			if (!GamePlayController.Instance.PrefKeeper.GetLevelUnlock(levelUnlockKey) && GamePlayController.Instance.PrefKeeper.PlayerLevel >= DifficultyManager.PlayerLevelRequierdToUnlockLevel(i))
 			{
 				base.StartCoroutine("LevelSelectAnimate");
-				GamePlayController.Instance.PrefKeeper.SetValueCSPM<bool>(text, true);
-				GamePlayController.Instance.PrefKeeper.SetLevelUnlock(text, true);
-				GamePlayController.Handler.OnUpdateRemoteLevelStatus(text, 1);
+				GamePlayController.Instance.PrefKeeper.SetValueCSPM<bool>(levelUnlockKey, true);
+				GamePlayController.Instance.PrefKeeper.SetLevelUnlock(levelUnlockKey, true);
+				GamePlayController.Handler.OnUpdateRemoteLevelStatus(levelUnlockKey, 1);
 				Texture mainTexture = GamePlayController.Instance.levelThumbsMaterials[i - 3].GetTexture("_MainTex");
-				string text2 = Language.Instance.GetText(GConst.levelInfo[(GConst.Level)i].levelNameKey) + "\n" + Language.Instance.GetText("LEVEL_UNLOCKED");
+				string unlockMessage = Language.Instance.GetText(GConst.levelInfo[(GConst.Level)i].levelNameKey) + "\n" + Language.Instance.GetText("LEVEL_UNLOCKED");
 				if (GamePlayController.Instance.eventsHandler is SinglePlayer)
 				{
 					SinglePlayer singlePlayer = (SinglePlayer)GamePlayController.Instance.eventsHandler;
@@ -1702,17 +1699,17 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 					}
 					if (singlePlayer.TutorialMode)
 					{
-						GamePlayController.Instance.popUpSystem.AddLevelUnlockWithButtonsMessage(mainTexture, i, Language.Instance.GetText("TUTORIAL_FOREST_UNLOCKED_POPUP"), text2, new EventHandler(singlePlayer.OnVisitLevelForestClicked), new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupWithThumbAndConfirmButtons, GamePlayController.Instance.popUpSystem.soundUnlock);
+						GamePlayController.Instance.popUpSystem.AddLevelUnlockWithButtonsMessage(mainTexture, i, Language.Instance.GetText("TUTORIAL_FOREST_UNLOCKED_POPUP"), unlockMessage, new EventHandler(singlePlayer.OnVisitLevelForestClicked), new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupWithThumbAndConfirmButtons, GamePlayController.Instance.popUpSystem.soundUnlock);
 					}
 					else
 					{
-						GamePlayController.Instance.popUpSystem.AddLevelUnlockedMessage(mainTexture, i, text2, new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupLevelUnlocked, GamePlayController.Instance.popUpSystem.soundUnlock);
+						GamePlayController.Instance.popUpSystem.AddLevelUnlockedMessage(mainTexture, i, unlockMessage, new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupLevelUnlocked, GamePlayController.Instance.popUpSystem.soundUnlock);
 					}
 					GamePlayController.Instance.PrefKeeper.SetValueCS<bool>("noob at device", false);
 				}
 				else
 				{
-					GamePlayController.Instance.popUpSystem.AddLevelUnlockedMessage(mainTexture, i, text2, new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupLevelUnlocked, GamePlayController.Instance.popUpSystem.soundUnlock);
+					GamePlayController.Instance.popUpSystem.AddLevelUnlockedMessage(mainTexture, i, unlockMessage, new EventHandler(this.OnPopUpHideOnClickClicked), GamePlayController.Instance.popUpSystem.popupLevelUnlocked, GamePlayController.Instance.popUpSystem.soundUnlock);
 				}
 				Analytics.logEvent("LEVEL", GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].levelNameKey, "UNLOCK", "XP UNLOCK", GConst.levelInfo[(GConst.Level)i].levelNameKey, 1);
 			}
@@ -1740,8 +1737,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		this.displayPlayerLevel = playerlevel;
 		this.displayXpFromPrefs = xpFromPrefs;
 		this.XpProgressBar.SetValues(0f, (float)DifficultyManager.PlayerLevelUpAt(playerlevel), (float)xpFromPrefs);
-		string text = string.Format(Language.Instance.GetText("LEVEL_CHARACTER"), playerlevel.ToString());
-		this.playerLevelText.SetText(text, true);
+		this.playerLevelText.SetText(string.Format(Language.Instance.GetText("LEVEL_CHARACTER"), playerlevel.ToString()), true);
 		if (xpGathered > 0)
 		{
 			this.AnimateMultiplierMessage(xpGathered, "+" + xpGathered.ToString());
@@ -1891,7 +1887,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	public void UpdatePointsAndStuff(int currentPlayerLevel, int currentXP)
 	{
-		int num = GamePlayController.Instance.PrefKeeper.LevelUpPoints;
+		int levelUpPoints = GamePlayController.Instance.PrefKeeper.LevelUpPoints;
 		if (GamePlayController.Instance.eventsHandler is SinglePlayer)
 		{
 			SinglePlayer singlePlayer = (SinglePlayer)GamePlayController.Instance.eventsHandler;
@@ -1907,12 +1903,12 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 				currentXP = DifficultyManager.PlayerLevelUpAt(currentPlayerLevel);
 				break;
 			}
-			num++;
+			levelUpPoints++;
 			currentXP -= DifficultyManager.PlayerLevelUpAt(currentPlayerLevel);
 			currentPlayerLevel = Mathf.Clamp(currentPlayerLevel + 1, 0, 350);
 		}
-		GamePlayController.Instance.PrefKeeper.SetValueCS<int>("L.U.P.", num);
-		GamePlayController.Instance.PrefKeeper.LevelUpPoints = num;
+		GamePlayController.Instance.PrefKeeper.SetValueCS<int>("L.U.P.", levelUpPoints);
+		GamePlayController.Instance.PrefKeeper.LevelUpPoints = levelUpPoints;
 		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("PLAYER_LEVEL", currentPlayerLevel);
 		GamePlayController.Instance.PrefKeeper.PlayerLevel = currentPlayerLevel;
 		GamePlayController.Instance.PrefKeeper.SetValueCSPM<int>("XP", currentXP);
