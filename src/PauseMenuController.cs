@@ -1893,7 +1893,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 			SinglePlayer singlePlayer = (SinglePlayer)GamePlayController.Instance.eventsHandler;
 			if (singlePlayer.TutorialMode && currentXP >= DifficultyManager.PlayerLevelUpAt(currentPlayerLevel))
 			{
-				singlePlayer.CheckAndShowTutorialMessage(5);
+				singlePlayer.CheckAndShowTutorialMessage((int)GConst.TUT_MSG.POINT_TO_CHARACTER_LVL_UP);
 			}
 		}
 		while (currentXP >= DifficultyManager.PlayerLevelUpAt(currentPlayerLevel))

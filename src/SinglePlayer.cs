@@ -161,7 +161,7 @@ public class SinglePlayer : BaseGameMode
     IEnumerator ShowDelayedInGameTutorialMessage(int messageNr)
     {
         yield return new WaitForSeconds(1.0f);
-        CheckAndShowTutorialMessage(0);
+        CheckAndShowTutorialMessage((int)GConst.TUT_MSG.WELCOME_MUFFINS_GONE);
     }
    
     public override void OnPlayerChangeWeapon(int newCharacterType, int playerID)
@@ -865,13 +865,13 @@ public class SinglePlayer : BaseGameMode
                 float distance = 10000.0f;
                 int closestIndex = -1;
                 
-                Vector3 v = GamePlayController.Instance.playerController.XForm.position;
+                Vector3 playerPosition = GamePlayController.Instance.playerController.XForm.position;
                 
                 for (int i = 0; i < inst.muffinSpawnPositions.Items.Count; i++)
                 {
-                    if ((inst.muffinSpawnPositions.Items[i].transform.position - v).sqrMagnitude < distance)
+                    if ((inst.muffinSpawnPositions.Items[i].transform.position - playerPosition).sqrMagnitude < distance)
                     {
-                        distance = (inst.muffinSpawnPositions.Items[i].transform.position - v).sqrMagnitude;
+                        distance = (inst.muffinSpawnPositions.Items[i].transform.position - playerPosition).sqrMagnitude;
                         closestIndex = i;
                     }
                 }
@@ -1527,7 +1527,7 @@ public class SinglePlayer : BaseGameMode
     {
         base.InitializeGamePlayController(aLevelSetUp);
 
-        if ((bool)aLevelSetUp.ropeOverPit)
+        if (aLevelSetUp.ropeOverPit)
         {
             if (TutorialMode)
             {
@@ -1694,7 +1694,7 @@ public class SinglePlayer : BaseGameMode
 
     public PlayerType.CharacterType GetNewRandomCharacterType(PlayerController aPC)
     {
-        List<PlayerType.CharacterType> temp = new List<PlayerType.CharacterType>(gc.playerController.unlockedCharacters);
+        List<PlayerType.CharacterType> candidateTypes = new List<PlayerType.CharacterType>(gc.playerController.unlockedCharacters);
 
         if (gc.UnlockedCharacterIndex == -1)
         {
@@ -1704,19 +1704,19 @@ public class SinglePlayer : BaseGameMode
             {
                 if (aPC.CurrentPlayerCharacterType != PlayerType.CharacterType.Bull)
                 {
-                    temp.Remove(aPC.CurrentPlayerCharacterType);
+                    candidateTypes.Remove(aPC.CurrentPlayerCharacterType);
                     
-                    randomIndex = UnityEngine.Random.Range(0, temp.Count);
+                    randomIndex = UnityEngine.Random.Range(0, candidateTypes.Count);
                     
                 }
                 else
                 {
-                    temp.Remove(((Bull)(aPC.CurrentPlayerType)).PreviousPlayerCharacterType);
+                    candidateTypes.Remove(((Bull)(aPC.CurrentPlayerType)).PreviousPlayerCharacterType);
                     
-                    randomIndex = UnityEngine.Random.Range(0, temp.Count);
+                    randomIndex = UnityEngine.Random.Range(0, candidateTypes.Count);
                 }
             }
-            return temp[randomIndex];
+            return candidateTypes[randomIndex];
         }
         else
         {
