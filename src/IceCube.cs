@@ -26,7 +26,7 @@ public class IceCube : MonoBehaviour
 	public float yOffset;
 	
 	private int materialIndex;
-	private LayerMask ENVIROMENT_MASK = 1 << 8;
+	private LayerMask ENVIROMENT_MASK = 1 << (int)PhysicsLayer.Ground;
 	private EnemyModel freezeTarget;
 	private float freezeLength;
 	private Transform xForm;
