@@ -10,12 +10,12 @@ public class IceWall : MonoBehaviour
 	
 	public Material[] crackMaerials;
 	
-	private float healt;
+	private float maxHealth;
 	public float gravity;
 	public float yOffset;
 	public float maxFallSpeed;
 	
-	private LayerMask enviroment_mask = 1 << 8;
+	private LayerMask enviroment_mask = 1 << (int)PhysicsLayer.Ground;
 	
 	private int matIndex;
 	
@@ -48,12 +48,12 @@ public class IceWall : MonoBehaviour
 	
 	public void GrowOutOfPlatform(Vector3 position, int lvl)
 	{
-		healt = WeaponTable.ICE_WALL_HEALT_YETI[lvl];
+		maxHealth = WeaponTable.ICE_WALL_HEALT_YETI[lvl];
 		matIndex = 0;
 	
 		inAir = true;
 		
-		actualHealth = healt;
+		actualHealth = maxHealth;
 		
 		renderer.enabled = false;
 		
