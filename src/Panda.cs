@@ -124,7 +124,7 @@ public class Panda : PlayerType {
 		StopCoroutine("DeactivateTrail");
 		StartCoroutine("DeactivateTrail");
 
-		ShawnSmoke(characterLevel, true, distance2Ground);
+		SpawnSmoke(characterLevel, true, distance2Ground);
 		anim[ANIM_LAND_PUNCKSCALE].time = 0.0f;
 		anim.Play(ANIM_LAND_PUNCKSCALE);
 		owner.controllable = false;
@@ -159,7 +159,7 @@ public class Panda : PlayerType {
 			AudioUtils.PlaySoundClip(owner.CachedAudioSource, groundAttackSound);
 		}
 
-		ShawnSmoke(characterLevel, false, distance2ground);
+		SpawnSmoke(characterLevel, false, distance2ground);
 		anim[ANIM_GROUND_STANDUP].time = 0.0f;
 		anim.Play(ANIM_GROUND_STANDUP);
 		owner.controllable = false;
@@ -177,9 +177,9 @@ public class Panda : PlayerType {
 	}
 
 	//==========================================================================
-	private void ShawnSmoke(int characterLevel, bool airAttack, float distance2Ground)
+	private void SpawnSmoke(int characterLevel, bool airAttack, float distance2Ground)
 	{
-		float	num = 40;
+		float	emission = 40;
 		float	magnitude = HEIGHT_MULTIPLIER;
 		float	minSize = 0.3f;
 		float	maxSize = 0.6f;
@@ -189,14 +189,14 @@ public class Panda : PlayerType {
 		if(airAttack) {
 			switch(characterLevel) {
 			case 0: // normal
-				num = 40;
+				emission = 40;
 				magnitude = HEIGHT_MULTIPLIER+heightOffset;
 				minSize = 0.5f;
 				maxSize = 1.3f;
 				break;
 				
 			case 1: // weapon max level
-				num = 55;
+				emission = 55;
 				magnitude = 0.3f+heightOffset;
 				minSize = 1.0f;
 				maxSize = 1.3f;
@@ -204,7 +204,7 @@ public class Panda : PlayerType {
 				break;
 
 			case 2: // character max level
-				num =  50;
+				emission =  50;
 				magnitude = 0.4f+heightOffset;
 				minSize = 0.3f;
 				maxSize = 0.9f;
@@ -212,7 +212,7 @@ public class Panda : PlayerType {
 				break;
 
 			default:
-				num = 50;
+				emission = 50;
 				magnitude = 0.3f;
 				minSize = 0.5f;
 				maxSize = 0.8f;
@@ -221,14 +221,14 @@ public class Panda : PlayerType {
 		}else {
 			switch(characterLevel) {
 			case 0: // normal
-				num = 40;
+				emission = 40;
 				magnitude = HEIGHT_MULTIPLIER+heightOffset;
 				minSize = 0.3f;
 				maxSize = 0.6f;
 				break;
 				
 			case 1: // weapon max level
-				num = 45;
+				emission = 45;
 				magnitude = HEIGHT_MULTIPLIER+heightOffset;
 				minSize = 0.5f;
 				maxSize = 0.8f;
@@ -236,7 +236,7 @@ public class Panda : PlayerType {
 				break;
 				
 			case 2: // character max level
-				num =  50;
+				emission =  50;
 				magnitude = 0.4f+heightOffset;
 				minSize = 0.5f;
 				maxSize = 0.8f;
@@ -244,7 +244,7 @@ public class Panda : PlayerType {
 				break;
 				
 			default:
-				num = 50;
+				emission = 50;
 				magnitude = 0.5f;
 				minSize = 0.5f;
 				maxSize = 1.3f;
@@ -252,7 +252,7 @@ public class Panda : PlayerType {
 			}
 		}
 
-		Instantiator.Instance.SpawnPandaSlamSmoke(owner.XForm.position, num, magnitude, minSize, maxSize, smokeColor);
+		Instantiator.Instance.SpawnPandaSlamSmoke(owner.XForm.position, emission, magnitude, minSize, maxSize, smokeColor);
 	}	//==========================================================================
 
 	private void ActivateSlamTrigger(float distance2Ground)
