@@ -340,9 +340,9 @@ public class CharacterCard : MonoBehaviour {
 				AudioUtils.PlayClipAtPoint(GamePlayController.Instance.pauseMenuController.upgradeSound, xForm.position);
 			}
 			
-			var levelTemp = GamePlayController.Instance.PrefKeeper.LevelUpPoints - pointsRequiredPerLevelUpgrade[currentLevel];
-			GamePlayController.Instance.PrefKeeper.SetValueCS<int>("L.U.P.", levelTemp);
-			GamePlayController.Instance.PrefKeeper.LevelUpPoints = levelTemp;
+			var pointsLeft = GamePlayController.Instance.PrefKeeper.LevelUpPoints - pointsRequiredPerLevelUpgrade[currentLevel];
+			GamePlayController.Instance.PrefKeeper.SetValueCS<int>("L.U.P.", pointsLeft);
+			GamePlayController.Instance.PrefKeeper.LevelUpPoints = pointsLeft;
 			
 			currentLevel++;
 			
