@@ -741,19 +741,19 @@ public class SinglePlayer : BaseGameMode
             bool enemyReachedNewPrestigeLevel = gc.pauseMenuController.MuffinCountSet(muffinsGathered);
             int currentLevel = prefsKeeper.PlayerLevel;
 
-            int storedXp = 0;
+            int baseXp = 0;
             int xp = 0;
 
             //multiply xp based on difficulty
             if(GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier < 1.0f)
             {
-                storedXp = Mathf.CeilToInt(XpGathered * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
-                xp = storedXp;
+                baseXp = Mathf.CeilToInt(XpGathered * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+                xp = baseXp;
             }
             else
             {
-                storedXp = XpGathered;
-                xp = Mathf.CeilToInt(storedXp * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
+                baseXp = XpGathered;
+                xp = Mathf.CeilToInt(baseXp * GConst.levelInfo[(GConst.Level)GamePlayController.Instance.LEVEL_ACTUALLY_LOADED].difficultyXPMultiplier);
             }
             //multiply xp based on prestige level
             if(GamePlayController.Instance.playerController.PrestigeModeLevel > 0)
