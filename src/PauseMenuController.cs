@@ -1346,8 +1346,8 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 
 	public int PerksUnlocked()
 	{
-		int valueCSPM = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>(PlayerType.CharacterType.PerkSlots.ToString(), 0);
-		return Mathf.Clamp(valueCSPM, 0, 5);
+		int perkSlotsLevel = GamePlayController.Instance.PrefKeeper.GetValueCSPM<int>(PlayerType.CharacterType.PerkSlots.ToString(), 0);
+		return Mathf.Clamp(perkSlotsLevel, 0, 5);
 	}
 
 	private void HideNextUnlockGroup()
