@@ -56,7 +56,7 @@ public class IceCube : MonoBehaviour
 			
 			if(freezeTarget.IsDead || !freezeTarget.gameObject.activeInHierarchy)
 			{
-				ForceBreake();
+				ForceBreak();
 			}
 		}
 	}
@@ -210,7 +210,7 @@ public class IceCube : MonoBehaviour
 	}
 	
 	
-	public void ForceBreake()
+	public void ForceBreak()
 	{
 		if(gameObject.activeInHierarchy)
 		{
