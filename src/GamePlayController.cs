@@ -354,13 +354,13 @@ public class GamePlayController : MonoBehaviour {
 				));
 		}
 	
-		SteamController.Instance.onLobbiesReceived += OnSteamLObbiesReceived;
+		SteamController.Instance.onLobbiesReceived += OnSteamLobbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived += OnSTEAMLobbyInviteReceived;
 	}
 
 	void OnDestroy()
 	{
-		SteamController.Instance.onLobbiesReceived -= OnSteamLObbiesReceived;
+		SteamController.Instance.onLobbiesReceived -= OnSteamLobbiesReceived;
 		SteamController.Instance.onlobbyInviteReceived -= OnSTEAMLobbyInviteReceived;
 	}
 	
@@ -396,7 +396,7 @@ public class GamePlayController : MonoBehaviour {
 		popUpSystem.HidePopUpMessage();
 	}
 	
-	private void OnSteamLObbiesReceived( List<SteamLobbyData> lobbyData)
+	private void OnSteamLobbiesReceived( List<SteamLobbyData> lobbyData)
 	{
 		if(lobbyData.Count > 0) {
 			if(PrefsWriter.PlayMode == PlayMode.SinglePlayer){
@@ -1390,7 +1390,7 @@ public class GamePlayController : MonoBehaviour {
 			DebugMuffin.LogError("upgrade menus are not ordered in the objectPool");
 		}
 
-		float aValue = pauseMenuController.characterUpgradeMenus[(int)aCharacterType].
+		float percentAtLevel = pauseMenuController.characterUpgradeMenus[(int)aCharacterType].
 			propertyValues[aPropertyIndex].
 			percentActiveByLevel[characterLevel];
 		//So that 100% = maxLevel
@@ -1412,7 +1412,7 @@ public class GamePlayController : MonoBehaviour {
 			minMaxValuesPerProperty[aPropertyIndex].
 			maxValue;
 		
-		float aPropertyValue = minValue + (aValue - minPercent) * (maxValue - minValue)/(maxPercent - minPercent );
+		float aPropertyValue = minValue + (percentAtLevel - minPercent) * (maxValue - minValue)/(maxPercent - minPercent );
 
 		return aPropertyValue;
 	}
@@ -1639,10 +1639,10 @@ public class GamePlayController : MonoBehaviour {
 		}
 	}
 
-	internal void SetEnableCharCardsInBackground( bool p, CharacterCard except) {
-		foreach(CharacterCard c in pauseMenuController.characterUpgradeMenus.Items) {
-			if(c != except) {
-				c.buttonSlot.enabled = p;
+	internal void SetEnableCharCardsInBackground( bool cardsEnabled, CharacterCard except) {
+		foreach(CharacterCard card in pauseMenuController.characterUpgradeMenus.Items) {
+			if(card != except) {
+				card.buttonSlot.enabled = cardsEnabled;
 			}
 		}
 	}
