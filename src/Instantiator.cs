@@ -123,11 +123,11 @@ public class Instantiator : MonoBehaviour {
 
     public void SetNetworkViewIDOnAllEnemies() {
         if (Network.isServer) {
-            NetworkView nv;
+            NetworkView enemyNetworkView;
             foreach (ObjectPool<EnemyModel> enemyList in enemyPools) {
                 foreach (EnemyModel em in enemyList.Items) {
-                    nv = em.GetComponent<NetworkView>();
-                    if (nv != null) {
+                    enemyNetworkView = em.GetComponent<NetworkView>();
+                    if (enemyNetworkView != null) {
                         NetworkViewID viewID = Network.AllocateViewID();
                         networkView.RPC("SetUnityNetworkViewRPC", RPCMode.All, em.EnemyType(),em.PoolIndex, viewID);
                     }
@@ -255,71 +255,71 @@ public class Instantiator : MonoBehaviour {
     public void SpawnGroundFlame( Vector3 spawnPosition, PlayerController flamesOwner) {
         if (Time.realtimeSinceStartup - 0.2f > timeLastGroundFlameWasInstantiated) {
 	        timeLastGroundFlameWasInstantiated = Time.realtimeSinceStartup;
-	        GroundFlames Flames = groundFlames.GetNextObject();
-	        Flames.transform.position = spawnPosition;
-	        Flames.SetOwner(flamesOwner);
-	        Flames.gameObject.SetActive(true);
-	        Flames.Activate();
+	        GroundFlames flames = groundFlames.GetNextObject();
+	        flames.transform.position = spawnPosition;
+	        flames.SetOwner(flamesOwner);
+	        flames.gameObject.SetActive(true);
+	        flames.Activate();
         }
 
     }
 
     public enum ParticleSpawnType {EnemyImpactSmall, EnemyImpactLarge, UnicornPoopExplosion, EggExplosion, StarsSparksLarge, ElectricitySparks, PumpkinExplosion}
 	public void SpawnParticleEffect( Vector3 spawnPosition, ParticleSpawnType particleSpawnType, float scaleValue = 1) {
-		ParticleSystemActivator ParticleFireObject;
+		ParticleSystemActivator particleEffect;
         switch(particleSpawnType) {
             case ParticleSpawnType.EggExplosion: {
-                ParticleFireObject = eggExplosions.GetNextObject();
+                particleEffect = eggExplosions.GetNextObject();
                 break;
             }
             case ParticleSpawnType.EnemyImpactLarge: {
-                ParticleFireObject = enemyImpactsLarge.GetNextObject();
+                particleEffect = enemyImpactsLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.StarsSparksLarge: {
-                ParticleFireObject = starsSparksLarge.GetNextObject();
+                particleEffect = starsSparksLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.ElectricitySparks: {
-                ParticleFireObject = electricitySparksLarge.GetNextObject();
+                particleEffect = electricitySparksLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.UnicornPoopExplosion: {
-                ParticleFireObject = unicornPoopExplosions.GetNextObject();
+                particleEffect = unicornPoopExplosions.GetNextObject();
                 break;
             }
 			case ParticleSpawnType.PumpkinExplosion: {
-                ParticleFireObject = pumpkinExplosions.GetNextObject();
+                particleEffect = pumpkinExplosions.GetNextObject();
                 break;
             }
             default: {
-                ParticleFireObject = enemyImpactsSmall.GetNextObject();
+                particleEffect = enemyImpactsSmall.GetNextObject();
                 break;
             }
 
 		}
-        if (ParticleFireObject != null) {
-            ParticleFireObject.transform.position = spawnPosition;
+        if (particleEffect != null) {
+            particleEffect.transform.position = spawnPosition;
             if (scaleValue != 1) {
-                ParticleFireObject.transform.localScale = Vector3.one * scaleValue;
+                particleEffect.transform.localScale = Vector3.one * scaleValue;
             }
-            ParticleFireObject.gameObject.SetActive(true);
-            ParticleFireObject.Activate();
+            particleEffect.gameObject.SetActive(true);
+            particleEffect.Activate();
         }
 	}
 
 	public void SpawnPandaSlamSmoke(Vector3 spawnPosition, float emission, float energy, float minSize, float maxSize, Color dustColor) {
-		ParticleEmitter Particledust = pandaSlamSmokes.GetNextObject();
-        Particledust.minEmission = emission -0.1f;
-        Particledust.maxEmission = emission + 0.1f;
-        Particledust.minEnergy = energy;
-        Particledust.maxEnergy = energy;
-        Particledust.minSize = minSize;
-        Particledust.maxSize = maxSize;
-        Particledust.transform.position = spawnPosition;
-        Particledust.renderer.material.SetColor("_TintColor", dustColor);
-        Particledust.gameObject.SetActive(true);
-		Particledust.Emit();
+		ParticleEmitter dust = pandaSlamSmokes.GetNextObject();
+        dust.minEmission = emission -0.1f;
+        dust.maxEmission = emission + 0.1f;
+        dust.minEnergy = energy;
+        dust.maxEnergy = energy;
+        dust.minSize = minSize;
+        dust.maxSize = maxSize;
+        dust.transform.position = spawnPosition;
+        dust.renderer.material.SetColor("_TintColor", dustColor);
+        dust.gameObject.SetActive(true);
+		dust.Emit();
 	}
 	
 	
@@ -343,7 +343,7 @@ public class Instantiator : MonoBehaviour {
     }
 
     public MuffinScript SpawnMuffin(int muffinType, int muffinIndex, float x, float y, float z, int spawnPointIndex) {
-        MuffinScript muffinTemp = SpawnMuffin(muffinType, muffinIndex, x, y, z); ;
+        MuffinScript muffinTemp = SpawnMuffin(muffinType, muffinIndex, x, y, z);
         muffinTemp.SpawnPoint = muffinSpawnPositions.Items[spawnPointIndex];
         return muffinTemp;
     }
@@ -571,7 +571,7 @@ public class Instantiator : MonoBehaviour {
             switch (spawnPointNumber) {
                 case -1: {
                     spawnPointIndex = 0;
-                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == 6) {
+                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == (int)GConst.Level.Level_Outback) {
                         movementDirection = -1;
                     } else {
                         movementDirection = 1;
@@ -580,7 +580,7 @@ public class Instantiator : MonoBehaviour {
                 }
                 default: {
                     spawnPointIndex = 1;
-                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == 6) {
+                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == (int)GConst.Level.Level_Outback) {
                         movementDirection = 1;
                     } else {
                         movementDirection = -1;
@@ -643,11 +643,11 @@ public class Instantiator : MonoBehaviour {
         return enemyToSpawn;
     }
 
-    private IEnumerator SpawnFlyingHorde(int nr) {
+    private IEnumerator SpawnFlyingHorde(int count) {
         int type = 2;
         int spawnPosition = 0;
         int direction = 1;
-        for ( int i = 0; i < nr; i++) {
+        for ( int i = 0; i < count; i++) {
             spawnPosition = Random.Range(0, 2);
             direction = (Random.Range(-1f, 1f) > 0) ? -1 : 1;
             EnemyModel em = enemyPools[type].GetNextObject();
