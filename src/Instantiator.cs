@@ -137,18 +137,18 @@ public class Instantiator : MonoBehaviour {
     }
 
     FormationManager CreateManagerFromTree(FormationPool[] formationsTree) {
-        FormationManager fm = new FormationManager();
+        FormationManager formationManager = new FormationManager();
         for (int i = 0; i < formationsTree.Length; i++) {
             if (formationsTree[i].formations.Count > 0) {
-                EnemyFormationPool p = new EnemyFormationPool();
-                foreach (Formation fa in formationsTree[i].formations) {
-                    p.AddFormation(FormationMaker(fa.formationArray));
+                EnemyFormationPool formationPool = new EnemyFormationPool();
+                foreach (Formation formation in formationsTree[i].formations) {
+                    formationPool.AddFormation(FormationMaker(formation.formationArray));
                 }
-                p.SetTimeoutBetweenFormations(formationsTree[i].timeBetweenFormations);
-                fm.AddPool(p, i);
+                formationPool.SetTimeoutBetweenFormations(formationsTree[i].timeBetweenFormations);
+                formationManager.AddPool(formationPool, i);
             }
         }
-        return fm;
+        return formationManager;
     }
 
     public static EnemyFormation FormationMaker(float[] data) {
@@ -439,16 +439,16 @@ public class Instantiator : MonoBehaviour {
 
         while (true) {
             DebugConsole.Log("Spawning Enemies CR Looping");
-            int d = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
-            float maxEnemiesOnScreenPerDifficulty = GConst.MAX_ENEMIES_ON_SCREEN_PER_DIFFICULTY[d];
-            float averageEnemiesPerFormations = enemyFormationManager.GetAverageEnemiesPerDifficultyFormations(d);
+            int difficulty = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
+            float maxEnemiesOnScreenPerDifficulty = GConst.MAX_ENEMIES_ON_SCREEN_PER_DIFFICULTY[difficulty];
+            float averageEnemiesPerFormations = enemyFormationManager.GetAverageEnemiesPerDifficultyFormations(difficulty);
 			
             while (activeEnemies.Count >=Mathf.Min(debugMaxEnemiesOnScreen,maxEnemiesAtATime,maxEnemiesOnScreenPerDifficulty)) {
                 //we don t want to spam the enemies 
                 yield return null;
             }
             if (resetEnemySpawner) {
-                d = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGathered);
+                difficulty = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGathered);
                 resetEnemySpawner = false;
                 while(GamePlayController.Handler.ShouldNOTSpawnNewEnemies()){
                     yield return null;
@@ -456,17 +456,17 @@ public class Instantiator : MonoBehaviour {
                 yield return new WaitForSeconds(levelInitialWait);
             }
             
-            EnemyFormation enemyFormation = enemyFormationManager.GetNextFormation(d);
+            EnemyFormation enemyFormation = enemyFormationManager.GetNextFormation(difficulty);
             
             yield return StartCoroutine(SpawnEnemyFormation(enemyFormation));
             if (!resetEnemySpawner) {
-                float averageTimeoutsPerFormations = enemyFormationManager.GetAverageTimeoutsPerDifficultyFormations(d);
+                float averageTimeoutsPerFormations = enemyFormationManager.GetAverageTimeoutsPerDifficultyFormations(difficulty);
                 float handicapedPlayerExtraTimeoutBetweenFormations = 0;
                 if(GamePlayController.Handler is SinglePlayer){
                     handicapedPlayerExtraTimeoutBetweenFormations = DifficultyManager.HandicapTimeBetweenFormations(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
                 }
                 yield return new WaitForSeconds(DifficultyManager.TimeBetweenFormations(maxEnemiesOnScreenPerDifficulty,
-                                                                                         d,
+                                                                                         difficulty,
                                                                                          averageEnemiesPerFormations,
                                                                                          averageTimeoutsPerFormations)+handicapedPlayerExtraTimeoutBetweenFormations);
             }
