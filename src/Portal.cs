@@ -22,7 +22,7 @@ public class Portal : MonoBehaviour {
 	void OnTriggerEnter(Collider col) {
 		
 		if (activ) {
-			if (col.gameObject.layer == 10) {
+			if (col.gameObject.layer == (int)PhysicsLayer.Player) {
 		
 				PlayerController pc = col.gameObject.GetComponent<PlayerController>();
 				AudioUtils.PlayClipAtPoint(soundPlayerEnterPortal, col.transform.position);
@@ -40,7 +40,7 @@ public class Portal : MonoBehaviour {
 	void OnTriggerStay(Collider col) {
 		
 		if (activ) {
-			if (col.gameObject.layer == 10) {
+			if (col.gameObject.layer == (int)PhysicsLayer.Player) {
 				
 				AudioUtils.PlayClipAtPoint(soundPlayerEnterPortal, col.transform.position);
 				GamePlayController.Handler.OnPlayerEnterPortal(col.gameObject.GetComponent<PlayerController>(), this);

@@ -58,7 +58,7 @@ public class SantaGiftScript : MuffinScript
 	
 	protected override void OnTriggerEnter(Collider col)
 	{
-		if(col.gameObject.layer == 10)
+		if(col.gameObject.layer == (int)PhysicsLayer.Player)
 		{
 			GamePlayController.Handler.OnPlayerCollectedGift(col.gameObject.GetComponent<PlayerController>(), this);
 			
