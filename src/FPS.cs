@@ -92,7 +92,6 @@ public class FPS : MonoBehaviour
 	IEnumerator WriteToPrefs () {
 		DateTime timeStart = DateTime.Now;
 		write = "s: ";
-		TimeSpan ts;
 		for(int i = 0; i < 300; i++){
 			PrefsWriter.SetValue<bool>("PrefName"+i, true);
 		}
@@ -106,7 +105,6 @@ public class FPS : MonoBehaviour
 	IEnumerator ReadPrefs () {
 		DateTime timeStart = DateTime.Now;
 		read = "s: ";
-		TimeSpan ts;
 		for(int i = 0; i < 300; i++){
 			PrefsWriter.GetValue<bool>("PrefName"+i, true);
 		}

@@ -93,7 +93,7 @@ public class LineRendererDummyAnimation : MonoBehaviour
 	{
 		intermediateSegments = new Vector3[Mathf.Max(lineSegmentCount, dummyBezierPoints.Length)];
 		tempControlPointsPositions = new Vector3[Mathf.Max(lineSegmentCount, dummyBezierPoints.Length)];
-		increaseAmount = 1.0f /(float)lineSegmentCount;
+		increaseAmount = 1.0f /lineSegmentCount;
 		lineRenderer.SetVertexCount(lineSegmentCount + 1);
 		
 		bezierPointsLength = dummyBezierPoints.Length;
