@@ -167,8 +167,8 @@ public class WeaponTable{
 		public float direction;
 		public PlayerType.CharacterType weaponType;
 		
-		public AttackInfo(float dmg, PlayerController aPlayerID, float direction, PlayerType.CharacterType aWeaponType){
-			this.weaponOwner = aPlayerID;
+		public AttackInfo(float dmg, PlayerController aWeaponOwner, float direction, PlayerType.CharacterType aWeaponType){
+			this.weaponOwner = aWeaponOwner;
 			this.damage = dmg;
 			this.direction = direction;
 			this.weaponType = aWeaponType;
