@@ -281,7 +281,7 @@ public class Achievements
 		
 		switch(level)
 		{
-		case 2:
+		case (int)GConst.Level.Level_Bridge:
 			{
 				if (useC2)
 				{
@@ -299,7 +299,7 @@ public class Achievements
 					}
 				}
 			}break;
-		case 3:
+		case (int)GConst.Level.Level_Forest:
 			{
 				if (useC2)
 				{
@@ -317,7 +317,7 @@ public class Achievements
 					}
 				}
 			}break;
-		case 9:
+		case (int)GConst.Level.Level_Christmas:
 			{
 				if (useC2)
 				{
@@ -335,7 +335,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 4:
+		case (int)GConst.Level.Level_Graveyard:
 			{
 				if (useC2)
 				{
@@ -353,7 +353,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 5:
+		case (int)GConst.Level.Level_Windmill:
 			{
 				if (useC2)
 				{
@@ -371,7 +371,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 7:
+		case (int)GConst.Level.Level_Castle:
 			{
 				if (useC2)
 				{
@@ -389,7 +389,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 8:
+		case (int)GConst.Level.Level_GhostTown:
 			{
 				if (useC2)
 				{
@@ -407,7 +407,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 10:
+		case (int)GConst.Level.Level_DemonGates:
 			{
 				if (useC2)	
 				{
@@ -425,7 +425,7 @@ public class Achievements
 					}				
 				}
 			}break;
-		case 11:
+		case (int)GConst.Level.Level_Beanstalk:
 			{
 				if (useC2)
 				{
@@ -758,31 +758,31 @@ public class Achievements
 			PostLeaderboardResultByID(leaderboardID2, score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelBridge:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(2, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Bridge, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelCastle:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(7, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Castle, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelForest:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(3, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Forest, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelGhostTown:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(8, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_GhostTown, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelGraveyard:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(4, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Graveyard, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelLavaPit:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(10, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_DemonGates, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelWindMill:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(5, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Windmill, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelBeanstalk:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(11, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Beanstalk, coop), score);
 			break;
 		case Achievements.Leaderboard.TotalMuffinsOnLevelChristmas:
-			PostLeaderboardResultByID(LeaderboardIDForLevel(9, coop), score);
+			PostLeaderboardResultByID(LeaderboardIDForLevel((int)GConst.Level.Level_Christmas, coop), score);
 			break;
 		}
 	}
