@@ -66,13 +66,13 @@ public class MuffinSpawnPoint : MonoBehaviour
 			return nextMuffinSpawnPoints[0];
 		}
 		
-		float length = 0;
+		float farthestSqrDistance = 0;
 		int indexToReturn = 0;
 		for(int i = 0; i < nextMuffinSpawnPoints.Length ; ++i)
 		{
-			if((nextMuffinSpawnPoints[i].transform.position - otherPlayerPosition).sqrMagnitude > length)
+			if((nextMuffinSpawnPoints[i].transform.position - otherPlayerPosition).sqrMagnitude > farthestSqrDistance)
 			{
-				length = (nextMuffinSpawnPoints[i].transform.position - otherPlayerPosition).sqrMagnitude;
+				farthestSqrDistance = (nextMuffinSpawnPoints[i].transform.position - otherPlayerPosition).sqrMagnitude;
 				indexToReturn = i;
 			}
 		}
@@ -87,13 +87,13 @@ public class MuffinSpawnPoint : MonoBehaviour
 			return nextMuffinSpawnPoints[0];
 		}
 		
-		float length = 100000;
+		float closestSqrDistance = 100000;
 		int indexToReturn = 0;
 		for(int i = 0; i < nextMuffinSpawnPoints.Length ; ++i)
 		{
-			if((nextMuffinSpawnPoints[i].transform.position - pointPosition).sqrMagnitude < length)
+			if((nextMuffinSpawnPoints[i].transform.position - pointPosition).sqrMagnitude < closestSqrDistance)
 			{
-				length = (nextMuffinSpawnPoints[i].transform.position - pointPosition).sqrMagnitude;
+				closestSqrDistance = (nextMuffinSpawnPoints[i].transform.position - pointPosition).sqrMagnitude;
 				indexToReturn = i;
 			}
 		}
