@@ -12,11 +12,11 @@ public class CurrencyTable
 		asciiToSymbolStringTable.Add(165f, "JPY");
 	}
 
-	public static string GetSymbolStringforCurrency(string s)
+	public static string GetSymbolStringforCurrency(string currency)
 	{
-		if (s.Length == 1)
+		if (currency.Length == 1)
 		{
-			foreach (char character in s)
+			foreach (char character in currency)
 			{
 				if (asciiToSymbolStringTable.ContainsKey((float)character))
 				{
@@ -24,6 +24,6 @@ public class CurrencyTable
 				}
 			}
 		}
-		return s;
+		return currency;
 	}
 }
