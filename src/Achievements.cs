@@ -29,10 +29,10 @@ public class Achievements
 	public const string ID_KILL_NR_MONSTERHOPPER        = "1196662";
 	public const string ID_COLLECT_NR_MUFFIN_CHRISTMAS  = "1430542";
 	public const string ID_REACH_NIGHTSKY_HEIGHT_BEANSTALK  = "1430552";
-	public const string ID_SUCK_NR_BALCKHOLE            = "1196672";
+	public const string ID_SUCK_NR_BLACKHOLE            = "1196672";
 	public const string ID_KILL_NR_FROGTONGUE           = "1196682";
 	public const string ID_KILL_NR_PUMPKIN_STRIKE       = "1290812";
-	public const string ID_KILL_NR_UNICRONPOOP          = "1196692";
+	public const string ID_KILL_NR_UNICORNPOOP          = "1196692";
 	public const string ID_KILL_NR_NUKE                 = "1196702";
 	public const string ID_COLLECT_NR_MUFFIN_FOREST     = "1196712";
 	public const string ID_COLLECT_NR_MUFFIN_WINDMILL   = "1196722";
@@ -101,10 +101,10 @@ public class Achievements
 	public const string ID_FREEZE_NR_YETI_GC               = "Frosty";
 	
 	public const string ID_KILL_NR_MONSTERHOPPER_GC        = "ItsAMe";
-	public const string ID_SUCK_NR_BALCKHOLE_GC            = "OtherRealm";
+	public const string ID_SUCK_NR_BLACKHOLE_GC            = "OtherRealm";
 	public const string ID_KILL_NR_FROGTONGUE_GC           = "QuadPrey";
 	public const string ID_KILL_NR_PUMPKIN_STRIKE_GC       = "Rollin";
-	public const string ID_KILL_NR_UNICRONPOOP_GC          = "StinkyBusiness";
+	public const string ID_KILL_NR_UNICORNPOOP_GC          = "StinkyBusiness";
 	public const string ID_KILL_NR_NUKE_GC                 = "Pyrotechnics";
 	public const string ID_COLLECT_NR_MUFFIN_FOREST_GC     = "ForestRanger";
 	public const string ID_COLLECT_NR_MUFFIN_WINDMILL_GC   = "BlowingWind";
@@ -159,10 +159,10 @@ public class Achievements
 	public const string NAME_COLLECT_NR_MUFFIN_CHRISTMAS  	= "Ho Ho Ho";
 	public const string NAME_REACH_NIGHTSKY_HEIGHT_BEANSTALK  = "Night Sky";
 	public const string NAME_KILL_NR_MONSTERHOPPER 		= "It's a me";
-	public const string NAME_SUCK_NR_BALCKHOLE     		= "Other Realm";
+	public const string NAME_SUCK_NR_BLACKHOLE     		= "Other Realm";
 	public const string NAME_KILL_NR_FROGTONGUE    		= "Quad Prey";
 	public const string NAME_KILL_NR_PUMPKIN_STRIKE		= "Rollin";
-	public const string NAME_KILL_NR_UNICRONPOOP   		= "Stinky Business";
+	public const string NAME_KILL_NR_UNICORNPOOP   		= "Stinky Business";
 	public const string NAME_KILL_NR_NUKE          		= "Pyrotechnics";
 	public const string NAME_COLLECT_NR_MUFFIN_FOREST      = "Forest Ranger";
 	public const string NAME_COLLECT_NR_MUFFIN_WINDMILL    = "Blowing in the Wind";
@@ -474,10 +474,10 @@ public class Achievements
 	
 	public static void SocialNetworkRefreshAchievements()
 	{
-		TryToRePostAchievement(Achievements.ID_SUCK_NR_BALCKHOLE,           Achievements.ID_SUCK_NR_BALCKHOLE_GC);
+		TryToRePostAchievement(Achievements.ID_SUCK_NR_BLACKHOLE,           Achievements.ID_SUCK_NR_BLACKHOLE_GC);
 		TryToRePostAchievement(Achievements.ID_KILL_NR_FROGTONGUE,          Achievements.ID_KILL_NR_FROGTONGUE_GC);
 		TryToRePostAchievement(Achievements.ID_KILL_NR_PUMPKIN_STRIKE,      Achievements.ID_KILL_NR_PUMPKIN_STRIKE_GC);
-		TryToRePostAchievement(Achievements.ID_KILL_NR_UNICRONPOOP,         Achievements.ID_KILL_NR_UNICRONPOOP_GC);
+		TryToRePostAchievement(Achievements.ID_KILL_NR_UNICORNPOOP,         Achievements.ID_KILL_NR_UNICORNPOOP_GC);
 		TryToRePostAchievement(Achievements.ID_KILL_NR_NUKE,                Achievements.ID_KILL_NR_NUKE_GC);
 		TryToRePostAchievement(Achievements.ID_COLLECT_NR_MUFFIN_FOREST,    Achievements.ID_COLLECT_NR_MUFFIN_FOREST_GC);
 		TryToRePostAchievement(Achievements.ID_COLLECT_NR_MUFFIN_WINDMILL,  Achievements.ID_COLLECT_NR_MUFFIN_WINDMILL_GC);
@@ -653,8 +653,8 @@ public class Achievements
 		case Achievements.ID_KILL_NR_UNICORN:
 			PostAchievementByID(Achievements.ID_KILL_NR_UNICORN, Achievements.ID_KILL_NR_UNICORN_GC, Achievements.NAME_KILL_NR_UNICORN, achievementPercentCompleted, counter);
 			break;
-		case Achievements.ID_KILL_NR_UNICRONPOOP:
-			PostAchievementByID(Achievements.ID_KILL_NR_UNICRONPOOP, Achievements.ID_KILL_NR_UNICRONPOOP_GC, Achievements.NAME_KILL_NR_UNICRONPOOP, achievementPercentCompleted, counter);
+		case Achievements.ID_KILL_NR_UNICORNPOOP:
+			PostAchievementByID(Achievements.ID_KILL_NR_UNICORNPOOP, Achievements.ID_KILL_NR_UNICORNPOOP_GC, Achievements.NAME_KILL_NR_UNICORNPOOP, achievementPercentCompleted, counter);
 			break;
 		case Achievements.ID_KILL_NR_ZOMBIE:
 			PostAchievementByID(Achievements.ID_KILL_NR_ZOMBIE, Achievements.ID_KILL_NR_ZOMBIE_GC, Achievements.NAME_KILL_NR_ZOMBIE, achievementPercentCompleted, counter);
@@ -671,8 +671,8 @@ public class Achievements
 		case Achievements.ID_REVIVE_NR_COOP:
 			PostAchievementByID(Achievements.ID_REVIVE_NR_COOP, Achievements.ID_REVIVE_NR_COOP_GC, Achievements.NAME_REVIVE_NR_COOP, achievementPercentCompleted, counter);
 			break;
-		case Achievements.ID_SUCK_NR_BALCKHOLE:
-			PostAchievementByID(Achievements.ID_SUCK_NR_BALCKHOLE, Achievements.ID_SUCK_NR_BALCKHOLE_GC, Achievements.NAME_SUCK_NR_BALCKHOLE, achievementPercentCompleted, counter);
+		case Achievements.ID_SUCK_NR_BLACKHOLE:
+			PostAchievementByID(Achievements.ID_SUCK_NR_BLACKHOLE, Achievements.ID_SUCK_NR_BLACKHOLE_GC, Achievements.NAME_SUCK_NR_BLACKHOLE, achievementPercentCompleted, counter);
 			break;
 		case Achievements.ID_UPGRADE_ALL_CHARACTERS:
 			PostAchievementByID(Achievements.ID_UPGRADE_ALL_CHARACTERS, Achievements.ID_UPGRADE_ALL_CHARACTERS_GC, Achievements.NAME_UPGRADE_ALL_CHARACTERS, achievementPercentCompleted, counter);
