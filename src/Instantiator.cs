@@ -123,11 +123,11 @@ public class Instantiator : MonoBehaviour {
 
     public void SetNetworkViewIDOnAllEnemies() {
         if (Network.isServer) {
-            NetworkView nv;
+            NetworkView enemyNetworkView;
             foreach (ObjectPool<EnemyModel> enemyList in enemyPools) {
                 foreach (EnemyModel em in enemyList.Items) {
-                    nv = em.GetComponent<NetworkView>();
-                    if (nv != null) {
+                    enemyNetworkView = em.GetComponent<NetworkView>();
+                    if (enemyNetworkView != null) {
                         NetworkViewID viewID = Network.AllocateViewID();
                         networkView.RPC("SetUnityNetworkViewRPC", RPCMode.All, em.EnemyType(),em.PoolIndex, viewID);
                     }
@@ -137,18 +137,18 @@ public class Instantiator : MonoBehaviour {
     }
 
     FormationManager CreateManagerFromTree(FormationPool[] formationsTree) {
-        FormationManager fm = new FormationManager();
+        FormationManager formationManager = new FormationManager();
         for (int i = 0; i < formationsTree.Length; i++) {
             if (formationsTree[i].formations.Count > 0) {
-                EnemyFormationPool p = new EnemyFormationPool();
-                foreach (Formation fa in formationsTree[i].formations) {
-                    p.AddFormation(FormationMaker(fa.formationArray));
+                EnemyFormationPool formationPool = new EnemyFormationPool();
+                foreach (Formation formation in formationsTree[i].formations) {
+                    formationPool.AddFormation(FormationMaker(formation.formationArray));
                 }
-                p.SetTimeoutBetweenFormations(formationsTree[i].timeBetweenFormations);
-                fm.AddPool(p, i);
+                formationPool.SetTimeoutBetweenFormations(formationsTree[i].timeBetweenFormations);
+                formationManager.AddPool(formationPool, i);
             }
         }
-        return fm;
+        return formationManager;
     }
 
     public static EnemyFormation FormationMaker(float[] data) {
@@ -255,71 +255,71 @@ public class Instantiator : MonoBehaviour {
     public void SpawnGroundFlame( Vector3 spawnPosition, PlayerController flamesOwner) {
         if (Time.realtimeSinceStartup - 0.2f > timeLastGroundFlameWasInstantiated) {
 	        timeLastGroundFlameWasInstantiated = Time.realtimeSinceStartup;
-	        GroundFlames Flames = groundFlames.GetNextObject();
-	        Flames.transform.position = spawnPosition;
-	        Flames.SetOwner(flamesOwner);
-	        Flames.gameObject.SetActive(true);
-	        Flames.Activate();
+	        GroundFlames flames = groundFlames.GetNextObject();
+	        flames.transform.position = spawnPosition;
+	        flames.SetOwner(flamesOwner);
+	        flames.gameObject.SetActive(true);
+	        flames.Activate();
         }
 
     }
 
     public enum ParticleSpawnType {EnemyImpactSmall, EnemyImpactLarge, UnicornPoopExplosion, EggExplosion, StarsSparksLarge, ElectricitySparks, PumpkinExplosion}
 	public void SpawnParticleEffect( Vector3 spawnPosition, ParticleSpawnType particleSpawnType, float scaleValue = 1) {
-		ParticleSystemActivator ParticleFireObject;
+		ParticleSystemActivator particleEffect;
         switch(particleSpawnType) {
             case ParticleSpawnType.EggExplosion: {
-                ParticleFireObject = eggExplosions.GetNextObject();
+                particleEffect = eggExplosions.GetNextObject();
                 break;
             }
             case ParticleSpawnType.EnemyImpactLarge: {
-                ParticleFireObject = enemyImpactsLarge.GetNextObject();
+                particleEffect = enemyImpactsLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.StarsSparksLarge: {
-                ParticleFireObject = starsSparksLarge.GetNextObject();
+                particleEffect = starsSparksLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.ElectricitySparks: {
-                ParticleFireObject = electricitySparksLarge.GetNextObject();
+                particleEffect = electricitySparksLarge.GetNextObject();
                 break;
             }
             case ParticleSpawnType.UnicornPoopExplosion: {
-                ParticleFireObject = unicornPoopExplosions.GetNextObject();
+                particleEffect = unicornPoopExplosions.GetNextObject();
                 break;
             }
 			case ParticleSpawnType.PumpkinExplosion: {
-                ParticleFireObject = pumpkinExplosions.GetNextObject();
+                particleEffect = pumpkinExplosions.GetNextObject();
                 break;
             }
             default: {
-                ParticleFireObject = enemyImpactsSmall.GetNextObject();
+                particleEffect = enemyImpactsSmall.GetNextObject();
                 break;
             }
 
 		}
-        if (ParticleFireObject != null) {
-            ParticleFireObject.transform.position = spawnPosition;
+        if (particleEffect != null) {
+            particleEffect.transform.position = spawnPosition;
             if (scaleValue != 1) {
-                ParticleFireObject.transform.localScale = Vector3.one * scaleValue;
+                particleEffect.transform.localScale = Vector3.one * scaleValue;
             }
-            ParticleFireObject.gameObject.SetActive(true);
-            ParticleFireObject.Activate();
+            particleEffect.gameObject.SetActive(true);
+            particleEffect.Activate();
         }
 	}
 
 	public void SpawnPandaSlamSmoke(Vector3 spawnPosition, float emission, float energy, float minSize, float maxSize, Color dustColor) {
-		ParticleEmitter Particledust = pandaSlamSmokes.GetNextObject();
-        Particledust.minEmission = emission -0.1f;
-        Particledust.maxEmission = emission + 0.1f;
-        Particledust.minEnergy = energy;
-        Particledust.maxEnergy = energy;
-        Particledust.minSize = minSize;
-        Particledust.maxSize = maxSize;
-        Particledust.transform.position = spawnPosition;
-        Particledust.renderer.material.SetColor("_TintColor", dustColor);
-        Particledust.gameObject.SetActive(true);
-		Particledust.Emit();
+		ParticleEmitter dust = pandaSlamSmokes.GetNextObject();
+        dust.minEmission = emission -0.1f;
+        dust.maxEmission = emission + 0.1f;
+        dust.minEnergy = energy;
+        dust.maxEnergy = energy;
+        dust.minSize = minSize;
+        dust.maxSize = maxSize;
+        dust.transform.position = spawnPosition;
+        dust.renderer.material.SetColor("_TintColor", dustColor);
+        dust.gameObject.SetActive(true);
+		dust.Emit();
 	}
 	
 	
@@ -343,7 +343,7 @@ public class Instantiator : MonoBehaviour {
     }
 
     public MuffinScript SpawnMuffin(int muffinType, int muffinIndex, float x, float y, float z, int spawnPointIndex) {
-        MuffinScript muffinTemp = SpawnMuffin(muffinType, muffinIndex, x, y, z); ;
+        MuffinScript muffinTemp = SpawnMuffin(muffinType, muffinIndex, x, y, z);
         muffinTemp.SpawnPoint = muffinSpawnPositions.Items[spawnPointIndex];
         return muffinTemp;
     }
@@ -439,16 +439,16 @@ public class Instantiator : MonoBehaviour {
 
         while (true) {
             DebugConsole.Log("Spawning Enemies CR Looping");
-            int d = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
-            float maxEnemiesOnScreenPerDifficulty = GConst.MAX_ENEMIES_ON_SCREEN_PER_DIFFICULTY[d];
-            float averageEnemiesPerFormations = enemyFormationManager.GetAverageEnemiesPerDifficultyFormations(d);
+            int difficulty = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
+            float maxEnemiesOnScreenPerDifficulty = GConst.MAX_ENEMIES_ON_SCREEN_PER_DIFFICULTY[difficulty];
+            float averageEnemiesPerFormations = enemyFormationManager.GetAverageEnemiesPerDifficultyFormations(difficulty);
 			
             while (activeEnemies.Count >=Mathf.Min(debugMaxEnemiesOnScreen,maxEnemiesAtATime,maxEnemiesOnScreenPerDifficulty)) {
                 //we don t want to spam the enemies 
                 yield return null;
             }
             if (resetEnemySpawner) {
-                d = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGathered);
+                difficulty = DifficultyManager.GetCurrentDifficulty(GamePlayController.Handler.MuffinsGathered);
                 resetEnemySpawner = false;
                 while(GamePlayController.Handler.ShouldNOTSpawnNewEnemies()){
                     yield return null;
@@ -456,17 +456,17 @@ public class Instantiator : MonoBehaviour {
                 yield return new WaitForSeconds(levelInitialWait);
             }
             
-            EnemyFormation enemyFormation = enemyFormationManager.GetNextFormation(d);
+            EnemyFormation enemyFormation = enemyFormationManager.GetNextFormation(difficulty);
             
             yield return StartCoroutine(SpawnEnemyFormation(enemyFormation));
             if (!resetEnemySpawner) {
-                float averageTimeoutsPerFormations = enemyFormationManager.GetAverageTimeoutsPerDifficultyFormations(d);
+                float averageTimeoutsPerFormations = enemyFormationManager.GetAverageTimeoutsPerDifficultyFormations(difficulty);
                 float handicapedPlayerExtraTimeoutBetweenFormations = 0;
                 if(GamePlayController.Handler is SinglePlayer){
                     handicapedPlayerExtraTimeoutBetweenFormations = DifficultyManager.HandicapTimeBetweenFormations(GamePlayController.Handler.MuffinsGatheredToChangeFormation);
                 }
                 yield return new WaitForSeconds(DifficultyManager.TimeBetweenFormations(maxEnemiesOnScreenPerDifficulty,
-                                                                                         d,
+                                                                                         difficulty,
                                                                                          averageEnemiesPerFormations,
                                                                                          averageTimeoutsPerFormations)+handicapedPlayerExtraTimeoutBetweenFormations);
             }
@@ -571,7 +571,7 @@ public class Instantiator : MonoBehaviour {
             switch (spawnPointNumber) {
                 case -1: {
                     spawnPointIndex = 0;
-                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == 6) {
+                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == (int)GConst.Level.Level_Outback) {
                         movementDirection = -1;
                     } else {
                         movementDirection = 1;
@@ -580,7 +580,7 @@ public class Instantiator : MonoBehaviour {
                 }
                 default: {
                     spawnPointIndex = 1;
-                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == 6) {
+                    if (GamePlayController.Instance.LEVEL_ACTUALLY_LOADED == (int)GConst.Level.Level_Outback) {
                         movementDirection = 1;
                     } else {
                         movementDirection = -1;
@@ -643,11 +643,11 @@ public class Instantiator : MonoBehaviour {
         return enemyToSpawn;
     }
 
-    private IEnumerator SpawnFlyingHorde(int nr) {
+    private IEnumerator SpawnFlyingHorde(int count) {
         int type = 2;
         int spawnPosition = 0;
         int direction = 1;
-        for ( int i = 0; i < nr; i++) {
+        for ( int i = 0; i < count; i++) {
             spawnPosition = Random.Range(0, 2);
             direction = (Random.Range(-1f, 1f) > 0) ? -1 : 1;
             EnemyModel em = enemyPools[type].GetNextObject();
