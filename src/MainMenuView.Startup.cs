@@ -16,10 +16,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	// ******* titles
 	private void OnButtonSteamJoinClicked(object sender, EventArgs e)
 	{
-		uint type = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
+		uint gameType = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
 
 		ShowSteamMultiplayer(false);
-        ShowSTEAMLobbySearch(true, type);
+        ShowSTEAMLobbySearch(true, gameType);
 	}
 	
 	private void OnSteamLobbiesReceived(List<SteamLobbyData> lobbiesReceived)
@@ -72,10 +72,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	private void EnterSteamLobbySearch()
 	{
 		ShowSteamModeMenu(false);
-		uint type = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
+		uint gameType = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
 		
 		ShowSteamMultiplayer(false);
-		ShowSTEAMLobbySearch(true, type);
+		ShowSTEAMLobbySearch(true, gameType);
 	}
 	
 	private void ShowSteamModeMenu(bool show)
@@ -420,10 +420,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	{
 		lobbyRecreated = false;
 		autoInvite		= true;				
-		uint type = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
-		int levelIndex = (int)GConst.GetLastUnlockedLevelIndex();
+		uint gameType = PrefsWriter.PlayMode == PlayMode.MultiplayerVSSteam ? 0 : (uint)1;
+		int levelIndex = GConst.GetLastUnlockedLevelIndex();
 		SteamController.Instance.onLobbyCreated += OnLobbyReady;
-		SteamController.Instance.CreateLobby(type, levelIndex, 9, true);
+		SteamController.Instance.CreateLobby(gameType, levelIndex, 9, true);
 	}
 	
 	private void OnLobbyReady()
@@ -439,11 +439,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 	}
 	
-	public void JoinLobbyPrivate(string lobbyIds)
+	public void JoinLobbyPrivate(string lobbyId)
 	{
 		DebugConsole.Log("Joining lobby Privately");
-		ulong id = ulong.Parse(lobbyIds);
-		SteamID lobby = new SteamID(id);
+		SteamID lobby = new SteamID(ulong.Parse(lobbyId));
 		SteamController.Instance.JoinLobby(lobby);
 	}
 	
@@ -532,17 +531,17 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 					{
 						for (int i = 0; i < GConst.levelInfo.Count - 3; i++)
 						{
-							int val = 2;
+							int levelOffset = 2;
 							if (i >= 4)
 							{
-								val = 3;
+								levelOffset = 3;
 							}
 							var unlocked = PrefsWriter.GetValueCSPM<bool>("LevelUnlocked"+i, false, playMode, difficulty);
 							if (unlocked)
 							{
 								var highScore = PrefsWriter.GetValueCSPM<int>("LevelHighScore_"+i, 0, playMode, difficulty);
-								PrefsWriter.SetValueCSPM<bool>("LevelUnlocked"+GConst.levelInfo[(GConst.Level)(i+val)].sceneName, true, playMode, difficulty);
-								PrefsWriter.SetValueCSPM<int>("LevelHighScore_"+GConst.levelInfo[(GConst.Level)(i+val)].sceneName, highScore, playMode, difficulty);
+								PrefsWriter.SetValueCSPM<bool>("LevelUnlocked"+GConst.levelInfo[(GConst.Level)(i+levelOffset)].sceneName, true, playMode, difficulty);
+								PrefsWriter.SetValueCSPM<int>("LevelHighScore_"+GConst.levelInfo[(GConst.Level)(i+levelOffset)].sceneName, highScore, playMode, difficulty);
 							}
 						}
 					}
@@ -550,14 +549,14 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 					{
 						for (int i = 0; i < GConst.levelInfo.Count-2; i++)
 						{
-							int val = 2;
+							int levelOffset = 2;
 							
 							var unlocked = PrefsWriter.GetValueCSPM<bool>("LevelUnlocked"+ i, false, playMode, difficulty);
 							if (unlocked)
 							{
 								var highScore = PrefsWriter.GetValueCSPM<int>("LevelHighScore_"+ i, 0, playMode, difficulty);
-								PrefsWriter.SetValueCSPM<int>("LevelHighScore_" + GConst.levelInfo[ (GConst.Level) (i+val)].sceneName, highScore, playMode, difficulty);
-								PrefsWriter.SetValueCSPM<bool>("LevelUnlocked" + GConst.levelInfo[ (GConst.Level) (i+val)].sceneName, true, playMode, difficulty);
+								PrefsWriter.SetValueCSPM<int>("LevelHighScore_" + GConst.levelInfo[ (GConst.Level) (i+levelOffset)].sceneName, highScore, playMode, difficulty);
+								PrefsWriter.SetValueCSPM<bool>("LevelUnlocked" + GConst.levelInfo[ (GConst.Level) (i+levelOffset)].sceneName, true, playMode, difficulty);
 							}
 						}
 					}	
@@ -572,21 +571,21 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 				if (IsLevelUnlocked(i, useLocalPrefs))
 				{ 
 					aList.GetItem(i - 2).thumbImage.material = levelMaterials[i - 2];
-					LevelScrollListitem tempItem = (LevelScrollListitem)aList.GetItem(i - 2);
+					LevelScrollListitem levelItem = (LevelScrollListitem)aList.GetItem(i - 2);
 					
-					foreach (var starMesh in tempItem.starMeshes)
+					foreach (var starMesh in levelItem.starMeshes)
 					{
 						starMesh.gameObject.SetActive(true);
 					}
 					
-					SetStarsMaterial (tempItem.starMeshes, i);
+					SetStarsMaterial (levelItem.starMeshes, i);
 				}
 				else
 				{		
 					aList.GetItem(i - 2).thumbImage.material = levelLockMaterial;
-					LevelScrollListitem tempItem = (LevelScrollListitem)aList.GetItem(i - 2);
+					LevelScrollListitem levelItem = (LevelScrollListitem)aList.GetItem(i - 2);
 					
-					foreach (var starMesh in tempItem.starMeshes)
+					foreach (var starMesh in levelItem.starMeshes)
 					{
 						starMesh.gameObject.SetActive(false);
 					}
@@ -689,14 +688,14 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			textServerIP.gameObject.SetActive(aValue);
 			ShowLevelXpMuliplier(false,0);
 			
-			PrefsWriter.SetValueCSPM<bool>("LevelUnlocked"+GConst.levelInfo[ (GConst.Level) GConst.Level.Level_Bridge].sceneName, true);
+			PrefsWriter.SetValueCSPM<bool>("LevelUnlocked"+GConst.levelInfo[GConst.Level.Level_Bridge].sceneName, true);
 			
 			if (Network.isServer)
 			{
 				if (ConditionalCompile.UseButtonNavigation)
 				{
 					buttonBackLevelSelectWL.downNeighbours.Clear();
-					buttonBackLevelSelectWL.downNeighbours.Add(levelSelectScrollListWL.GetComponent<ScrollListNavElement>() as Button);
+					buttonBackLevelSelectWL.downNeighbours.Add(levelSelectScrollListWL.GetComponent<ScrollListNavElement>());
 					var levelSelectScrollListNavElement = levelSelectScrollListWL.GetComponent<ScrollListNavElement>();
 					levelSelectScrollListNavElement.enabled = true;
 				}
@@ -747,7 +746,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			buttonBackLevelSelectGC.transform.parent.gameObject.SetActive(aValue);
 			if (aValue)
 			{
-				PrefsWriter.SetValueCSPM<bool>("LevelUnlocked" + GConst.levelInfo[ (GConst.Level) GConst.Level.Level_Bridge].sceneName, true);
+				PrefsWriter.SetValueCSPM<bool>("LevelUnlocked" + GConst.levelInfo[GConst.Level.Level_Bridge].sceneName, true);
 
 				if (IsOnlineMultiPlayerServer)
 				{
