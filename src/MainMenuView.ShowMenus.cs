@@ -131,7 +131,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 				}
 			}
 
-			if (secondsWithoutServerFound > product2Points)
+			if (secondsWithoutServerFound > 15)
 			{
 				buttonBackSTEAMLobby.transform.parent.gameObject.SetActive(false);
 				purchaseStatusMessage.gameObject.SetActive(true);
@@ -188,10 +188,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 	}
 
-	private void ShowLevelXpMuliplier(bool eValue, int lvlIndex)
+	private void ShowLevelXpMuliplier(bool show, int lvlIndex)
 	{
-		textLevelXpMultiplier.gameObject.SetActive(eValue);
-		if (eValue)
+		textLevelXpMultiplier.gameObject.SetActive(show);
+		if (show)
 		{
 			textLevelXpMultiplier.SetText(Language.Instance.GetText("XP") + " " + Language.Instance.GetText("MULTIPLIER") + "\n" + 
 			                                  GConst.levelInfo[(GConst.Level)(lvlIndex + 2)].difficultyXPMultiplier.ToString("0.0") + "X");
@@ -239,14 +239,14 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		} 
 	}
 	
-	private void SetSteamMultiButtons(bool publicMathcmaking)
+	private void SetSteamMultiButtons(bool publicMatchmaking)
 	{
-		Color color = new Color(150.0f / 255.0f, 150.0f / 255.0f, 150.0f / 255.0f);
+		Color unselectedColor = new Color(150.0f / 255.0f, 150.0f / 255.0f, 150.0f / 255.0f);
 		Color red = Color.red;
-		if (publicMathcmaking)
+		if (publicMatchmaking)
 		{
 			multiPublicButton.renderer.material.color = red;
-			multiFriendsButton.renderer.material.color = color;
+			multiFriendsButton.renderer.material.color = unselectedColor;
 			multiPublicButton.collider.enabled = false;
 			multiFriendsButton.collider.enabled = true;
 			multiFriendsButton.ComputeRectangleBoundaries();
@@ -255,7 +255,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 		else 
 		{
-			multiPublicButton.renderer.material.color = color;
+			multiPublicButton.renderer.material.color = unselectedColor;
 			multiFriendsButton.renderer.material.color = red;
 			multiPublicButton.collider.enabled = true;
 			multiFriendsButton.collider.enabled = false;
@@ -283,31 +283,31 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	private void SetQualityButtons(int qualityLevel)
 	{
-		Color color = new Color(150.0f / 255.0f, 150.0f / 255.0f, 150.0f / 255.0f);
+		Color unselectedColor = new Color(150.0f / 255.0f, 150.0f / 255.0f, 150.0f / 255.0f);
 		Color red = Color.red;
 		switch (qualityLevel)
 		{
 			case 0:
 				qualityLowButton.renderer.material.color = red;
-				qualityMediumButton.renderer.material.color = color;
-				qualityHighButton.renderer.material.color = color;
+				qualityMediumButton.renderer.material.color = unselectedColor;
+				qualityHighButton.renderer.material.color = unselectedColor;
 				
 				qualityLowButton.collider.enabled = false;
 				qualityMediumButton.collider.enabled = true;
 				qualityHighButton.collider.enabled = true;
 				break;
 			case 1:
-				qualityLowButton.renderer.material.color = color;
+				qualityLowButton.renderer.material.color = unselectedColor;
 				qualityMediumButton.renderer.material.color = red;
-				qualityHighButton.renderer.material.color = color;
+				qualityHighButton.renderer.material.color = unselectedColor;
 				
 				qualityLowButton.collider.enabled = true;
 				qualityMediumButton.collider.enabled = false;
 				qualityHighButton.collider.enabled = true;
 				break;
 			case 2:
-				qualityLowButton.renderer.material.color = color;
-				qualityMediumButton.renderer.material.color = color;
+				qualityLowButton.renderer.material.color = unselectedColor;
+				qualityMediumButton.renderer.material.color = unselectedColor;
 				qualityHighButton.renderer.material.color = red;
 				
 				qualityLowButton.collider.enabled = true;
@@ -343,10 +343,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			print(www.error);
 		}
 		else {
-			string[] param = StringUtils.GetStringParamsFromString(www.text);
-			if (param.Length == 6)
+			string[] dateParts = StringUtils.GetStringParamsFromString(www.text);
+			if (dateParts.Length == 6)
 			{
-				if (System.DateTime.Now > new System.DateTime(int.Parse(param[0]), int.Parse(param[1]), int.Parse(param[2])) && System.DateTime.Now < new System.DateTime(int.Parse(param[3]), int.Parse(param[4]), int.Parse(param[5])))
+				if (System.DateTime.Now > new System.DateTime(int.Parse(dateParts[0]), int.Parse(dateParts[1]), int.Parse(dateParts[2])) && System.DateTime.Now < new System.DateTime(int.Parse(dateParts[3]), int.Parse(dateParts[4]), int.Parse(dateParts[5])))
 				{
 					PrefsWriter.SetValue("GAME_FIRST_LAUNCHED_DURING_PROMO_PERIOD_2", true);
 				}
@@ -545,19 +545,19 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		knightBlue.ScaleTo(knightBluePosMulti.lossyScale, 0.5f, 0, EaseType.easeOutExpo, "knightBlueScaleTween");
 	}
 	
-	public void SetHostButtonsEnabled(bool p)
+	public void SetHostButtonsEnabled(bool on)
 	{
-		foreach(HostButton hb in hostArray.Items)
+		foreach(HostButton hostButton in hostArray.Items)
 		{
-			hb.enabled = p;
+			hostButton.enabled = on;
 		}
 	}
 	
 	public void SetStreamHostButtonsEnabled(bool on)
 	{
-		foreach (SteamHostButton hb in hostArraySteam.Items)
+		foreach (SteamHostButton hostButton in hostArraySteam.Items)
 		{
-			hb.enabled = on;
+			hostButton.enabled = on;
 		}
 	}
 	
@@ -583,7 +583,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	{
 		while (this.buttonBackLevelSelectWL.gameObject.activeInHierarchy)
 		{
-			levelSelectScrollListWL.ScrollPosition = Mathf.Lerp(levelSelectScrollListWL.ScrollPosition, this.receivedScrollPos, Time.deltaTime * STEAM_LOBBY_CREATE_TIMEOUT_LIMIT);
+			levelSelectScrollListWL.ScrollPosition = Mathf.Lerp(levelSelectScrollListWL.ScrollPosition, this.receivedScrollPos, Time.deltaTime * 20f);
 			yield return null;
 		}
 	}
