@@ -452,7 +452,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		multiPublicButton.clicked += multiPublicButton_clicked;
 
 		confirmGraphicsYES.clicked += confirmGraphicsYES_clicked;
-		confirmGraqphicsNO.clicked += confirmGraqphicsNO_clicked;
+		confirmGraqphicsNO.clicked += confirmGraphicsNO_clicked;
 		
 		if(buttonPredators != null)
 			buttonPredators.clicked += OnButtonAwesomeGamesPredatorsClicked;
@@ -521,7 +521,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		GConst.HandleRestorePurchasesAndFullVersionButtonKorean(this);
 	}
 
-	private void confirmGraqphicsNO_clicked(object sender, EventArgs e)
+	private void confirmGraphicsNO_clicked(object sender, EventArgs e)
 	{
 		SetQualityGraphics(oldGraphics);
 		confirmGraphicsSettingsParent.SetActive(false);

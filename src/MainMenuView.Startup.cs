@@ -266,7 +266,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	private void Start()
 	{
-		PolliCloud();
+		PollICloud();
 		
 		Destroy(buttonMoreGames.gameObject);
 		

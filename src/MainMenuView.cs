@@ -625,7 +625,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 	}
 	
-	int PolliCloud()
+	int PollICloud()
 	{
 		return -1;
 	}
