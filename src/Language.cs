@@ -77,13 +77,13 @@ public class Language : MonoBehaviour {
 			
 			//revert all text to normal size
 			foreach (KeyValuePair<TextMesh,float> kvp in TextMeshExtensions.scaleFactors){
-				if((kvp.Key as TextMesh) != null){
+				if(kvp.Key != null){
 					// Undoes scaling recorded by TextMeshExtensions: a size of 0.5 with factor
 					// 1.25 returns to 0.4; the Unity null check skips destroyed meshes.
 					kvp.Key.characterSize *= (1/kvp.Value);
-					TextMesh sTm = TextMeshExtensions.GetShadowText(kvp.Key);
-					if(sTm){
-						sTm.characterSize *= (1/kvp.Value);
+					TextMesh shadowText = TextMeshExtensions.GetShadowText(kvp.Key);
+					if(shadowText){
+						shadowText.characterSize *= (1/kvp.Value);
 					}
 				}
 			}
@@ -99,8 +99,7 @@ public class Language : MonoBehaviour {
 	            // against SystemLanguage.ToString(). Empty cells are kept, so columns never shift.
 	            string[] words = line.Split(new char[] {'|'});
 	            int colIndex = -1;
-	            int nn = words.Length;
-				for(int i = 0; i < nn; i++){
+				for(int i = 0; i < words.Length; i++){
 					if(words[i].Equals(aLanguageName.ToString())){
 						colIndex = i;
 						break;
@@ -156,9 +155,9 @@ public class Language : MonoBehaviour {
 			// The material is loaded by the current material's name from a folder named after the
 			// new font. Example: lastScaleFactor 1.2, new factor 0.8 and size 0.6 give 0.6 / 1.2 *
 			// 0.8 = 0.4.
-			string pathTofontTexture = "Fonts/Materials/" + correspondingFonts[index].name + "/" + tm.renderer.sharedMaterial.name;
-			Material newMata = (Material) Resources.Load(pathTofontTexture);
-			tm.renderer.material = newMata;
+			string materialPath = "Fonts/Materials/" + correspondingFonts[index].name + "/" + tm.renderer.sharedMaterial.name;
+			Material fontMaterial = (Material) Resources.Load(materialPath);
+			tm.renderer.material = fontMaterial;
 			
 			if(!firstUpdate){
 				//first revert to normal size

@@ -45,8 +45,7 @@ public class ResourceLoader
 
     public static Texture LoadTexture(string textureName)
     {
-        Texture texture = (Texture)Resources.Load(textureName, typeof(Texture));
-        return texture;
+        return (Texture)Resources.Load(textureName, typeof(Texture));
     }
 
     public static AudioClip LoadAudioClip(string audioClip)

@@ -67,16 +67,16 @@ public class SplashScreen : MonoBehaviour {
 	}
 	
 	private IEnumerator PlayStandaloneMovieCR() {
-		MovieTexture mTexture = movieTextureObj.renderer.material.mainTexture as MovieTexture;
+		MovieTexture movieTexture = movieTextureObj.renderer.material.mainTexture as MovieTexture;
 		
-		mTexture.Play();
+		movieTexture.Play();
 		
-		while(mTexture.isPlaying)
+		while(movieTexture.isPlaying)
 		{
 			yield return null;
 			
 			if(JoyStickInputHelper.StandaloneMovieSkip()) {
-				mTexture.Pause(); // this forces refresh of the mTexture.isPlaying var, otherwise the next yield return never ends
+				movieTexture.Pause(); // this forces refresh of the movieTexture.isPlaying var, otherwise the next yield return never ends
 				yield return null;
 				Destroy (movieTextureObj);
 			}
