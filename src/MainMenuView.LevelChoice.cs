@@ -319,13 +319,13 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 
     void SetCharacterSlotText(Button btn)
     {
-        int mycButtonIndex = int.Parse(btn.name);
-        int mode = PrefsWriter.GetValue<int>("PrestigeModeSlot_" + mycButtonIndex, 0);
-        int muffins = PrefsWriter.GetValue<int>("TOTAL_COUNT" + "Slot_" + mycButtonIndex + "_Mode_" + mode, 0);
-        int level = PrefsWriter.GetValue<int>("PLAYER_LEVEL" + "Slot_" + mycButtonIndex + "_Mode_" + mode, 1);
-        if (mode == 0 && muffins == 0 && level == 1 && mycButtonIndex != 0) //NEW GAME
+        int slotIndex = int.Parse(btn.name);
+        int mode = PrefsWriter.GetValue<int>("PrestigeModeSlot_" + slotIndex, 0);
+        int muffins = PrefsWriter.GetValue<int>("TOTAL_COUNT" + "Slot_" + slotIndex + "_Mode_" + mode, 0);
+        int level = PrefsWriter.GetValue<int>("PLAYER_LEVEL" + "Slot_" + slotIndex + "_Mode_" + mode, 1);
+        if (mode == 0 && muffins == 0 && level == 1 && slotIndex != 0) //NEW GAME
         {
-            btn.buttonText.SetText(Language.Instance.GetText("SLOT") + " " + (mycButtonIndex + 1));
+            btn.buttonText.SetText(Language.Instance.GetText("SLOT") + " " + (slotIndex + 1));
         }
         else
         {
