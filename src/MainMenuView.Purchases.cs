@@ -164,7 +164,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}		
 	}	
 	
-	public void ShowBuyPointsMenu(bool b, List<StoreKitProduct> l = null, AMGListingInformation li = null)
+	public void ShowBuyPointsMenu(bool value, List<StoreKitProduct> products = null, AMGListingInformation listingInfo = null)
 	{
 		TweenKnights();
 		if(buyPointsMenuCurrentPoints)
@@ -172,10 +172,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			buyPointsMenuCurrentPoints.SetText(Language.Instance.GetText("POINTS")+"\n"+PrefsWriter.GetValueCS<int>( "L.U.P.", 0));
 		}
 		
-		groupBuyPointsMenu.SetActive(b);
+		groupBuyPointsMenu.SetActive(value);
 	}	
 	
-	public void ShowBuyPointsMenuOuya(bool b, List<OuyaSDK.Product> l = null)
+	public void ShowBuyPointsMenuOuya(bool value, List<OuyaSDK.Product> products = null)
 	{
 		TweenKnights();
 		if(buyPointsMenuCurrentPoints)
@@ -183,43 +183,43 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			buyPointsMenuCurrentPoints.SetText(Language.Instance.GetText("POINTS")+"\n"+PrefsWriter.GetValueCS<int>( "L.U.P.", 0));
 		}
 
-		if(l != null)
+		if(products != null)
 		{
-			l.Sort(delegate(OuyaSDK.Product p1, OuyaSDK.Product p2) 
+			products.Sort(delegate(OuyaSDK.Product p1, OuyaSDK.Product p2) 
 			       {
-				double s1 = Convert.ToDouble(p1.priceInCents);
-				double s2 = Convert.ToDouble(p2.priceInCents);
-				return s1.CompareTo(s2);
+				double price1 = Convert.ToDouble(p1.priceInCents);
+				double price2 = Convert.ToDouble(p2.priceInCents);
+				return price1.CompareTo(price2);
 			});
 			
-			for(int i = 0; i < l.Count; i++)
+			for(int i = 0; i < products.Count; i++)
 			{
-				string furtherPriceText = Language.Instance.GetText( "BUY" )+" "+l[i].name+"\n$"+(l[i].getPriceInCents()/ 100.0f);
+				string priceText = Language.Instance.GetText( "BUY" )+" "+products[i].name+"\n$"+(products[i].getPriceInCents()/ 100.0f);
 				
-				if(l[i].identifier == "com.zenvavo.muffinknight.5points.m")
+				if(products[i].identifier == "com.zenvavo.muffinknight.5points.m")
 				{
-					buttonBuyPoints5.buttonText.SetText(furtherPriceText);
+					buttonBuyPoints5.buttonText.SetText(priceText);
 				}
-				else if(l[i].identifier == "com.zenvavo.muffinknight.15points.m")
+				else if(products[i].identifier == "com.zenvavo.muffinknight.15points.m")
 				{
-					buttonBuyPoints15.buttonText.SetText(furtherPriceText);
+					buttonBuyPoints15.buttonText.SetText(priceText);
 				}
-				else if(l[i].identifier == "com.zenvavo.muffinknight.25points.m")
+				else if(products[i].identifier == "com.zenvavo.muffinknight.25points.m")
 				{
-					buttonBuyPoints25.buttonText.SetText(furtherPriceText);
+					buttonBuyPoints25.buttonText.SetText(priceText);
 				}
-				else if(l[i].identifier == "com.zenvavo.muffinknight.50points.m")
+				else if(products[i].identifier == "com.zenvavo.muffinknight.50points.m")
 				{
-					buttonBuyPoints50.buttonText.SetText(furtherPriceText);
+					buttonBuyPoints50.buttonText.SetText(priceText);
 				}
-				else if(l[i].identifier == "com.zenvavo.muffinknight.100points.m")
+				else if(products[i].identifier == "com.zenvavo.muffinknight.100points.m")
 				{
-					buttonBuyPoints100.buttonText.SetText(furtherPriceText);
+					buttonBuyPoints100.buttonText.SetText(priceText);
 				}
 			}
 		}
 		
-		groupBuyPointsMenu.SetActive(b);
+		groupBuyPointsMenu.SetActive(value);
 	}
 	
 	private string GetPriceAndCurrency(string price, string currencyString)
@@ -329,10 +329,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	
 	void ActivateStatusMessage(bool value)
 	{
-		Transform[] tList = purchaseStatusMessage.transform.parent.GetComponentsInChildren<Transform>(true);
-		foreach(Transform t in tList)
+		Transform[] statusTransforms = purchaseStatusMessage.transform.parent.GetComponentsInChildren<Transform>(true);
+		foreach(Transform statusTransform in statusTransforms)
 		{
-			t.gameObject.SetActive(value);
+			statusTransform.gameObject.SetActive(value);
 		}
 	}
 	
@@ -378,11 +378,11 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		string levelName = Language.Instance.GetText( "LEVEL" )+" "+ Language.Instance.GetText(GConst.levelInfo[(GConst.Level)selectedLevel].levelNameKey );
 		if(unlockCost > availablePoints)
 		{
-			ShowConfirmStatusMessage(Language.Instance.GetText( "BUY_SOME_POINTS" ), string.Format(Language.Instance.GetText( "YOU_HAVE_INSUFICIENT_POINTS_TO_UNLOCK" ), levelName,unlockCost - availablePoints), OnAcceptBuyMorePoints, OnDeclineUnlockLevelorBuyPoints);
+			ShowConfirmStatusMessage(Language.Instance.GetText( "BUY_SOME_POINTS" ), string.Format(Language.Instance.GetText( "YOU_HAVE_INSUFICIENT_POINTS_TO_UNLOCK" ), levelName,unlockCost - availablePoints), OnAcceptBuyMorePoints, OnDeclineUnlockLevelOrBuyPoints);
 		}
 		else
 		{
-			ShowConfirmStatusMessage(Language.Instance.GetText( "UNLOCK_AWESOME_LEVEL" ),string.Format(Language.Instance.GetText( "YOU_ARE_ABOUT_TO_UNLOCK" ), availablePoints, levelName, unlockCost), OnAcceptUnlockLevel, OnDeclineUnlockLevelorBuyPoints);
+			ShowConfirmStatusMessage(Language.Instance.GetText( "UNLOCK_AWESOME_LEVEL" ),string.Format(Language.Instance.GetText( "YOU_ARE_ABOUT_TO_UNLOCK" ), availablePoints, levelName, unlockCost), OnAcceptUnlockLevel, OnDeclineUnlockLevelOrBuyPoints);
 		}
 	}
 	
@@ -400,7 +400,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		OnLevelScrollistSelectedItemChanged(levelSelectScrollList.SelectedItem, null);
 		popUpMessage.Hide();
 	}
-	void OnDeclineUnlockLevelorBuyPoints(object sender, EventArgs args)
+	void OnDeclineUnlockLevelOrBuyPoints(object sender, EventArgs args)
 	{
 		popUpMessage.Hide();
 	}
@@ -474,7 +474,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	{
 		if(success)
 		{
-			OuyaSDK.Product ouyaProduct = GetStoreKitProductForProdIdOuya(message);
+			OuyaSDK.Product ouyaProduct = GetOuyaProductForProductId(message);
 			if(ouyaProduct != null)
 			{
 				int pointsOwed = GetPointsForProductOuya(ouyaProduct);
@@ -497,7 +497,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		purchaseStatusMessage.SetText(message);
 	}
 	
-	OuyaSDK.Product GetStoreKitProductForProdIdOuya(string prodId)
+	OuyaSDK.Product GetOuyaProductForProductId(string prodId)
 	{
 		if(ouyaProductsToBuy != null)
 		{
@@ -518,7 +518,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 	{
 		if(product.identifier.Equals("com.zenvavo.muffinknight.5points.m"))
 		{
-			return 5;
+			return product1Points;
 		}else
 		if(product.identifier.Equals("com.zenvavo.muffinknight.15points.m"))
 		{
