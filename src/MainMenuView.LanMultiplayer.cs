@@ -268,10 +268,10 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 	private void OnFacebookLoggedIn()
 	{
-		RetreaveFBScores();
+		RetrieveFBScores();
 	}
 	
-	private void RetreaveFBScores()
+	private void RetrieveFBScores()
 	{
 		
 	}
@@ -312,30 +312,30 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			loadingScreen.transform.localScale = loadingScreenPos.localScale;
 		}
 
-		var x = UnityEngine.Random.value;
+		var randomValue = UnityEngine.Random.value;
 		
 		loadingScreen.Show();
 
-		// With the bridge level unlocked, x < 0.45 shows monster stats, x > 0.55 shows player
+		// With the bridge level unlocked, randomValue < 0.45 shows monster stats, randomValue > 0.55 shows player
 		// stats, and the remaining 10% shows a tip. Before that level is unlocked, the bands
 		// shrink to 0.05 each, so tips fill 90%.
-		var TipRatio = 0.33f;
-		var StatRatio = 0.33f;
+		var tipRatio = 0.33f;
+		var statRatio = 0.33f;
 
 		//This is the min distribution for loading tips if the player has unlocked the second level.
 		if(PrefsWriter.GetValueCSPM<bool>("LevelUnlocked" + GConst.levelInfo[GConst.Level.Level_Bridge].sceneName, false))
 		{
-			TipRatio = 0.45f;
-			StatRatio = 0.45f;
+			tipRatio = 0.45f;
+			statRatio = 0.45f;
 		}
 		else //Alternatively tips will be more frequent than stats early in the game.
 		{
-			TipRatio = 0.05f;
-			StatRatio = 0.05f;
+			tipRatio = 0.05f;
+			statRatio = 0.05f;
 		}
 
 		//Catch for objective tips in multiplayer
-		int killsExpectedInFirstLevel = PrefsWriter.GetValue<int>("5", 0);
+		int onlineMatchesPlayed = PrefsWriter.GetValue<int>("5", 0);
 
 		// In either versus mode, level 9 always gets its own tip and skips the rest.
 		if (PrefsWriter.PlayMode == PlayMode.MultiplayerVSLocal || PrefsWriter.PlayMode == PlayMode.MultiplayerVSOnline)
@@ -349,13 +349,13 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 		// While the stored value under key "5" is below 5, versus games on any other level show
 		// the objective tip for their mode instead of random content.
-		if (killsExpectedInFirstLevel < 5 && PrefsWriter.PlayMode == PlayMode.MultiplayerVSLocal &&
+		if (onlineMatchesPlayed < 5 && PrefsWriter.PlayMode == PlayMode.MultiplayerVSLocal &&
 			levelToLoad != 9)
 		{
 			loadingScreen.ShowTip( Language.Instance.GetText("MULTIPLAYER_LOADING_OBJECTIVE_VERSUS_LOCAL") );
 			return;
 		}
-		else if( killsExpectedInFirstLevel < 5 && PrefsWriter.PlayMode == PlayMode.MultiplayerVSOnline &&
+		else if( onlineMatchesPlayed < 5 && PrefsWriter.PlayMode == PlayMode.MultiplayerVSOnline &&
 			levelToLoad != 9)
 		{
 			loadingScreen.ShowTip( Language.Instance.GetText("MULTIPLAYER_LOADING_OBJECTIVE_VERSUS_ONLINE") );
@@ -372,13 +372,13 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		// If the chosen stats panel has nothing to show, a random tip is shown instead.
 		// Random.Range with integers excludes the upper bound, so the tip index runs from
 		// TIP_START_INDEX to 5.
-		if (x < StatRatio)
+		if (randomValue < statRatio)
 		{
 			//If there are not stats to show show tips
 			if(!ShowMonsterStats())
 				loadingScreen.ShowTip( Language.Instance.GetText("LOADING_TIP_" + UnityEngine.Random.Range(GConst.TIP_START_INDEX, 6)) );
 		}
-		else if (x > (1- TipRatio))
+		else if (randomValue > (1- tipRatio))
 		{
 			//If there are not stats to show show tips
 			if(!ShowPlayerStats())
@@ -425,13 +425,13 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// </summary>
 	private List<int> GetUnlockedCharacter()
 	{
-		var retList = new List<int>();
+		var unlockedCharacters = new List<int>();
 		for (int i = 0; i < 16; i++)
 		{
 			if(PrefsWriter.GetValueCSPM<bool>("CharacterUnlocked" + GConst.CHARACTER_NAMES[i], false))
-				retList.Add(i);
+				unlockedCharacters.Add(i);
 		}
-		return retList;
+		return unlockedCharacters;
 	}
 	
 	/// <summary>
@@ -955,10 +955,10 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	private void ExtractNameAndVersionNumber(string originalString, out string deviceName, out int multiplayerVersionNumber)
 	{
 		multiplayerVersionNumber = -1;
-		char[] deviceData = new char[1];
-		deviceData[0] = '^';
+		char[] separator = new char[1];
+		separator[0] = '^';
 
-		string[] results = originalString.Split(deviceData);
+		string[] results = originalString.Split(separator);
 
 		deviceName = results[0];
 		if(results.Length > 1)
@@ -1013,13 +1013,13 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// </summary>
 	public void LoadLevelAllPlayersGC(string data)
 	{
-		string[] str = StringUtils.GetStringParamsFromString(data);
-		if (str == null || str.Length < 2)
+		string[] parameters = StringUtils.GetStringParamsFromString(data);
+		if (parameters == null || parameters.Length < 2)
 			return;
-		int levelAdditive;
-		if (!int.TryParse(str[1], out levelAdditive))
+		int levelToLoad;
+		if (!int.TryParse(parameters[1], out levelToLoad))
 			return;
-		LoadLevelAllPlayersRPC(str[0], levelAdditive);
+		LoadLevelAllPlayersRPC(parameters[0], levelToLoad);
 	}
 	
 	/// <summary>
@@ -1027,11 +1027,11 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// or stats chosen for that level are on screen during the load.
 	/// </summary>
 	[RPC]
-	public void LoadLevelAllPlayersRPC(string aLevel, int aLevelAdditive)
+	public void LoadLevelAllPlayersRPC(string aLevel, int aLevelToLoad)
 	{
-		PrefsWriter.SetValue<int>("LevelToLoad", aLevelAdditive);
+		PrefsWriter.SetValue<int>("LevelToLoad", aLevelToLoad);
 		
-		ShowLoadingScreen(aLevelAdditive);
+		ShowLoadingScreen(aLevelToLoad);
 		Application.LoadLevel(aLevel);
 	}
 
