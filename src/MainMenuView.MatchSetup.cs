@@ -54,14 +54,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 				{
 					aHostArray.Items[i].gameObject.SetActive(true);
 					aHostArray.Items[i].HostInfoProperty = this.hostInfoMessagesReceived[i];
-					aHostArray.Items[i].buttonText.SetText(string.Concat(new string[]
-					{
-						this.hostInfoMessagesReceived[i].serverName,
-						"\n",
-						Language.Instance.GetText("MAX_LEVEL_UNLOCKED"),
-						": ",
-						Language.Instance.GetText(this.hostInfoMessagesReceived[i].maxLevelUnlockedName)
-					}), true);
+					aHostArray.Items[i].buttonText.SetText(this.hostInfoMessagesReceived[i].serverName + "\n" + Language.Instance.GetText("MAX_LEVEL_UNLOCKED") + ": " + Language.Instance.GetText(this.hostInfoMessagesReceived[i].maxLevelUnlockedName), true);
 				}
 				for (int i = currentCount; i < aHostArray.Items.Count; i++)
 				{
@@ -77,9 +70,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			{
 				foreach (HostInfo hostInfo in this.hostInfoMessagesReceived)
 				{
-					DateTime now = DateTime.Now;
-					TimeSpan diff = now - hostInfo.messageReceivedTime;
-					if (diff.TotalSeconds > 0.9f)
+					TimeSpan messageAge = DateTime.Now - hostInfo.messageReceivedTime;
+					if (messageAge.TotalSeconds > MainMenuView.SERVER_SLOT_TIMEOUT_LIMIT)
 					{
 						this.hostInfoMessagesReceived.Remove(hostInfo);
 						break;
@@ -100,19 +92,19 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 	private IEnumerator AnimateSearchingForHostMessage(TextMesh statusTextMsg, string originalMSG)
 	{
-		int dot_Count = 0;
+		int dotCount = 0;
 		yield return null;
 		while (statusTextMsg.gameObject.activeInHierarchy)
 		{
 			statusTextMsg.SetText(originalMSG, true);
-			for (int i = 0; i < dot_Count; i++)
+			for (int i = 0; i < dotCount; i++)
 			{
 				statusTextMsg.SetText(statusTextMsg.text + ". ", true);
 			}
-			dot_Count++;
-			if (dot_Count > 3)
+			dotCount++;
+			if (dotCount > 3)
 			{
-				dot_Count = 0;
+				dotCount = 0;
 			}
 			yield return new WaitForSeconds(0.5f);
 		}
@@ -138,14 +130,14 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			while (serverConnectedToInfo.notSet)
 			{
 				connectionTimedOutTimer += Time.deltaTime;
-				if (connectionTimedOutTimer > 4f)
+				if (connectionTimedOutTimer > MainMenuView.CONNECTION_TIMEOUT_LIMIT)
 				{
 					MultiplayerDisconnect();
 					break;
 				}
 				yield return null;
 			}
-			if (connectionTimedOutTimer < 4f)
+			if (connectionTimedOutTimer < MainMenuView.CONNECTION_TIMEOUT_LIMIT)
 			{
 				OnSuccessfullyConnectedToServer();
 			}
@@ -164,23 +156,23 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		{
 			'~'
 		};
-		string[] strArray = inputString.Split(separator);
+		string[] fields = inputString.Split(separator);
 		HostInfo hostInfo = new HostInfo(string.Empty, false)
 		{
-			serverName = strArray[0],
-			maxLevelUnlockedName = (strArray.Length > 1) ? strArray[1] : string.Empty
+			serverName = fields[0],
+			maxLevelUnlockedName = (fields.Length > 1) ? fields[1] : string.Empty
 		};
-		if (strArray.Length > 2)
+		if (fields.Length > 2)
 		{
 			int versionNumber;
-			if (int.TryParse(strArray[2], out versionNumber))
+			if (int.TryParse(fields[2], out versionNumber))
 			{
 				hostInfo.multiplayerVersionNumber = versionNumber;
 			}
-			if (strArray.Length > 3)
+			if (fields.Length > 3)
 			{
 				int playModeValue;
-				if (int.TryParse(strArray[3], out playModeValue))
+				if (int.TryParse(fields[3], out playModeValue))
 				{
 					hostInfo.playerMode = (PlayMode)playModeValue;
 				}
@@ -211,13 +203,9 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		base.StartCoroutine(this.WaitForServerData());
 	}
 
-	public void LoadLevelAllPlayers(string aLevel, int aLevelAdditive)
+	public void LoadLevelAllPlayers(string aLevel, int aLevelToLoad)
 	{
-		this.netView.RPC("LoadLevelAllPlayersRPC", RPCMode.All, new object[]
-		{
-			aLevel,
-			aLevelAdditive
-		});
+		this.netView.RPC("LoadLevelAllPlayersRPC", RPCMode.All, aLevel, aLevelToLoad);
 	}
 
 	public virtual void OnPopUpHideClicked(object sender, System.EventArgs args)
@@ -316,25 +304,25 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		yield break;
 	}
 
-	public void SendDevicePerformanceGC(string date)
+	public void SendDevicePerformanceGC(string data)
 	{
-		this.otherDevicePerformance = int.Parse(date);
+		this.otherDevicePerformance = int.Parse(data);
 		TestGCWithRPC.Instance.SendMessageToAllPeersWithString("SentDevicePerformanceGC", string.Empty, true);
 	}
 
-	public void SentDevicePerformanceGC(string date)
+	public void SentDevicePerformanceGC(string data)
 	{
 		this.sentDevicePerformance = true;
 	}
 
-	public void DecideWhoIsServerGC(string date)
+	public void DecideWhoIsServerGC(string data)
 	{
-		double otherDate = double.Parse(date);
+		double otherConnectionTime = double.Parse(data);
 		if (ConditionalCompile.DevicePerformanceRank > this.otherDevicePerformance)
 		{
 			this.IsOnlineMultiPlayerServer = false;
 		}
-		else if (ConditionalCompile.DevicePerformanceRank == this.otherDevicePerformance && this.connectionTime > otherDate)
+		else if (ConditionalCompile.DevicePerformanceRank == this.otherDevicePerformance && this.connectionTime > otherConnectionTime)
 		{
 			this.IsOnlineMultiPlayerServer = false;
 		}
@@ -417,8 +405,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.serverDecided = false;
 		this.otherDevicePerformance = -1;
 		this.sentDevicePerformance = false;
-		TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
-		this.connectionTime = t.TotalMilliseconds;
+		TimeSpan sinceUnixEpoch = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
+		this.connectionTime = sinceUnixEpoch.TotalMilliseconds;
 		this.IsOnlineMultiPlayerServer = true;
 		base.StartCoroutine(this.DecideWhoIsServer());
 	}
@@ -740,11 +728,11 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 		else
 		{
-			foreach (Product current in products)
+			foreach (Product product in products)
 			{
-				if (current.identifier.Equals(GConst.GetRemoveAdsParamString()))
+				if (product.identifier.Equals(GConst.GetRemoveAdsParamString()))
 				{
-					this.moreLevelsOuyaProduct = current;
+					this.moreLevelsOuyaProduct = product;
 					break;
 				}
 			}
