@@ -38,7 +38,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			lanBroadcastService.StartAnnounceBroadCasting();
 			OnServerCreated(true, null);
 		}
-		yield break;
 	}
 
 	public IEnumerator PollHostList(ObjectPool<HostButton> aHostArray, TextMesh aStatusTextMesh)
@@ -87,7 +86,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.hostInfoMessagesReceived.Clear();
 		this.lanBroadcastService.StopBroadCasting();
 		aStatusTextMesh.gameObject.SetActive(false);
-		yield break;
 	}
 
 	private IEnumerator AnimateSearchingForHostMessage(TextMesh statusTextMsg, string originalMSG)
@@ -108,7 +106,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			}
 			yield return new WaitForSeconds(0.5f);
 		}
-		yield break;
 	}
 
 	public string ReplaceFirst(string text, string search, string replace)
@@ -147,7 +144,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			}
 			this.waitingUntilClientReceivesServerPlayerType = false;
 		}
-		yield break;
 	}
 
 	private HostInfo GetHostInfo(string inputString, string serverIP)
@@ -301,7 +297,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 		base.StopCoroutine("PrepareToEnterLevelSelectGC");
 		base.StartCoroutine("PrepareToEnterLevelSelectGC");
-		yield break;
 	}
 
 	public void SendDevicePerformanceGC(string data)
@@ -438,7 +433,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		yield return base.StartCoroutine(this.WaitToShowLevelSelectGC());
 		this.HideStatusMessage();
 		this.ShowLevelSelectMenuGC(true, false);
-		yield break;
 	}
 
 	private IEnumerator PrepareToEnterLevelSelectSTEAM()
@@ -463,7 +457,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.HideStatusMessage();
 		this.ShowLevelSelectMenuSteam(true, false);
 		this.inPrepareToEnterLevelSelectSTEAM = false;
-		yield break;
 	}
 
 	private IEnumerator WaitToReceiveLevelsSteamCR()
@@ -473,7 +466,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			DebugConsole.Log("lvlsReceived: " + this.levelsReceivedFromPeer + " lvlsReceivedAck: " + this.levelsReceivedFromPeerAck);
 			yield return new WaitForSeconds(0.2f);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToEnterInMainMenuSteamCR()
@@ -484,7 +476,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			SteamController.Instance.SendStringMessage("EnteredMainMenuSTEAM", string.Empty);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToShowLevelSelectGC()
@@ -494,7 +485,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			TestGCWithRPC.Instance.SendMessageToAllPeersWithString("ShowLevelSelectGC", string.Empty, false);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToShowLevelSelectSteamCR()
@@ -505,7 +495,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			SteamController.Instance.SendStringMessage("ShowLevelSelectSTEAM", string.Empty);
 		}
-		yield break;
 	}
 
 	public void ShowLevelSelectSTEAM(string s)
@@ -565,7 +554,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			this.SendLevelStatusesToPeerGC(msg);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToEnterInMainMenuCR()
@@ -575,7 +563,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			TestGCWithRPC.Instance.SendMessageToAllPeersWithString("EnteredMainMenuGC", string.Empty, false);
 		}
-		yield break;
 	}
 
 	public void ResetOnlineMultiplayerVariables()
