@@ -38,7 +38,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			lanBroadcastService.StartAnnounceBroadCasting();
 			OnServerCreated(true, null);
 		}
-		yield break;
 	}
 
 	public IEnumerator PollHostList(ObjectPool<HostButton> aHostArray, TextMesh aStatusTextMesh)
@@ -54,14 +53,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 				{
 					aHostArray.Items[i].gameObject.SetActive(true);
 					aHostArray.Items[i].HostInfoProperty = this.hostInfoMessagesReceived[i];
-					aHostArray.Items[i].buttonText.SetText(string.Concat(new string[]
-					{
-						this.hostInfoMessagesReceived[i].serverName,
-						"\n",
-						Language.Instance.GetText("MAX_LEVEL_UNLOCKED"),
-						": ",
-						Language.Instance.GetText(this.hostInfoMessagesReceived[i].maxLevelUnlockedName)
-					}), true);
+					aHostArray.Items[i].buttonText.SetText(this.hostInfoMessagesReceived[i].serverName + "\n" + Language.Instance.GetText("MAX_LEVEL_UNLOCKED") + ": " + Language.Instance.GetText(this.hostInfoMessagesReceived[i].maxLevelUnlockedName), true);
 				}
 				for (int i = currentCount; i < aHostArray.Items.Count; i++)
 				{
@@ -77,9 +69,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			{
 				foreach (HostInfo hostInfo in this.hostInfoMessagesReceived)
 				{
-					DateTime now = DateTime.Now;
-					TimeSpan diff = now - hostInfo.messageReceivedTime;
-					if (diff.TotalSeconds > 0.9f)
+					TimeSpan messageAge = DateTime.Now - hostInfo.messageReceivedTime;
+					if (messageAge.TotalSeconds > MainMenuView.SERVER_SLOT_TIMEOUT_LIMIT)
 					{
 						this.hostInfoMessagesReceived.Remove(hostInfo);
 						break;
@@ -95,28 +86,26 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.hostInfoMessagesReceived.Clear();
 		this.lanBroadcastService.StopBroadCasting();
 		aStatusTextMesh.gameObject.SetActive(false);
-		yield break;
 	}
 
 	private IEnumerator AnimateSearchingForHostMessage(TextMesh statusTextMsg, string originalMSG)
 	{
-		int dot_Count = 0;
+		int dotCount = 0;
 		yield return null;
 		while (statusTextMsg.gameObject.activeInHierarchy)
 		{
 			statusTextMsg.SetText(originalMSG, true);
-			for (int i = 0; i < dot_Count; i++)
+			for (int i = 0; i < dotCount; i++)
 			{
 				statusTextMsg.SetText(statusTextMsg.text + ". ", true);
 			}
-			dot_Count++;
-			if (dot_Count > 3)
+			dotCount++;
+			if (dotCount > 3)
 			{
-				dot_Count = 0;
+				dotCount = 0;
 			}
 			yield return new WaitForSeconds(0.5f);
 		}
-		yield break;
 	}
 
 	public string ReplaceFirst(string text, string search, string replace)
@@ -138,14 +127,14 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			while (serverConnectedToInfo.notSet)
 			{
 				connectionTimedOutTimer += Time.deltaTime;
-				if (connectionTimedOutTimer > 4f)
+				if (connectionTimedOutTimer > MainMenuView.CONNECTION_TIMEOUT_LIMIT)
 				{
 					MultiplayerDisconnect();
 					break;
 				}
 				yield return null;
 			}
-			if (connectionTimedOutTimer < 4f)
+			if (connectionTimedOutTimer < MainMenuView.CONNECTION_TIMEOUT_LIMIT)
 			{
 				OnSuccessfullyConnectedToServer();
 			}
@@ -155,7 +144,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			}
 			this.waitingUntilClientReceivesServerPlayerType = false;
 		}
-		yield break;
 	}
 
 	private HostInfo GetHostInfo(string inputString, string serverIP)
@@ -164,23 +152,23 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		{
 			'~'
 		};
-		string[] strArray = inputString.Split(separator);
+		string[] fields = inputString.Split(separator);
 		HostInfo hostInfo = new HostInfo(string.Empty, false)
 		{
-			serverName = strArray[0],
-			maxLevelUnlockedName = (strArray.Length > 1) ? strArray[1] : string.Empty
+			serverName = fields[0],
+			maxLevelUnlockedName = (fields.Length > 1) ? fields[1] : string.Empty
 		};
-		if (strArray.Length > 2)
+		if (fields.Length > 2)
 		{
 			int versionNumber;
-			if (int.TryParse(strArray[2], out versionNumber))
+			if (int.TryParse(fields[2], out versionNumber))
 			{
 				hostInfo.multiplayerVersionNumber = versionNumber;
 			}
-			if (strArray.Length > 3)
+			if (fields.Length > 3)
 			{
 				int playModeValue;
-				if (int.TryParse(strArray[3], out playModeValue))
+				if (int.TryParse(fields[3], out playModeValue))
 				{
 					hostInfo.playerMode = (PlayMode)playModeValue;
 				}
@@ -211,13 +199,9 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		base.StartCoroutine(this.WaitForServerData());
 	}
 
-	public void LoadLevelAllPlayers(string aLevel, int aLevelAdditive)
+	public void LoadLevelAllPlayers(string aLevel, int aLevelToLoad)
 	{
-		this.netView.RPC("LoadLevelAllPlayersRPC", RPCMode.All, new object[]
-		{
-			aLevel,
-			aLevelAdditive
-		});
+		this.netView.RPC("LoadLevelAllPlayersRPC", RPCMode.All, aLevel, aLevelToLoad);
 	}
 
 	public virtual void OnPopUpHideClicked(object sender, System.EventArgs args)
@@ -313,28 +297,27 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 		base.StopCoroutine("PrepareToEnterLevelSelectGC");
 		base.StartCoroutine("PrepareToEnterLevelSelectGC");
-		yield break;
 	}
 
-	public void SendDevicePerformanceGC(string date)
+	public void SendDevicePerformanceGC(string data)
 	{
-		this.otherDevicePerformance = int.Parse(date);
+		this.otherDevicePerformance = int.Parse(data);
 		TestGCWithRPC.Instance.SendMessageToAllPeersWithString("SentDevicePerformanceGC", string.Empty, true);
 	}
 
-	public void SentDevicePerformanceGC(string date)
+	public void SentDevicePerformanceGC(string data)
 	{
 		this.sentDevicePerformance = true;
 	}
 
-	public void DecideWhoIsServerGC(string date)
+	public void DecideWhoIsServerGC(string data)
 	{
-		double otherDate = double.Parse(date);
+		double otherConnectionTime = double.Parse(data);
 		if (ConditionalCompile.DevicePerformanceRank > this.otherDevicePerformance)
 		{
 			this.IsOnlineMultiPlayerServer = false;
 		}
-		else if (ConditionalCompile.DevicePerformanceRank == this.otherDevicePerformance && this.connectionTime > otherDate)
+		else if (ConditionalCompile.DevicePerformanceRank == this.otherDevicePerformance && this.connectionTime > otherConnectionTime)
 		{
 			this.IsOnlineMultiPlayerServer = false;
 		}
@@ -417,8 +400,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.serverDecided = false;
 		this.otherDevicePerformance = -1;
 		this.sentDevicePerformance = false;
-		TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
-		this.connectionTime = t.TotalMilliseconds;
+		TimeSpan sinceUnixEpoch = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
+		this.connectionTime = sinceUnixEpoch.TotalMilliseconds;
 		this.IsOnlineMultiPlayerServer = true;
 		base.StartCoroutine(this.DecideWhoIsServer());
 	}
@@ -450,7 +433,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		yield return base.StartCoroutine(this.WaitToShowLevelSelectGC());
 		this.HideStatusMessage();
 		this.ShowLevelSelectMenuGC(true, false);
-		yield break;
 	}
 
 	private IEnumerator PrepareToEnterLevelSelectSTEAM()
@@ -475,7 +457,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.HideStatusMessage();
 		this.ShowLevelSelectMenuSteam(true, false);
 		this.inPrepareToEnterLevelSelectSTEAM = false;
-		yield break;
 	}
 
 	private IEnumerator WaitToReceiveLevelsSteamCR()
@@ -485,7 +466,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			DebugConsole.Log("lvlsReceived: " + this.levelsReceivedFromPeer + " lvlsReceivedAck: " + this.levelsReceivedFromPeerAck);
 			yield return new WaitForSeconds(0.2f);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToEnterInMainMenuSteamCR()
@@ -496,7 +476,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			SteamController.Instance.SendStringMessage("EnteredMainMenuSTEAM", string.Empty);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToShowLevelSelectGC()
@@ -506,7 +485,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			TestGCWithRPC.Instance.SendMessageToAllPeersWithString("ShowLevelSelectGC", string.Empty, false);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToShowLevelSelectSteamCR()
@@ -517,7 +495,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			SteamController.Instance.SendStringMessage("ShowLevelSelectSTEAM", string.Empty);
 		}
-		yield break;
 	}
 
 	public void ShowLevelSelectSTEAM(string s)
@@ -577,7 +554,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			this.SendLevelStatusesToPeerGC(msg);
 		}
-		yield break;
 	}
 
 	private IEnumerator WaitToEnterInMainMenuCR()
@@ -587,7 +563,6 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 			yield return new WaitForSeconds(0.2f);
 			TestGCWithRPC.Instance.SendMessageToAllPeersWithString("EnteredMainMenuGC", string.Empty, false);
 		}
-		yield break;
 	}
 
 	public void ResetOnlineMultiplayerVariables()
@@ -740,11 +715,11 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		}
 		else
 		{
-			foreach (Product current in products)
+			foreach (Product product in products)
 			{
-				if (current.identifier.Equals(GConst.GetRemoveAdsParamString()))
+				if (product.identifier.Equals(GConst.GetRemoveAdsParamString()))
 				{
-					this.moreLevelsOuyaProduct = current;
+					this.moreLevelsOuyaProduct = product;
 					break;
 				}
 			}
