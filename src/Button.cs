@@ -73,8 +73,6 @@ public class Button : MonoBehaviour {
 		{
 			if(textMesh == null)
 			{
-				bool x = gameObject.activeInHierarchy;
-
 				GetTextMeshInChildren(this.transform);
 			}
 			return textMesh;
@@ -87,11 +85,11 @@ public class Button : MonoBehaviour {
 	/// </summary>
 	private void GetTextMeshInChildren(Transform t)
 	{
-		TextMesh x = t.GetComponent<TextMesh>();
+		TextMesh ownTextMesh = t.GetComponent<TextMesh>();
 
-		if(x != null)
+		if(ownTextMesh != null)
 		{
-			textMesh = x;
+			textMesh = ownTextMesh;
 		}
 		else
 		{
@@ -171,8 +169,8 @@ public class Button : MonoBehaviour {
 		{
 			if(b != null && b.gameObject.activeInHierarchy)
 			{
-				Rect thisRect = b.ButtonPixelBoundaries;
-				if(thisRect.Contains(aPosition))
+				Rect excludedRect = b.ButtonPixelBoundaries;
+				if(excludedRect.Contains(aPosition))
 				{
 					return false;
 				}
