@@ -254,41 +254,41 @@ public class GUILayoutCreator : MonoBehaviour
 
     private void CalculateColliders()
     {
-        DraggButton[] ar = new DraggButton[5] { arrowLeft, arrowRight, jump, attack, slowDownperk };
-        Vector3 defaultColliserSize = Vector3.zero;
+        DraggButton[] draggButtons = new DraggButton[5] { arrowLeft, arrowRight, jump, attack, slowDownperk };
+        Vector3 defaultColliderSize = Vector3.zero;
         switch (DEVICE_LAYOUT_INDEX)
         {
             case 0:         // small
-                defaultColliserSize = GConst.GUI_DEFAULT_COL_SIZE_SMALL;
+                defaultColliderSize = GConst.GUI_DEFAULT_COL_SIZE_SMALL;
                 break;
 
             case 1:         // large
-                defaultColliserSize = GConst.GUI_DEFAULT_COL_SIZE_LARGE;
+                defaultColliderSize = GConst.GUI_DEFAULT_COL_SIZE_LARGE;
                 break;
             default:
                 DebugMuffin.LogError("Collider Calculation: Unknown device index");
                 break;
         }
 
-        ((BoxCollider)arrowLeft.collider).size = defaultColliserSize *
+        ((BoxCollider)arrowLeft.collider).size = defaultColliderSize *
             (guilayouts[DEVICE_LAYOUT_INDEX].ArrowLeftLocalScale.x / arrowLeft.transform.localScale.x);
-        ((BoxCollider)arrowRight.collider).size = defaultColliserSize * 
+        ((BoxCollider)arrowRight.collider).size = defaultColliderSize * 
             (guilayouts[DEVICE_LAYOUT_INDEX].ArrowRightLocalScale.x / arrowRight.transform.localScale.x);
-        ((BoxCollider)attack.collider).size = defaultColliserSize *
+        ((BoxCollider)attack.collider).size = defaultColliderSize *
            (guilayouts[DEVICE_LAYOUT_INDEX].AttackButtonLocalScale.x / attack.transform.localScale.x);
-        ((BoxCollider)jump.collider).size = defaultColliserSize *
+        ((BoxCollider)jump.collider).size = defaultColliderSize *
            (guilayouts[DEVICE_LAYOUT_INDEX].JumpButtonLocalScale.x / jump.transform.localScale.x);
 
-        foreach (var b in ar)
+        foreach (var b in draggButtons)
         {
             b.ResetExtends();
         }
 
-        for (int i = 0; i < ar.Length - 1; i++)
+        for (int i = 0; i < draggButtons.Length - 1; i++)
         {
-            for (int j = i + 1; j < ar.Length; j++)
+            for (int j = i + 1; j < draggButtons.Length; j++)
             {
-                CheckCollision(ar[i], ar[j]);
+                CheckCollision(draggButtons[i], draggButtons[j]);
             }
         }
 
@@ -296,7 +296,7 @@ public class GUILayoutCreator : MonoBehaviour
         arrowRight.CreateColliderAfterExtends(guilayouts[DEVICE_LAYOUT_INDEX].ArrowRightLocalScale);
         jump.CreateColliderAfterExtends(guilayouts[DEVICE_LAYOUT_INDEX].JumpButtonLocalScale);
         attack.CreateColliderAfterExtends(guilayouts[DEVICE_LAYOUT_INDEX].AttackButtonLocalScale);
-        foreach (var b in ar)
+        foreach (var b in draggButtons)
         {
             ((BoxCollider)b.collider).size += Vector3.one * 0.5f;
         }
@@ -311,8 +311,8 @@ public class GUILayoutCreator : MonoBehaviour
 
             centerPoint.transform.position = (draggButton1.transform.position + draggButton2.transform.position)/2;
 
-            Vector3 v1 = draggButton1.transform.InverseTransformPoint(centerPoint.transform.position);
-            Vector3 v2 = draggButton2.transform.InverseTransformPoint(centerPoint.transform.position);
+            Vector3 centerInButton1 = draggButton1.transform.InverseTransformPoint(centerPoint.transform.position);
+            Vector3 centerInButton2 = draggButton2.transform.InverseTransformPoint(centerPoint.transform.position);
 
             if (draggButton1.transform.position.x < draggButton2.transform.position.x)
             {
@@ -326,8 +326,8 @@ public class GUILayoutCreator : MonoBehaviour
                         Vector3 newVector1 = draggButton1.MaxExtends;
                         Vector3 newVector2 = draggButton2.MinExtends;
 
-                        draggButton1.MaxExtends = new Vector3(Mathf.Min(v1.x, newVector1.x), newVector1.y, newVector1.z);
-                        draggButton2.MinExtends = new Vector3(Mathf.Max(v2.x, newVector2.x), newVector2.y, newVector2.z);
+                        draggButton1.MaxExtends = new Vector3(Mathf.Min(centerInButton1.x, newVector1.x), newVector1.y, newVector1.z);
+                        draggButton2.MinExtends = new Vector3(Mathf.Max(centerInButton2.x, newVector2.x), newVector2.y, newVector2.z);
 
                     }
                     else
@@ -335,8 +335,8 @@ public class GUILayoutCreator : MonoBehaviour
                         Vector3 newVector1 = draggButton1.MaxExtends;
                         Vector3 newVector2 = draggButton2.MinExtends;
 
-                        draggButton1.MaxExtends = new Vector3(newVector1.x, Mathf.Min(v1.y, newVector1.y), newVector1.z);
-                        draggButton2.MinExtends = new Vector3(newVector2.x, Mathf.Max(v2.y, newVector2.y), newVector2.z);
+                        draggButton1.MaxExtends = new Vector3(newVector1.x, Mathf.Min(centerInButton1.y, newVector1.y), newVector1.z);
+                        draggButton2.MinExtends = new Vector3(newVector2.x, Mathf.Max(centerInButton2.y, newVector2.y), newVector2.z);
                     }
                 }
                 else
@@ -346,16 +346,16 @@ public class GUILayoutCreator : MonoBehaviour
                         Vector3 newVector1 = draggButton1.MaxExtends;
                         Vector3 newVector2 = draggButton2.MinExtends;
 
-                        draggButton1.MaxExtends = new Vector3(Mathf.Min(v1.x, newVector1.x), newVector1.y, newVector1.z);
-                        draggButton2.MinExtends = new Vector3(Mathf.Max(v2.x, newVector2.x), newVector2.y, newVector2.z);
+                        draggButton1.MaxExtends = new Vector3(Mathf.Min(centerInButton1.x, newVector1.x), newVector1.y, newVector1.z);
+                        draggButton2.MinExtends = new Vector3(Mathf.Max(centerInButton2.x, newVector2.x), newVector2.y, newVector2.z);
                     }
                     else
                     {
                         Vector3 newVector1 = draggButton1.MinExtends;
                         Vector3 newVector2 = draggButton2.MaxExtends;
 
-                        draggButton1.MinExtends = new Vector3(newVector1.x, Mathf.Max(v1.y, newVector1.y), newVector1.z);
-                        draggButton2.MaxExtends = new Vector3(newVector2.x, Mathf.Min(v2.y, newVector2.y), newVector2.z);
+                        draggButton1.MinExtends = new Vector3(newVector1.x, Mathf.Max(centerInButton1.y, newVector1.y), newVector1.z);
+                        draggButton2.MaxExtends = new Vector3(newVector2.x, Mathf.Min(centerInButton2.y, newVector2.y), newVector2.z);
                     }
                 }
 
@@ -368,16 +368,16 @@ public class GUILayoutCreator : MonoBehaviour
                     {
                         Vector3 newVector1 = draggButton1.MinExtends;
                         Vector3 newVector2 = draggButton2.MaxExtends;
-                        draggButton1.MinExtends = new Vector3(Mathf.Max(v1.x, newVector1.x), newVector1.y, newVector1.z);
-                        draggButton2.MaxExtends = new Vector3(Mathf.Min(v2.x, newVector2.x), newVector2.y, newVector2.z);
+                        draggButton1.MinExtends = new Vector3(Mathf.Max(centerInButton1.x, newVector1.x), newVector1.y, newVector1.z);
+                        draggButton2.MaxExtends = new Vector3(Mathf.Min(centerInButton2.x, newVector2.x), newVector2.y, newVector2.z);
                     }
                     else
                     {
                         Vector3 newVector1 = draggButton1.MaxExtends;
                         Vector3 newVector2 = draggButton2.MinExtends;
 
-                        draggButton1.MaxExtends = new Vector3(newVector1.x, Mathf.Min(v1.y, newVector1.y), newVector1.z);
-                        draggButton2.MinExtends = new Vector3(newVector2.x, Mathf.Max(v2.y, newVector2.y), newVector2.z);
+                        draggButton1.MaxExtends = new Vector3(newVector1.x, Mathf.Min(centerInButton1.y, newVector1.y), newVector1.z);
+                        draggButton2.MinExtends = new Vector3(newVector2.x, Mathf.Max(centerInButton2.y, newVector2.y), newVector2.z);
                     }
                 }
                 else
@@ -386,16 +386,16 @@ public class GUILayoutCreator : MonoBehaviour
                     {
                         Vector3 newVector1 = draggButton1.MinExtends;
                         Vector3 newVector2 = draggButton2.MaxExtends;
-                        draggButton1.MinExtends = new Vector3(Mathf.Max(v1.x, newVector1.x), newVector1.y, newVector1.z);
-                        draggButton2.MaxExtends = new Vector3(Mathf.Min(v2.x, newVector2.x), newVector2.y, newVector2.z);
+                        draggButton1.MinExtends = new Vector3(Mathf.Max(centerInButton1.x, newVector1.x), newVector1.y, newVector1.z);
+                        draggButton2.MaxExtends = new Vector3(Mathf.Min(centerInButton2.x, newVector2.x), newVector2.y, newVector2.z);
                     }
                     else
                     {
                         Vector3 newVector1 = draggButton1.MinExtends;
                         Vector3 newVector2 = draggButton2.MaxExtends;
 
-                        draggButton1.MinExtends = new Vector3(newVector1.x, Mathf.Max(v1.y, newVector1.y), newVector1.z);
-                        draggButton2.MaxExtends = new Vector3(newVector2.x, Mathf.Min(v2.y, newVector2.y), newVector2.z);
+                        draggButton1.MinExtends = new Vector3(newVector1.x, Mathf.Max(centerInButton1.y, newVector1.y), newVector1.z);
+                        draggButton2.MaxExtends = new Vector3(newVector2.x, Mathf.Min(centerInButton2.y, newVector2.y), newVector2.z);
                     }
                 }
 
