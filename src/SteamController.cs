@@ -183,9 +183,9 @@ public class SteamController : MonoBehaviour
 						if (memberCount == 2) {
 								if (isServer) {
 										for (int i = 0; i < memberCount; i++) {
-												SteamID temp = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberByIndex (value.SteamIDLobby, i);
-												if (temp != localUserID) {
-														remoteUserID = temp;
+												SteamID memberId = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberByIndex (value.SteamIDLobby, i);
+												if (memberId != localUserID) {
+														remoteUserID = memberId;
 														remoteUserConnected = true;
 														onClientConnected.InvokeSafe ();
 														SetRemoteLevelPrefs ();
@@ -215,10 +215,10 @@ public class SteamController : MonoBehaviour
 
 		private void SetRemoteLevelPrefs ()
 		{
-				string maxIndex = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberData (lobbyId, remoteUserID, K_LAST_LEVEL);
+				string remoteLastLevel = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberData (lobbyId, remoteUserID, K_LAST_LEVEL);
 				int lastUnlockedIndex = 2;
 
-				if (int.TryParse (maxIndex, out lastUnlockedIndex)) {
+				if (int.TryParse (remoteLastLevel, out lastUnlockedIndex)) {
 						for (int i = 2; i <= lastUnlockedIndex; i++) {
 								RemotePrefs.UpdateLevelStatus ("LevelUnlocked" + GConst.levelInfo [(GConst.Level)i].sceneName, 1);
 						}
@@ -271,7 +271,7 @@ public class SteamController : MonoBehaviour
 				DebugConsole.Log ("LOBBY LEFT");
 		}
 
-		public void LeavyLobbyInGame ()
+		public void LeaveLobbyInGame ()
 		{
 				StartCoroutine (WaitToLeaveLobby ());
 		}
@@ -307,9 +307,9 @@ public class SteamController : MonoBehaviour
 						localUserID = Steamworks.SteamInterface.User.GetSteamID ();
 						int memberCount = (int)Steamworks.SteamInterface.Matchmaking.GetNumLobbyMembers (lobbyId);
 						for (int i = 0; i < memberCount; i++) {
-								SteamID temp = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberByIndex (lobbyId, i);
-								if (temp != localUserID) {
-										remoteUserID = temp;
+								SteamID memberId = Steamworks.SteamInterface.Matchmaking.GetLobbyMemberByIndex (lobbyId, i);
+								if (memberId != localUserID) {
+										remoteUserID = memberId;
 										remoteUserConnected = true;
 										break;		
 								}
@@ -319,9 +319,9 @@ public class SteamController : MonoBehaviour
 						Steamworks.SteamInterface.Matchmaking.SetLobbyMemberData (value.SteamIDLobby, K_USER_NAME, Steamworks.SteamInterface.Friends.GetPersonaName ());
 						SetRemoteLevelPrefs ();
 						
-						string gameType = Steamworks.SteamInterface.Matchmaking.GetLobbyData (value.SteamIDLobby, K_GAME_TYPE);
-						if (gameType != null) {
-								switch (uint.Parse (gameType)) {
+						string lobbyGameType = Steamworks.SteamInterface.Matchmaking.GetLobbyData (value.SteamIDLobby, K_GAME_TYPE);
+						if (lobbyGameType != null) {
+								switch (uint.Parse (lobbyGameType)) {
 								case (uint)PlayMode.MultiplayerCOOPSteam:
 										PrefsWriter.PlayMode = PlayMode.MultiplayerCOOPSteam;
 										break;
@@ -349,18 +349,18 @@ public class SteamController : MonoBehaviour
 
 						steamUserName = Steamworks.SteamInterface.Friends.GetPersonaName ();
 						for (int i = 0; i < lobbyCount; i++) {
-								SteamID sId = Steamworks.SteamInterface.Matchmaking.GetLobbyByIndex (i);
-								if (Steamworks.SteamInterface.Matchmaking.RequestLobbyData (sId)) {
-										int memberCount = (int)Steamworks.SteamInterface.Matchmaking.GetNumLobbyMembers (sId);
+								SteamID foundLobbyId = Steamworks.SteamInterface.Matchmaking.GetLobbyByIndex (i);
+								if (Steamworks.SteamInterface.Matchmaking.RequestLobbyData (foundLobbyId)) {
+										int memberCount = (int)Steamworks.SteamInterface.Matchmaking.GetNumLobbyMembers (foundLobbyId);
 										if (memberCount == 1) {
-												string userName = Steamworks.SteamInterface.Matchmaking.GetLobbyData (sId, K_LOBBY_NAME);
+												string userName = Steamworks.SteamInterface.Matchmaking.GetLobbyData (foundLobbyId, K_LOBBY_NAME);
 												if (!steamUserName.Equals (userName)) {
-														string stringLastIndex = Steamworks.SteamInterface.Matchmaking.GetLobbyData (sId, K_LAST_LEVEL);
+														string stringLastIndex = Steamworks.SteamInterface.Matchmaking.GetLobbyData (foundLobbyId, K_LAST_LEVEL);
 														DebugConsole.Log ("STEAM - Last unlocked level: " + stringLastIndex + " Lobby name:  " + userName);
 														int lastIndex = -1;
 				
 														if (int.TryParse (stringLastIndex, out lastIndex)) {
-																result.Add (new SteamLobbyData (sId, userName, lastIndex));
+																result.Add (new SteamLobbyData (foundLobbyId, userName, lastIndex));
 														}
 												}
 										}
@@ -470,35 +470,35 @@ public class SteamController : MonoBehaviour
 
 		public void SendStringMessage (string methodName, string data)
 		{
-				NetworkMessage data2send = new NetworkMessage () { rpcMethod = methodName, rpcDataString = data };
-				byte[] tdata = SerializeObject (data2send);
+				NetworkMessage message = new NetworkMessage () { rpcMethod = methodName, rpcDataString = data };
+				byte[] packet = SerializeObject (message);
 
-				int size = Marshal.SizeOf (tdata [0]) * tdata.Length;
-				IntPtr pnt = Marshal.AllocHGlobal (size);
+				int size = Marshal.SizeOf (packet [0]) * packet.Length;
+				IntPtr buffer = Marshal.AllocHGlobal (size);
 				try {
-						// Copy the object to a pnt. 
-						Marshal.Copy (tdata, 0, pnt, tdata.Length);
-						Steamworks.SteamInterface.Networking.SendP2PPacket (remoteUserID, pnt, (uint)size, P2PSend.Reliable, 0);
+						// Copy the packet to the buffer. 
+						Marshal.Copy (packet, 0, buffer, packet.Length);
+						Steamworks.SteamInterface.Networking.SendP2PPacket (remoteUserID, buffer, (uint)size, P2PSend.Reliable, 0);
 				} finally {
 						// Free the unmanaged memory.
-						Marshal.FreeHGlobal (pnt);
+						Marshal.FreeHGlobal (buffer);
 				}
 		}
 
 		public void SendBytesMessage (string methodName, byte[] data)
 		{
-				NetworkMessage data2send = new NetworkMessage () { rpcMethod = methodName, rpcDataByte = data };
-				byte[] tdata = SerializeObject (data2send);
+				NetworkMessage message = new NetworkMessage () { rpcMethod = methodName, rpcDataByte = data };
+				byte[] packet = SerializeObject (message);
 
-				int size = Marshal.SizeOf (tdata [0]) * tdata.Length;
-				IntPtr pnt = Marshal.AllocHGlobal (size);
+				int size = Marshal.SizeOf (packet [0]) * packet.Length;
+				IntPtr buffer = Marshal.AllocHGlobal (size);
 				try {
-						// Copy the object to a pnt. 
-						Marshal.Copy (tdata, 0, pnt, tdata.Length);
-						Steamworks.SteamInterface.Networking.SendP2PPacket (remoteUserID, pnt, (uint)size, P2PSend.Reliable, 0);
+						// Copy the packet to the buffer. 
+						Marshal.Copy (packet, 0, buffer, packet.Length);
+						Steamworks.SteamInterface.Networking.SendP2PPacket (remoteUserID, buffer, (uint)size, P2PSend.Reliable, 0);
 				} finally {
 						// Free the unmanaged memory.
-						Marshal.FreeHGlobal (pnt);
+						Marshal.FreeHGlobal (buffer);
 				}
 		}
 
@@ -549,7 +549,7 @@ public class SteamController : MonoBehaviour
 		}
 		#region P2P IO
 
-		bool PoolData {
+		bool PollData {
 				get {
 						return inLobby || p2pSessionOpen;
 				}
@@ -558,13 +558,13 @@ public class SteamController : MonoBehaviour
 		public void Update ()
 		{
 				if (GConst.SteamBuild) {
-						if (PoolData) {
-								PoolNetworkData ();
+						if (PollData) {
+								PollNetworkData ();
 						}
 				}
 		}
 
-		public void PoolNetworkData ()
+		public void PollNetworkData ()
 		{
 				while (Steamworks.SteamInterface.Networking.IsP2PPacketAvailable (0).Result) {
 						uint p2pSize = Steamworks.SteamInterface.Networking.IsP2PPacketAvailable (0).MsgSize;
