@@ -36,11 +36,11 @@ public class GamePlayButton : MonoBehaviour
 	public void SetPosition()
 	{
 		Vector3 viewportPosition = Camera.main.WorldToViewportPoint(xForm.position);
-		Vector2 newPoz;
-		newPoz.x = PrefsWriter.GetValue(name + "_X", viewportPosition.x);
-		newPoz.y = PrefsWriter.GetValue(name + "_Y", viewportPosition.y);
+		Vector2 savedViewportPosition;
+		savedViewportPosition.x = PrefsWriter.GetValue(name + "_X", viewportPosition.x);
+		savedViewportPosition.y = PrefsWriter.GetValue(name + "_Y", viewportPosition.y);
 
-		transform.position = Camera.main.ViewportToWorldPoint(new Vector3(newPoz.x, newPoz.y, -Camera.main.transform.position.z + xForm.position.z));
+		transform.position = Camera.main.ViewportToWorldPoint(new Vector3(savedViewportPosition.x, savedViewportPosition.y, -Camera.main.transform.position.z + xForm.position.z));
 
 		buttonPixelBoundaries = InputManager.TranslateButtonPoz(collider, Camera.main);
 	}

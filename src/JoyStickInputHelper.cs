@@ -174,12 +174,12 @@ public class JoyStickInputHelper {
 		if(!PrefsWriter.GetValue<bool>(Prefs.CONTROLLER_SET, false)) {
 			// If we haven't set it up for the game, we try to autodetect the controller and override what the options menu sets up
 			
-			string[] cont = Input.GetJoystickNames();
-			if(cont.Length > 0) {
+			string[] joystickNames = Input.GetJoystickNames();
+			if(joystickNames.Length > 0) {
 				// Then we will try to detect the controller
-				if(cont[0].ToLower().Contains("xbox")) {
+				if(joystickNames[0].ToLower().Contains("xbox")) {
 					SetupXboxController();
-				} else if(cont[0].ToLower().Contains("logitech")) {
+				} else if(joystickNames[0].ToLower().Contains("logitech")) {
 					SetupLogitechController();
 				} else {
 					SetupGenericController();
@@ -275,11 +275,11 @@ public class JoyStickInputHelper {
 	
     public static void UpdateGamePlayInput() {
         if (Time.frameCount > lastGameplayInputRead){
-			float Horiz = cInput.GetAxis("HorizontalGAME");
+			float horizontal = cInput.GetAxis("HorizontalGAME");
     	    // Unlike navigation these are level flags, true on every frame the stick or key is
     	    // held.
-    	    leftMove = (Horiz < -0.1f);
-        	rightMove = (Horiz > 0.1f);
+    	    leftMove = (horizontal < -0.1f);
+        	rightMove = (horizontal > 0.1f);
         
          	shootPressed = cInput.GetKey("Shoot");
 			jumpPressed = cInput.GetKey("Jump");
