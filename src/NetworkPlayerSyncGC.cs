@@ -60,12 +60,12 @@ public class NetworkPlayerSyncGC : MonoBehaviour {
 			float deltaTime = Time.deltaTime;
 			if(SyncPosition && canUpdate)  {
 				if(lerp) {		// only if static messages please.. NO LAGS :D but the projectile is pretty accurate for player input
-					float positionSqrtDistance = (pc.Position - positionReceived).sqrMagnitude;
+					float positionSqrDistance = (pc.Position - positionReceived).sqrMagnitude;
 					
 					
 					// check if we just need to set the position
 					positionDifferenceThreshold = (deltaTime*PLAYER_MOVEMENT_SPEED_PER_SECOND)*(deltaTime*PLAYER_MOVEMENT_SPEED_PER_SECOND);
-					if(positionSqrtDistance < positionDifferenceThreshold || oldPosition == newPosition) {
+					if(positionSqrDistance < positionDifferenceThreshold || oldPosition == newPosition) {
 						// if it is a static remotely controlled player also just set the position
 						pc.Position = positionReceived;
 					}
