@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class AmazonSBController : MonoBehaviour
 {
-	private static AmazonSBController _intance;
-	public static AmazonSBController Instance { get { return _intance; } }
+	private static AmazonSBController _instance;
+	public static AmazonSBController Instance { get { return _instance; } }
 
 
 	private void Awake() 
@@ -11,7 +11,7 @@ public class AmazonSBController : MonoBehaviour
 		if(GConst.AmazonStreamingBox)
 		{
 			DontDestroyOnLoad(this);
-			_intance = this;
+			_instance = this;
 		}
 		else
 		{

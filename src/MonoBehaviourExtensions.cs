@@ -13,9 +13,9 @@ public static class MonoBehaviourExtensions{
     }
 
     //! Use this function to make any newly instantiated gameobjects have their text adjusted to current language.
-    public static void AddNewTextMeshesToLanguageUpdates(this GameObject aMono)
+    public static void AddNewTextMeshesToLanguageUpdates(this GameObject aGameObject)
     {
-        TextMesh[] textMeshes = aMono.GetComponentsInChildren<TextMesh>(true);
+        TextMesh[] textMeshes = aGameObject.GetComponentsInChildren<TextMesh>(true);
         int languageIndex = Language.Instance.GetIndex(Language.Instance.CurrentLanguage);
         foreach (TextMesh aTextMesh in textMeshes)
         {
