@@ -297,10 +297,10 @@ public class InputController : MonoBehaviour {
 			
 			if ( boundsZoom.Contains( touch1.position ) && boundsZoom.Contains( touch2.position ) &&
 					touch1.phase == TouchPhase.Moved && touch2.phase == TouchPhase.Moved ) {
-				Vector2 prevPos = touch1.position - touch1.deltaPosition;
-				Vector2 currPos = touch2.position - touch2.deltaPosition;
+				Vector2 touch1PreviousPosition = touch1.position - touch1.deltaPosition;
+				Vector2 touch2PreviousPosition = touch2.position - touch2.deltaPosition;
 				
-				Vector2 oldTouchDistance = prevPos - currPos;
+				Vector2 oldTouchDistance = touch1PreviousPosition - touch2PreviousPosition;
 				Vector2 currentTouchDistance = touch1.position - touch2.position;
 				
 				zoomDistance = pinchZoomMoveFactor * ( ( oldTouchDistance.magnitude - currentTouchDistance.magnitude ) ); 
