@@ -83,21 +83,21 @@ public class LanBroadcastService : UnityEngine.MonoBehaviour
     {
         try
         {
-        IPEndPoint RemoteEndPoint = null;
-        RemoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
+        IPEndPoint remoteEndPoint = null;
+        remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
         Byte[] objByteMessageReceived;
         if (objUDPClient != null)
         {
-            objByteMessageReceived = objUDPClient.EndReceive(objResult, ref RemoteEndPoint);
+            objByteMessageReceived = objUDPClient.EndReceive(objResult, ref remoteEndPoint);
             if (objByteMessageReceived.Length > 0)
             {
-                String strMessage;
-                if (!RemoteEndPoint.Address.ToString().Equals(thisMachineIP))
+                String receivedMessage;
+                if (!remoteEndPoint.Address.ToString().Equals(thisMachineIP))
                 {
-                strMessage = Encoding.Unicode.GetString(objByteMessageReceived);
-                DebugMuffin.Log("found server with message = " + strMessage);
-                lock (serversFound) serversFound.Enqueue(new String[] { RemoteEndPoint.Address.ToString(), strMessage });
+                receivedMessage = Encoding.Unicode.GetString(objByteMessageReceived);
+                DebugMuffin.Log("found server with message = " + receivedMessage);
+                lock (serversFound) serversFound.Enqueue(new String[] { remoteEndPoint.Address.ToString(), receivedMessage });
                 }
             }
         }
