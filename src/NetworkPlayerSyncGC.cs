@@ -105,9 +105,9 @@ public class NetworkPlayerSyncGC : MonoBehaviour {
 	 * We deserialize it as a JSON array and update the network sync variables.
 	 */
 
-	public void UpdatePlayerVariables(byte[] s){
+	public void UpdatePlayerVariables(byte[] data){
 		if(SyncPosition) {
-			JsonReader reader = new JsonReader(new MemoryStream(s));
+			JsonReader reader = new JsonReader(new MemoryStream(data));
 			object[] values = reader.Deserialize<object[]>();
 
 			float posX = float.Parse(values[0].ToString());
