@@ -343,10 +343,10 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			print(www.error);
 		}
 		else {
-			string[] dateParts = StringUtils.GetStringParamsFromString(www.text);
-			if (dateParts.Length == 6)
+			string[] param = StringUtils.GetStringParamsFromString(www.text);
+			if (param.Length == 6)
 			{
-				if (System.DateTime.Now > new System.DateTime(int.Parse(dateParts[0]), int.Parse(dateParts[1]), int.Parse(dateParts[2])) && System.DateTime.Now < new System.DateTime(int.Parse(dateParts[3]), int.Parse(dateParts[4]), int.Parse(dateParts[5])))
+				if (System.DateTime.Now > new System.DateTime(int.Parse(param[0]), int.Parse(param[1]), int.Parse(param[2])) && System.DateTime.Now < new System.DateTime(int.Parse(param[3]), int.Parse(param[4]), int.Parse(param[5])))
 				{
 					PrefsWriter.SetValue("GAME_FIRST_LAUNCHED_DURING_PROMO_PERIOD_2", true);
 				}
