@@ -103,7 +103,7 @@ public abstract class BaseGameMode : MonoBehaviour
 			inst.activeEnemies = new List<EnemyModel>();
 		}
 		
-		gc.InititializePlayerSpawnPositions(aLevelSetUp.playerSpawnPositionsPool);
+		gc.InitializePlayerSpawnPositions(aLevelSetUp.playerSpawnPositionsPool);
 		gc.MaxEnemiesAtATime = aLevelSetUp.maxEnemiesAtATime;
 		
 		gc.Diablo = aLevelSetUp.lavaBoss;

@@ -71,13 +71,13 @@ public class DifficultyManager
 	}
 
 	// Muffins to gather in one run on the level before (checked after each muffin, so 0 never unlocks).
-	public static int MuffinsRequierdToUnlockLevel(int level)
+	public static int MuffinsRequiredToUnlockLevel(int level)
 	{
 		return GConst.levelInfo[(GConst.Level)level].levelUnlockAtMuffin;
 	}
 
 	// int.MaxValue for a level that no player level unlocks.
-	public static int PlayerLevelRequierdToUnlockLevel(int level)
+	public static int PlayerLevelRequiredToUnlockLevel(int level)
 	{
 		int playerLevel = GConst.levelInfo[(GConst.Level)level].levelUnlockAtPlayerLevel;
 		return playerLevel > 0 ? playerLevel : int.MaxValue;

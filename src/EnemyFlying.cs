@@ -12,7 +12,7 @@ public class EnemyFlying : EnemyModel {
 	private float flyTime;
 
 	protected override void Awake() {
-		maxHealth = EnemyTable.MAXHEALT_FLYING_ENEMY;
+		maxHealth = EnemyTable.MAXHEALTH_FLYING_ENEMY;
 		walkSpeed = EnemyTable.SPEED_FLYING_ENEMY;
 		rageSpeed = EnemyTable.RAGE_SPEED_FLYING_ENEMY;
 		gravity = EnemyTable.GRAVITY_FLYING_ENEMY;
@@ -71,7 +71,7 @@ public class EnemyFlying : EnemyModel {
 			vx += movementDirection * speed;
 		}
 		pushback = Mathf.Lerp(pushback, 0f, 10f * dt);
-		float vy = EnemyTable.FLYING_SIN_MOVE_AMPTITUDE * EnemyTable.FLYING_SIN_MOVE_PULSATION
+		float vy = EnemyTable.FLYING_SIN_MOVE_AMPLITUDE * EnemyTable.FLYING_SIN_MOVE_PULSATION
 			* Mathf.Cos(flyTime * EnemyTable.FLYING_SIN_MOVE_PULSATION) * SpeedFactor;
 		if(target) {
 			vy += Mathf.Clamp(target.XForm.position.y - XForm.position.y, -1f, 1f) * EnemyTable.FLYING_FOLLOW_ELEMENT_MAX * speed;

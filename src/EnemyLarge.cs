@@ -6,7 +6,7 @@ using UnityEngine;
 public class EnemyLarge : EnemyModel {
 
 	protected override void Awake() {
-		maxHealth = EnemyTable.MAXHEALT_BIG_ENEMY;
+		maxHealth = EnemyTable.MAXHEALTH_BIG_ENEMY;
 		walkSpeed = EnemyTable.SPEED_BIG_ENEMY;
 		rageSpeed = EnemyTable.RAGE_SPEED_BIG_ENEMY;
 		gravity = EnemyTable.GRAVITY_BIG_ENEMY;

@@ -6,7 +6,7 @@ using UnityEngine;
 public class EnemySmall : EnemyModel {
 
 	protected override void Awake() {
-		maxHealth = EnemyTable.MAXHEALT_SMALL_ENEMY;
+		maxHealth = EnemyTable.MAXHEALTH_SMALL_ENEMY;
 		walkSpeed = EnemyTable.SPEED_SMALL_ENEMY;
 		rageSpeed = EnemyTable.RAGE_SPEED_SMALL_ENEMY;
 		gravity = EnemyTable.GRAVITY_SMALL_ENEMY;

@@ -3,9 +3,9 @@ using UnityEngine;
 public class EnemyTable{
 
     //MAX HEALTH
-    public const float MAXHEALT_SMALL_ENEMY = 50;
-    public const float MAXHEALT_BIG_ENEMY = 100;
-    public const float MAXHEALT_FLYING_ENEMY = 50;
+    public const float MAXHEALTH_SMALL_ENEMY = 50;
+    public const float MAXHEALTH_BIG_ENEMY = 100;
+    public const float MAXHEALTH_FLYING_ENEMY = 50;
 	public const float MAXHEALTH_LAVA_BALL = 300;
     //SPEED
     public const float SPEED_SMALL_ENEMY = 8;
@@ -32,7 +32,7 @@ public class EnemyTable{
     public const float EARTH_SHAKE_BIG_ENEMY = 0.1f;
     public const float EARTH_SHAKE_FLYING_ENEMY = 0f;
 
-	public const float FLYING_SIN_MOVE_AMPTITUDE = 0.5f;
+	public const float FLYING_SIN_MOVE_AMPLITUDE = 0.5f;
 	public const float FLYING_SIN_MOVE_PULSATION = 3;
 	public const float FLYING_FOLLOW_ELEMENT_MAX = 0.5f;
     

@@ -134,7 +134,7 @@ public class GamePlayController : MonoBehaviour {
 		}
 	}
 	
-	public bool HaloweenLevelLoaded {
+	public bool HalloweenLevelLoaded {
 		get {
 			return LEVEL_ACTUALLY_LOADED == (int)GConst.Level.HALLOWEEN;
 		}
@@ -1647,7 +1647,7 @@ public class GamePlayController : MonoBehaviour {
 		}
 	}
 
-	public void InititializePlayerSpawnPositions(Transform playerSpawnPointsPool) {
+	public void InitializePlayerSpawnPositions(Transform playerSpawnPointsPool) {
 		playerSpawnPositions = new ObjectPool<Transform>(playerSpawnPointsPool);
 		initialPlayerSpawnPositions = new List<Vector3>();
 		

@@ -48,7 +48,7 @@ public class IceWall : MonoBehaviour
 	
 	public void GrowOutOfPlatform(Vector3 position, int lvl)
 	{
-		maxHealth = WeaponTable.ICE_WALL_HEALT_YETI[lvl];
+		maxHealth = WeaponTable.ICE_WALL_HEALTH_YETI[lvl];
 		matIndex = 0;
 	
 		inAir = true;

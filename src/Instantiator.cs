@@ -479,7 +479,7 @@ public class Instantiator : MonoBehaviour {
                 spawnerParticleEmitter[0].emit = true;
                 yield return new WaitForSeconds(DifficultyManager.FORMATION_INITIAL_TIMEOUT);
             }
-        } else if (GamePlayController.Instance.HaloweenLevelLoaded) {
+        } else if (GamePlayController.Instance.HalloweenLevelLoaded) {
 
             if (spawnerParticleEmitter[1]) {
                 spawnerParticleEmitter[1].emit = true;
@@ -674,7 +674,7 @@ public class Instantiator : MonoBehaviour {
         if ((GamePlayController.Handler is MultiPlayerGC) || (GamePlayController.Handler is MultiplayerSTEAM)) {
 			shouldSpawnBirds = false;
 		}
-        if (GamePlayController.Instance.HaloweenLevelLoaded) {
+        if (GamePlayController.Instance.HalloweenLevelLoaded) {
             shouldSpawnBirds = false;
         }
     }

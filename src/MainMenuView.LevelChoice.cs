@@ -83,8 +83,8 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
             else
             {
                 aLevelInfo.SetText(string.Format(Language.Instance.GetText("GATHER_MUFFINS_OR_REACH_CHARACTER_LEVEL_TO_UNLOCK"), 
-                    DifficultyManager.MuffinsRequierdToUnlockLevel(aItem.Index + 2), 
-                    DifficultyManager.PlayerLevelRequierdToUnlockLevel(aItem.Index + 2)));
+                    DifficultyManager.MuffinsRequiredToUnlockLevel(aItem.Index + 2), 
+                    DifficultyManager.PlayerLevelRequiredToUnlockLevel(aItem.Index + 2)));
             }
         }
         else

@@ -601,7 +601,7 @@ public class MultiPlayerVersus : BaseGameMode {
 		
 		int nextLevel = gc.LEVEL_ACTUALLY_LOADED + 1;
 		if(gc.LEVEL_ACTUALLY_LOADED < GConst.levelInfo.Count - 1
-			&& muffins[localID] == DifficultyManager.MuffinsRequierdToUnlockLevel(nextLevel)) {
+			&& muffins[localID] == DifficultyManager.MuffinsRequiredToUnlockLevel(nextLevel)) {
 			string levelKey = "LevelUnlocked" + GConst.levelInfo[(GConst.Level)nextLevel].sceneName;
 			if(!prefsKeeper.GetLevelUnlock(levelKey) && !GConst.UseChineseLmMob) {
 				prefsKeeper.SetValueCSPM(levelKey, true);
@@ -673,10 +673,10 @@ public class MultiPlayerVersus : BaseGameMode {
 		}
 		int dir = 0;
 		int spawnIndex = inst.GetSpawnPointIndexAndMovementDirection(spawnPointIndex, out dir);
-		if(gc.HaloweenLevelLoaded || (gc.ChristmasLevelLoaded && spawnPointIndex == 1)) {
+		if(gc.HalloweenLevelLoaded || (gc.ChristmasLevelLoaded && spawnPointIndex == 1)) {
 			dir = UnityEngine.Random.Range(-1f, 1f) > 0f ? 1 : -1;
 		}
-		if(gc.HaloweenLevelLoaded) {
+		if(gc.HalloweenLevelLoaded) {
 			spawnIndex = players[UnityEngine.Random.Range(0, 2)].XForm.position.x < 0f ? 0 : 1;
 		}
 		inst.SpawnEnemySimple(enemyType, enemyPoolIndex, spawnIndex, dir, angryEnemy);

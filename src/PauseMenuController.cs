@@ -1179,7 +1179,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 			{
 				GamePlayController.Handler.MuffinsGathered,
 				"/",
-				DifficultyManager.MuffinsRequierdToUnlockLevel(GamePlayController.Instance.LEVEL_ACTUALLY_LOADED - 1)
+				DifficultyManager.MuffinsRequiredToUnlockLevel(GamePlayController.Instance.LEVEL_ACTUALLY_LOADED - 1)
 			}), true);
 			this.pauseNextLevelUnlockMuffinCount.transform.parent.parent.gameObject.SetActive(true);
 		}
@@ -1682,7 +1682,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		for (int i = 2; i < GConst.levelInfo.Count; i++)
 		{
 			string levelUnlockKey = "LevelUnlocked" + GConst.levelInfo[(GConst.Level)i].sceneName;
-			if (!GamePlayController.Instance.PrefKeeper.GetLevelUnlock(levelUnlockKey) && GamePlayController.Instance.PrefKeeper.PlayerLevel >= DifficultyManager.PlayerLevelRequierdToUnlockLevel(i))
+			if (!GamePlayController.Instance.PrefKeeper.GetLevelUnlock(levelUnlockKey) && GamePlayController.Instance.PrefKeeper.PlayerLevel >= DifficultyManager.PlayerLevelRequiredToUnlockLevel(i))
 			{
 				base.StartCoroutine("LevelSelectAnimate");
 				GamePlayController.Instance.PrefKeeper.SetValueCSPM<bool>(levelUnlockKey, true);

@@ -27,7 +27,7 @@ public class Pumpkin : MonoBehaviour {
 	void OnEnable() {
 		direction = Mathf.Sign(transform.right.x * transform.lossyScale.x);
 		speed = WeaponTable.SPEED_PUMPKIN;
-		health = WeaponTable.PUMPKIN_HEALT;
+		health = WeaponTable.PUMPKIN_HEALTH;
 		verticalVelocity = 0f;
 		landed = false;
 		hitEnemies.Clear();
@@ -45,7 +45,7 @@ public class Pumpkin : MonoBehaviour {
 				return;
 			}
 			speed = Mathf.MoveTowards(speed, WeaponTable.SPEED_PUMPKIN * WeaponTable.PUMPKIN_ACCEL_TO_PERCENT,
-				WeaponTable.SPEED_PUMPKIN * WeaponTable.PUMKIN_ACCELERATION * dt);
+				WeaponTable.SPEED_PUMPKIN * WeaponTable.PUMPKIN_ACCELERATION * dt);
 		}
 		verticalVelocity -= gravity * dt;
 		CollisionFlags flags = GetComponent<CharacterController>().Move(new Vector3(direction * speed, verticalVelocity, 0f) * dt);

@@ -286,7 +286,7 @@ public class SinglePlayer : BaseGameMode
             }
         }
 
-        if (gc.HaloweenLevelLoaded && gc.Dracula)
+        if (gc.HalloweenLevelLoaded && gc.Dracula)
         {
             gc.Dracula.PlayerDiedWhileAnimating();
         }
@@ -322,7 +322,7 @@ public class SinglePlayer : BaseGameMode
             GetSpawnPointIndexAndMovementDirection(spawnPointIndex, out dir);
         
         
-        if (GamePlayController.Instance.HaloweenLevelLoaded
+        if (GamePlayController.Instance.HalloweenLevelLoaded
             || (GamePlayController.Instance.ChristmasLevelLoaded &&
             spawnPointIndex == 1))
         {
@@ -336,7 +336,7 @@ public class SinglePlayer : BaseGameMode
             }
         }
 
-        if (GamePlayController.Instance.HaloweenLevelLoaded)
+        if (GamePlayController.Instance.HalloweenLevelLoaded)
         {
             if (GamePlayController.Instance.playerController.XForm.position.x < 0.0f)
             {
@@ -499,7 +499,7 @@ public class SinglePlayer : BaseGameMode
             }
         }
 
-        if (gc.HaloweenLevelLoaded && gc.Dracula 
+        if (gc.HalloweenLevelLoaded && gc.Dracula 
             && muffinsGathered % 5 == 0)
         {
             gc.Dracula.ShowDracula();
@@ -1391,7 +1391,7 @@ public class SinglePlayer : BaseGameMode
         
         //next level unlock
         if (gc.LEVEL_ACTUALLY_LOADED < GConst.levelInfo.Count - 1 &&
-            muffinsGathered == DifficultyManager.MuffinsRequierdToUnlockLevel(gc.LEVEL_ACTUALLY_LOADED + 1))
+            muffinsGathered == DifficultyManager.MuffinsRequiredToUnlockLevel(gc.LEVEL_ACTUALLY_LOADED + 1))
         {
             if (!prefsKeeper.GetLevelUnlock("LevelUnlocked" + GConst.levelInfo[(GConst.Level)nextLevel].sceneName))
             {

@@ -137,17 +137,17 @@ public class WeaponTable{
     public static float BIG_WEAPON_CAMERA_SHAKE_TIME = 0.5f;
     public const float KNIGHT_HEAVY_CHARGETIME = 0.8f;
     public const float KNIGHT_HEAVY_CAMERASHAKE = 0.9f;
-	public static float LOCAL_VELOCITY_ZOMBIE_PUKE_INITAL = 25f;
+	public static float LOCAL_VELOCITY_ZOMBIE_PUKE_INITIAL = 25f;
     public static float LOCAL_VELOCITY_CANDY_INITIAL = 20f;
     public static float EMISSION_ZOMBIE_PUKE_INITIAL = 30f;
     public static float EMISSION_CANDY_INITIAL = 2f;
     public static float[] FROST_LENGTH_YETI = {2, 3, 4};
-    public static float[] ICE_WALL_HEALT_YETI = {200, 300, 400};
+    public static float[] ICE_WALL_HEALTH_YETI = {200, 300, 400};
 
 	//PUMPKIN
 	public const float PUMPKIN_ACCEL_TO_PERCENT = 0.3f;
-	public const float PUMKIN_ACCELERATION = 0.7f;
-    public static float PUMPKIN_HEALT = 200;
+	public const float PUMPKIN_ACCELERATION = 0.7f;
+    public static float PUMPKIN_HEALTH = 200;
     public static float PUMPKIN_LAND_CAMERA_SHAKE = 1;
 	public static float PUMPKIN_EXPLOSION_RADIUS = 2;
     public const float PUMPKIN_TRAIL_LVL1 = 0.1f;
