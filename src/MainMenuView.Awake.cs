@@ -435,7 +435,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		buttonBackLocalMultiplayer.clicked += OnButtonBackLocalMultiplayerClicked;
 		buttonJoin.clicked += OnButtonJoinClicked;
 		buttonBackMultiplayerHelp.clicked += OnButtonBackMultiplayerHelpClicked;
-		butonAboutMultiplyer.clicked += OnButtonAboutMultiplyerClicked;
+		butonAboutMultiplyer.clicked += OnButtonAboutMultiplayerClicked;
 		buttonBackLobby.clicked += OnButtonBackLobbyClicked;
 		buttonBackSTEAMLobby.clicked += OnButtonBackSteamLobbyClicked;
 		buttonManualConnect.clicked += OnButtonManualConnectClicked;
@@ -475,17 +475,17 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 
 		buttonCharacterSlots.clicked += OnButtonCharacterSlotsPressed;
 
-		levelSelectScrollList.selectedItemChanged += OnLevelScrollistSelectedItemChanged;
-		levelSelectScrollListWL.selectedItemChanged += OnLevelScrollistSelectedItemChangedWL;
+		levelSelectScrollList.selectedItemChanged += OnLevelScrollListSelectedItemChanged;
+		levelSelectScrollListWL.selectedItemChanged += OnLevelScrollListSelectedItemChangedWL;
 
 		if(levelSelectScrollListGC != null)
 		{
-			levelSelectScrollListGC.selectedItemChanged += OnLevelScrollistSelectedItemChangedGC;
+			levelSelectScrollListGC.selectedItemChanged += OnLevelScrollListSelectedItemChangedGC;
 		}
 		
 		if(levelSelectScrollListSTEAM != null)
 		{
-			levelSelectScrollListSTEAM.selectedItemChanged += OnLevelScrollistSelectedItemChangedSTEAM;
+			levelSelectScrollListSTEAM.selectedItemChanged += OnLevelScrollListSelectedItemChangedSTEAM;
 		}
 
 		foreach (Button button in characterSlots.Items)
@@ -739,7 +739,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	
 	private void OnSteamLobbyEntered()
 	{
-		SetStreamHostButtonsEnabled(true);
+		SetSteamHostButtonsEnabled(true);
 		HideAllMenus();
 		buttonPlayLevelSelectSTEAM.gameObject.SetActive(false);
 		levelSelectScrollListSTEAM.touchScroll = false;

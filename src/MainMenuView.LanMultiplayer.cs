@@ -148,7 +148,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		ShowOptionsMenu(false);
 	}
 
-	private void OnButtonAboutMultiplyerClicked(object sender, System.EventArgs eventArgs)
+	private void OnButtonAboutMultiplayerClicked(object sender, System.EventArgs eventArgs)
 	{
 		ShowMultiplayerHelpMenu(true);
 		ShowLocalMultiplayerMenu(false);
@@ -188,7 +188,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	{
 		HideAllMenus();
 		TextMeshExtensions.DisplayTextMessage(textMeshNetworkRelatedMessages,this,3.9f,Language.Instance.GetText("CONNECTING_TO_SERVER"));
-		SetStreamHostButtonsEnabled(false);
+		SetSteamHostButtonsEnabled(false);
 		SteamHostButton button = sender as SteamHostButton;
 		SteamController.Instance.JoinLobby(button.lobbyID);
 	}
@@ -197,12 +197,12 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// Same flow as pressing a Steam host button, for joins started from code with a known lobby
 	/// ID.
 	/// </summary>
-	private void ProgramaticJoinLobby(SteamID lobbyID)
+	private void ProgrammaticJoinLobby(SteamID lobbyID)
 	{
 		HideAllMenus();
 		
 		TextMeshExtensions.DisplayTextMessage(textMeshNetworkRelatedMessages, this, 3.9f, Language.Instance.GetText("CONNECTING_TO_SERVER"));
-		SetStreamHostButtonsEnabled(false);
+		SetSteamHostButtonsEnabled(false);
 		
 		SteamController.Instance.JoinLobby(lobbyID);
 	}
@@ -516,7 +516,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	/// unlocked. It is shown only when the level for this item is locked. Each use is guarded
 	/// because the button may not be assigned.
 	/// </summary>
-	private void OnLevelScrollistSelectedItemChanged(object sender, System.EventArgs eventArgs)
+	private void OnLevelScrollListSelectedItemChanged(object sender, System.EventArgs eventArgs)
 	{
 		  
 		LevelScrollListitem item = (LevelScrollListitem)sender;
@@ -617,7 +617,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	private void OnConnectionToServerTimedOutSTEAM(object sender, System.EventArgs eventArgs)
 	{
 		TextMeshExtensions.DisplayTextMessage(textMeshNetworkRelatedMessages,this,2,Language.Instance.GetText("CANNOT_CONNECT_TO_SERVER"));
-		SetStreamHostButtonsEnabled(true);
+		SetSteamHostButtonsEnabled(true);
 	}
 
 	

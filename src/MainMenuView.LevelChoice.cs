@@ -43,7 +43,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
             
             aLevelName.gameObject.SetActive(false);
 
-            ShowLevelXpMuliplier(false, aItem.Index);
+            ShowLevelXpMultiplier(false, aItem.Index);
         }
         else if ( !IsLevelUnlocked(aItem.Index + 2, useLocalPrefs) )
         {
@@ -60,7 +60,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 
             aLevelName.gameObject.SetActive(false);
 
-            ShowLevelXpMuliplier(false, 0); 
+            ShowLevelXpMultiplier(false, 0); 
 
             if (!GConst.UseChineseLmMob)
             {
@@ -104,14 +104,14 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 
             if (aScrollList == levelSelectScrollList)
             {
-                ShowLevelXpMuliplier(true, aItem.Index);
+                ShowLevelXpMultiplier(true, aItem.Index);
             }
 
             aLevelName.SetText(Language.Instance.GetText("SCENE") + " " + Language.Instance.GetText(GConst.levelInfo[(GConst.Level)(aItem.Index + 2)].levelNameKey));
         }
     }
 
-    void OnLevelScrollistSelectedItemChangedWL(object sender, System.EventArgs ea)
+    void OnLevelScrollListSelectedItemChangedWL(object sender, System.EventArgs ea)
     {
         if (Network.isServer)
         {
@@ -123,7 +123,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
             LvlScrollListItemChanged((LevelScrollListitem)sender, null, null, textMeshLevelInfoWL, textMeshLevelInfoWL, levelSelectScrollListWL, false);
         }
     }
-    void OnLevelScrollistSelectedItemChangedGC(object sender, System.EventArgs ea)
+    void OnLevelScrollListSelectedItemChangedGC(object sender, System.EventArgs ea)
     {
         if( levelSelectScrollListGC.SelectedItem != null)
         {
@@ -159,7 +159,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
         }
     }
 
-    void OnLevelScrollistSelectedItemChangedSTEAM(object sender, System.EventArgs ea)
+    void OnLevelScrollListSelectedItemChangedSTEAM(object sender, System.EventArgs ea)
     {
         LevelScrollListitem levelItem = (LevelScrollListitem)sender;
 

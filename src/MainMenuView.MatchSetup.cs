@@ -375,7 +375,7 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 		this.buttonBluetoothHelpBack.transform.parent.gameObject.SetActive(false);
 		this.ShowCreditsMenu(false);
 		this.ShowMultiplayerHelpMenu(false);
-		this.ShowCostumizeButtonsPositionsMenu(false);
+		this.ShowCustomizeButtonsPositionsMenu(false);
 		this.ShowMainMenu(false);
 	}
 

@@ -397,7 +397,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		
 		EnableDisableSliderElements(levelSelectScrollList, true);
 		Analytics.logPageView("UNLOCKEDLEVEL",GConst.levelInfo[(GConst.Level)selectedLevel].levelNameKey);
-		OnLevelScrollistSelectedItemChanged(levelSelectScrollList.SelectedItem, null);
+		OnLevelScrollListSelectedItemChanged(levelSelectScrollList.SelectedItem, null);
 		popUpMessage.Hide();
 	}
 	void OnDeclineUnlockLevelOrBuyPoints(object sender, EventArgs args)
@@ -559,7 +559,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			DebugMuffin.LogError("LayoutManager Not Found");
 		}
 		
-		ShowCostumizeButtonsPositionsMenu(false);
+		ShowCustomizeButtonsPositionsMenu(false);
 		ShowOptionsMenu(true);
 	}
 	void OnMogaBackClicked(object sender, EventArgs eventArgs)

@@ -188,7 +188,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 	}
 
-	private void ShowLevelXpMuliplier(bool show, int lvlIndex)
+	private void ShowLevelXpMultiplier(bool show, int lvlIndex)
 	{
 		textLevelXpMultiplier.gameObject.SetActive(show);
 		if (show)
@@ -472,7 +472,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		knightBlue.MoveTo(knightBluePosOutside.position, 0.5f, 0, EaseType.easeOutExpo, "knightBlueTween");
 	}
 	
-	public void ShowCostumizeButtonsPositionsMenu(bool aValue)
+	public void ShowCustomizeButtonsPositionsMenu(bool aValue)
 	{
 		buttonPostionCamera.gameObject.SetActive(aValue);
 		buttonPostionCamera.transform.GetChild(0).gameObject.SetActive(aValue);
@@ -553,7 +553,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 	}
 	
-	public void SetStreamHostButtonsEnabled(bool on)
+	public void SetSteamHostButtonsEnabled(bool on)
 	{
 		foreach (SteamHostButton hostButton in hostArraySteam.Items)
 		{

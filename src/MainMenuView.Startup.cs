@@ -30,7 +30,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		}
 		else if (isProgrammaticRequest && lobbiesReceived.Count > 0)
 		{
-			ProgramaticJoinLobby(lobbiesReceived[0].lobbyID);
+			ProgrammaticJoinLobby(lobbiesReceived[0].lobbyID);
 		}
 	}
 	
@@ -686,7 +686,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 			inGameMessageTextCentered.gameObject.SetActive(false);
 			buttonBackLevelSelectWL.transform.parent.gameObject.SetActive(aValue);
 			textServerIP.gameObject.SetActive(aValue);
-			ShowLevelXpMuliplier(false,0);
+			ShowLevelXpMultiplier(false,0);
 			
 			PrefsWriter.SetValueCSPM<bool>("LevelUnlocked"+GConst.levelInfo[GConst.Level.Level_Bridge].sceneName, true);
 			
