@@ -196,7 +196,7 @@ public class GUILayoutCreator : MonoBehaviour
         draggButton.transform.localScale = new Vector3(x, y, z);
     }
 
-    public void CalculateColidersAndSaveButtonsPositions()
+    public void CalculateCollidersAndSaveButtonsPositions()
     {
         if (!ButtonsInDefaultPosition())
         {

@@ -623,8 +623,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	private void AddSteamEventHandlers()
 	{
 		SteamController.Instance.onClientConnected += OnSteamClientConnected;
-		SteamController.Instance.onClienDisconnected += OnSteamClientDisconnectedSTEAM;
-		SteamController.Instance.onLobbyEnteredSuccessfull += OnSteamLobbyEntered;
+		SteamController.Instance.onClientDisconnected += OnSteamClientDisconnectedSTEAM;
+		SteamController.Instance.onLobbyEnteredSuccessfully += OnSteamLobbyEntered;
 		SteamController.Instance.onLobbyEnterFailed += OnSteamLobbyEnteredFailed;
 		SteamController.Instance.onLobbyLevelSelectChanged += OnRemoteSelectedLevelChanged;
 		SteamController.Instance.onClientBecomeServer += OnClientBecomeServerSTEAM;
@@ -672,8 +672,8 @@ public partial class MainMenuView : MonoBehaviour, IGetProductsListener, IPurcha
 	private void RemoveSteamEventHandlers()
 	{
 		SteamController.Instance.onClientConnected -= OnSteamClientConnected;
-		SteamController.Instance.onClienDisconnected -= OnSteamClientDisconnectedSTEAM;
-		SteamController.Instance.onLobbyEnteredSuccessfull -= OnSteamLobbyEntered;
+		SteamController.Instance.onClientDisconnected -= OnSteamClientDisconnectedSTEAM;
+		SteamController.Instance.onLobbyEnteredSuccessfully -= OnSteamLobbyEntered;
 		SteamController.Instance.onLobbyEnterFailed -= OnSteamLobbyEnteredFailed;
 		SteamController.Instance.onLobbyLevelSelectChanged -= OnRemoteSelectedLevelChanged;
 		SteamController.Instance.onClientBecomeServer -= OnClientBecomeServerSTEAM;

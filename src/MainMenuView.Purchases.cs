@@ -552,7 +552,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 		GUILayoutCreator layoutCreator = buttonPostionCamera.transform.GetChild(0).GetComponent<GUILayoutCreator>();
 		if(layoutCreator)
 		{
-			layoutCreator.CalculateColidersAndSaveButtonsPositions();
+			layoutCreator.CalculateCollidersAndSaveButtonsPositions();
 		}
 		else
 		{

@@ -358,7 +358,7 @@ public partial class MainMenuView : MonoBehaviour, OuyaSDK.IGetProductsListener,
 					}
 					else
 					{
-						SteamController.Instance.SetLobbyJointReady();
+						SteamController.Instance.SetLobbyJoinReady();
 						popupStatusMessage.gameObject.SetActive(true);
 						popupStatusMessage.SetMessage(Language.Instance.GetText("GATHERING_REMOTE_PLAYER_DATA"));
 						ResetMultiplayerVariables();	

@@ -28,13 +28,13 @@ public class MultiplayerSTEAM : MultiPlayerVersus {
 	}
 	
 	void Start() {
-		SteamController.Instance.onClienDisconnected += OtherPlayerLeft;
+		SteamController.Instance.onClientDisconnected += OtherPlayerLeft;
 		SteamController.Instance.onClientBecomeServer += OtherPlayerLeft;
 		SteamController.Instance.remoteUserDisconnected += OtherPlayerLeft;
 	}
 	
 	void OnDestroy() {
-		SteamController.Instance.onClienDisconnected -= OtherPlayerLeft;
+		SteamController.Instance.onClientDisconnected -= OtherPlayerLeft;
 		SteamController.Instance.onClientBecomeServer -= OtherPlayerLeft;
 		SteamController.Instance.remoteUserDisconnected -= OtherPlayerLeft;
 	}

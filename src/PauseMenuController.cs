@@ -708,7 +708,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IGetProductsListener, 
 		GUILayoutCreator layoutCreator = this.draggButtonsParent.GetComponent<GUILayoutCreator>();
 		if (layoutCreator)
 		{
-			layoutCreator.CalculateColidersAndSaveButtonsPositions();
+			layoutCreator.CalculateCollidersAndSaveButtonsPositions();
 			(GamePlayController.Instance.inputController.mainGUILayouts[2] as CustomGUILayout).ReadPostionFromPrefs();
 			GamePlayController.Instance.inputController.InitUIControlsBounds();
 		}

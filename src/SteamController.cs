@@ -20,9 +20,9 @@ public class SteamController : MonoBehaviour
 
 		private static SteamController _instance;
 		public Action<string> onLobbyLevelSelectChanged;
-		public Action onClienDisconnected;
+		public Action onClientDisconnected;
 		public Action onClientConnected;
-		public Action onLobbyEnteredSuccessfull;
+		public Action onLobbyEnteredSuccessfully;
 		public Action onLobbyEnterFailed;
 		public Action onClientBecomeServer;
 		public Action onRemoteLevelsReceived;
@@ -139,7 +139,7 @@ public class SteamController : MonoBehaviour
 				p2pSessionOpen = false;
 		}
 
-		public void SetLobbyJointReady ()
+		public void SetLobbyJoinReady ()
 		{
 				autoAcceptLobbyInvite = true;
 		}
@@ -204,7 +204,7 @@ public class SteamController : MonoBehaviour
 												DebugConsole.Log ("Client became server");
 												onClientBecomeServer.InvokeSafe ();
 										} else {
-												onClienDisconnected.InvokeSafe ();
+												onClientDisconnected.InvokeSafe ();
 												remoteUserConnected = false;
 										}
 										remoteUserConnected = false;
@@ -336,7 +336,7 @@ public class SteamController : MonoBehaviour
 								Debug.LogError ("No Gametype Data found in lobby");
 						}
 						SetSelectedLevelIndex ("2,0");
-						onLobbyEnteredSuccessfull.InvokeSafe ();
+						onLobbyEnteredSuccessfully.InvokeSafe ();
 				}
 		}
 
